@@ -1,0 +1,13 @@
+namespace _123FormsControls.Views
+{
+    /// <summary>
+    /// Keyboard kind for numeric entry; Unknown and Number keep the default input type.
+    /// </summary>
+    public enum NumericTypeEnum
+    {
+        Unknown = 0,
+        Number = 1,
+        NumberSigned = 2,
+        NumberSignedDecimal = 3
+    }
+}

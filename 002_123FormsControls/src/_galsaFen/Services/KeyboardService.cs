@@ -1,0 +1,40 @@
+using Android.Content;
+using Android.Views.InputMethods;
+using Android.OS;
+using _123FormsControls.Services;
+using Plugin.CurrentActivity;
+using Android.Widget;
+using _123FormsControls;
+using _123Helpers;
+using Android.App;
+
+namespace _galsaFen.Services
+{
+    public class KeyboardService : IKeyboardService
+    {
+        public KeyboardService()
+        {
+        }
+
+        /// <summary>
+        /// Does nothing when there is no current activity or no input method manager.
+        /// </summary>
+        public void HideKeyboard()
+        {
+            var Activity = CrossCurrentActivity.Current.Activity;
+            if (Activity == null)
+                return;
+          
+            var inputMethodManager = Activity.GetSystemService (Context.InputMethodService) as InputMethodManager;
+			if (inputMethodManager != null)
+			{
+				// Null when no view has focus.
+				IBinder windowToken = Activity.CurrentFocus?.WindowToken;
+                inputMethodManager.HideSoftInputFromWindow (windowToken, 0);
+
+                // Clearing focus stops the focused entry from bringing the keyboard straight back.
+                Activity.Window.DecorView.ClearFocus();
+            }
+        }
+    }
+}
