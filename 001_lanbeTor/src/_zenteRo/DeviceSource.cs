@@ -1,0 +1,7 @@
+namespace _zenteRo
+{
+    public enum DeviceSource
+    {
+        BluetoothLowEnergy
+    }
+}

@@ -1,0 +1,8 @@
+namespace _123Helpers
+{
+	public enum BatteryScaleEnum
+	{
+		Volt6,
+		Volt12
+	}
+}

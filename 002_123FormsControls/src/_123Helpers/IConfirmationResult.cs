@@ -1,0 +1,7 @@
+namespace _123Helpers
+{
+	public interface IConfirmationResult
+	{
+		bool Ok { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace _123Helpers
+{
+	public enum LogLevelEnum
+	{
+		Trace,
+		Debug,
+		Warning,
+		Error
+	}
+}

@@ -1,0 +1,9 @@
+namespace _123Helpers
+{
+	public enum RotationPreferenceEnum
+	{
+		Auto,
+		Portrait,
+		Landscape
+	}
+}

@@ -1,0 +1,10 @@
+namespace _123Helpers
+{
+	public enum SpeedScaleEnum
+	{
+		KPH,
+		MPH,
+		MphImperial,
+		RealTime
+	}
+}

@@ -1,0 +1,8 @@
+namespace _123Helpers
+{
+	public enum TemperatureScaleEnum
+	{
+		Celcius,
+		F
+	}
+}
