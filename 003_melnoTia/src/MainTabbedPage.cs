@@ -101,7 +101,7 @@ namespace _melnoTia
                 };
             }
 
-            string title = (editCurveViewModel.CurveType == Model.CurveTypeEnum.Advance ? "Advance curve" : "Vacuum curve");
+            string title = (editCurveViewModel.CurveType == Model.IgnitionCurveType.Advance ? "Advance curve" : "Vacuum curve");
             _editCurvePage.Title = title;
             _editCurvePage.EditCurveViewModel = editCurveViewModel;
             

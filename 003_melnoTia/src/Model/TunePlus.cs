@@ -14,6 +14,10 @@ namespace _melnoTia.Model
         Idle,
         Running,
         ServiceCommand,
+        Error,
+        WriteTunePlusSettings,
+        WriteConfig,
+        WriteChassis,
     }
 
     /// <summary>
@@ -69,7 +73,7 @@ namespace _melnoTia.Model
 
         private SpeedScaleEnum _speedScale = SpeedScaleEnum.KPH;
 
-        private BatteryScaleEnum _batteryScale = BatteryScaleEnum.V;
+        private BatteryScaleEnum _batteryScale = BatteryScaleEnum.Volt12;
 
         private InjectionCurve _injectionCurve1;
         private InjectionCurve _injectionCurve2;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using _zenteRo;
 using _123Helpers;
+using _melnoTia.Model;
 using System.Globalization;
 
 namespace _melnoTia.Service
@@ -76,9 +77,9 @@ namespace _melnoTia.Service
                     // The version digits are tenths, so "23" becomes "2.3", always with a dot.
                     Tune.Version = string.Format(CultureInfo.InvariantCulture, "{0:F1}", version / 10.0);
                     Tune.ActiveCurve = curveAddr;
-                    Tune.ProcessData(ignStyleAddress, isReply: false);
-                    Tune.ProcessData(cylinderAddress, isReply: false);
-                    Tune.ProcessData(constantAddress, isReply: false);
+                    Tune.ProcessData(ignStyleAddress, checkChecksum: false);
+                    Tune.ProcessData(cylinderAddress, checkChecksum: false);
+                    Tune.ProcessData(constantAddress, checkChecksum: false);
                     Tune.FirmwareInfo = "V" + Tune.Version + "-" + cylinders;
                     if (Tune.Device != null)
                     {

@@ -1,6 +1,7 @@
 using System;
 using _zenteRo;
 using _123Helpers;
+using _melnoTia.Model;
 
 namespace _melnoTia.Service
 {

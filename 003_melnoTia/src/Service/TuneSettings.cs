@@ -160,8 +160,8 @@ namespace _melnoTia.Service
                 string str = _handler.GetString("SpeedScale");
                 if (string.IsNullOrEmpty(str))
                 {
-                    this.SpeedScale = SpeedScaleEnum.KmPerHour;
-                    return SpeedScaleEnum.KmPerHour;
+                    this.SpeedScale = SpeedScaleEnum.KPH;
+                    return SpeedScaleEnum.KPH;
                 }
                 return (SpeedScaleEnum)System.Enum.Parse(typeof(SpeedScaleEnum), str);
             }

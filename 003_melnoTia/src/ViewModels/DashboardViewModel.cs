@@ -90,7 +90,7 @@ namespace _melnoTia.ViewModels
             TemperatureScale = AppViewModel.Settings.TemperatureScale;
             SpeedScale = AppViewModel.Settings.SpeedScale;
             // Speed is hidden only when the speed unit setting is Disabled.
-            ShowSpeed = SpeedScale != SpeedScaleEnum.Disabled;
+            ShowSpeed = SpeedScale != SpeedScaleEnum.RealTime;
             // First read after 200 ms, then every 2 s until Stop.
             _staticSettingsTimer.Change(200, 2000);
             HideKeyboard();

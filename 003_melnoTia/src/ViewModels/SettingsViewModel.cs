@@ -576,8 +576,8 @@ namespace _melnoTia.ViewModels
 		{
 			switch ( option )
 			{
-			case BatteryScaleEnum.SixVolt   : return "6 Volt";
-			case BatteryScaleEnum.TwelveVolt: return "12 Volt";
+			case BatteryScaleEnum.Volt6   : return "6 Volt";
+			case BatteryScaleEnum.Volt12: return "12 Volt";
 			default                         : return option.ToString();
 			}
 		}
@@ -587,10 +587,10 @@ namespace _melnoTia.ViewModels
 		{
 			switch ( option )
 			{
-			case "6 Volt"                  : return BatteryScaleEnum.SixVolt;
-			case "12 Volt"                 : return BatteryScaleEnum.TwelveVolt;
+			case "6 Volt"                  : return BatteryScaleEnum.Volt6;
+			case "12 Volt"                 : return BatteryScaleEnum.Volt12;
 			// Any unrecognised text, including an enum name produced above, maps to 12 volt.
-			default                        : return BatteryScaleEnum.TwelveVolt;
+			default                        : return BatteryScaleEnum.Volt12;
 			}
 		}
 
@@ -605,8 +605,8 @@ namespace _melnoTia.ViewModels
 		{
 			switch ( option )
 			{
-			case ClockScaleEnum.AMPM: return "12-Hour";
-			case ClockScaleEnum.TwentyFour: return "24-Hour";
+			case ClockScaleEnum.Clock12H: return "12-Hour";
+			case ClockScaleEnum.Clock24H: return "24-Hour";
 			default: return option.ToString();
 			}
 		}
@@ -616,10 +616,10 @@ namespace _melnoTia.ViewModels
 		{
 			switch ( option )
 			{
-			case "12-Hour": return ClockScaleEnum.AMPM;
-			case "24-Hour": return ClockScaleEnum.TwentyFour;
+			case "12-Hour": return ClockScaleEnum.Clock12H;
+			case "24-Hour": return ClockScaleEnum.Clock24H;
 			// Any unrecognised text maps to the 24-hour clock.
-			default: return ClockScaleEnum.TwentyFour;
+			default: return ClockScaleEnum.Clock24H;
 			}
 		}
 
