@@ -706,7 +706,6 @@ namespace Android.Bluetooth
 
         internal void AddCharacteristic(BluetoothGattCharacteristic characteristic)
         {
-            characteristic.Service = this;
             _characteristics.Add(characteristic);
         }
 
@@ -756,8 +755,6 @@ namespace Android.Bluetooth
 
         internal int Properties { get; }
 
-        internal BluetoothGattService Service { get; set; }
-
         // On a client's copy: the peripheral's characteristic it stands for.
         internal BluetoothGattCharacteristic Remote { get; set; }
 
@@ -768,7 +765,6 @@ namespace Android.Bluetooth
 
         internal void AddDescriptor(BluetoothGattDescriptor descriptor)
         {
-            descriptor.Characteristic = this;
             _descriptors.Add(descriptor);
         }
 
@@ -847,8 +843,6 @@ namespace Android.Bluetooth
         }
 
         public UUID Uuid { get; }
-
-        internal BluetoothGattCharacteristic Characteristic { get; set; }
 
         // On a client's copy: the peripheral's descriptor it stands for.
         internal BluetoothGattDescriptor Remote { get; set; }

@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 using Android.OS;
 using Stubs;
@@ -190,12 +192,6 @@ namespace Android.Content
             return new Intent(ActionChooser).Put(ExtraIntent, target).Put(ExtraTitle, title);
         }
 
-        internal object GetExtra(string name)
-        {
-            object value;
-            return _extras.TryGetValue(name, out value) ? value : null;
-        }
-
         // What the phone shows of this intent.
         internal PhoneIntent Describe()
         {
@@ -371,7 +367,11 @@ namespace Android.Content
                 try
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(_path));
-                    new XDocument(new XDeclaration("1.0", "utf-8", "yes"), map).Save(_path);
+                    var settings = new XmlWriterSettings { Encoding = new UTF8Encoding(false), Indent = true };
+                    using (XmlWriter writer = XmlWriter.Create(_path, settings))
+                    {
+                        new XDocument(new XDeclaration("1.0", "utf-8", "yes"), map).Save(writer);
+                    }
                     return true;
                 }
                 catch (IOException)

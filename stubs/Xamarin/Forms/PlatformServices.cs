@@ -145,7 +145,7 @@ namespace Xamarin.Forms.Platform.Android
         // and font size.
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
         {
-            string text = (view as Label)?.Text ?? (view as Button)?.Text ?? (view as InputView)?.GetValue(Entry.TextProperty) as string;
+            string text = (view as Label)?.Text ?? (view as Button)?.Text ?? (view as InputView)?.Text;
             double fontSize = (view as Label)?.FontSize ?? (view as Button)?.FontSize ?? 14;
             double width = view.WidthRequest >= 0 ? view.WidthRequest : (text ?? string.Empty).Length * fontSize * 0.55;
             double height = view.HeightRequest >= 0 ? view.HeightRequest : text != null ? fontSize * 1.4 : 0;
