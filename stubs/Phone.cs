@@ -23,6 +23,8 @@ namespace Stubs
         private static readonly HashSet<Timer> PendingTimers = new HashSet<Timer>();
         private static string _dataFolder;
 
+        // Raised with the line written to Console.Out, on the thread that made the change (mostly
+        // the main thread).
         public static event Action<string> Changed;
 
         // The app's private data folder: $APP_DATA_DIR, or ~/.melnotia; created on first use.
@@ -181,6 +183,7 @@ namespace Stubs
                 {
                     VisibleToasts.Remove(toast);
                 }
+                Report("[toast gone] " + toast.Text);
             });
         }
 
