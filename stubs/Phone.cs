@@ -93,6 +93,10 @@ namespace Stubs
         // thread.
         public static TActivity Launch<TActivity>() where TActivity : Activity, new()
         {
+            // The app's personal folder is its data folder, as Android gives it; the unit of
+            // Unit/unit.txt is next to the phone.
+            Environment.SetEnvironmentVariable("HOME", DataFolder);
+            _ = UnitPeripheral.InRange;
             return MainLooper.Send(() =>
             {
                 var activity = new TActivity();

@@ -1,7 +1,12 @@
 // Stand-in for the Forms Android activity (Xamarin.Forms.Platform.Android.FormsAppCompatActivity):
 // it runs the Forms Application's lifecycle with the activity's (first resume: OnStart; pause:
-// OnSleep; later resumes: OnResume) and keeps the page the app shows.
+// OnSleep; later resumes: OnResume) and keeps the page the app shows. As Android's renderers do,
+// the pages that come on screen (the main page, a pushed or popped page, the current tab) get
+// Appearing, and those that leave it Disappearing.
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -9,6 +14,8 @@ namespace Xamarin.Forms.Platform.Android
     {
         private Application _application;
         private bool _started;
+        private readonly HashSet<Page> _watched = new HashSet<Page>();
+        private List<Page> _shown = new List<Page>();
 
         // The tab bar's layout resource.
         public static int TabLayoutResource { get; set; }
@@ -56,11 +63,47 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        // The page lifecycle (Appearing, Disappearing) and the screen's drawing of the page start
-        // here.
         private void ShowMainPage(Page page)
         {
             MainPage = page;
+            UpdateShownPages();
+        }
+
+        // The pages on screen: the main page and, down its containers, each current page.
+        private void UpdateShownPages()
+        {
+            var shown = new List<Page>();
+            for (var page = MainPage; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
+            {
+                shown.Add(page);
+                if (_watched.Add(page))
+                {
+                    if (page is NavigationPage navigation)
+                    {
+                        navigation.Pushed += OnNavigated;
+                        navigation.Popped += OnNavigated;
+                        navigation.PoppedToRoot += OnNavigated;
+                    }
+                    else if (page is MultiPage<Page> multiPage)
+                    {
+                        multiPage.CurrentPageChanged += OnNavigated;
+                    }
+                }
+            }
+            foreach (var page in _shown.Except(shown).Reverse())
+            {
+                page.SendDisappearing();
+            }
+            foreach (var page in shown.Except(_shown))
+            {
+                page.SendAppearing();
+            }
+            _shown = shown;
+        }
+
+        private void OnNavigated(object sender, EventArgs e)
+        {
+            UpdateShownPages();
         }
     }
 }
