@@ -1,8 +1,8 @@
-using _zenteRo.Portable;
 using _123FormsControls;
 using _123FormsControls.Views;
 using _123Helpers;
 using _melnoTia.ViewModels;
+using ImageButton = _123FormsControls.ImageButton;
 using Xamarin.Forms;
 
 namespace _melnoTia

@@ -7,6 +7,7 @@ using _melnoTia.Views;
 using OxyPlot;
 using OxyPlot.Xamarin.Forms;
 using _123FormsControls;
+using ImageButton = _123FormsControls.ImageButton;
 using System.Globalization;
 using _melnoTia.Model;
 

@@ -6,7 +6,6 @@ using _123FormsControls;
 using _123FormsControls.ViewModels;
 using _123Helpers;
 using _melnoTia.ViewModels;
-using Plugin.CurrentActivity;
 using Xamarin.Forms;
 using Device = _zenteRo.Device;
 
@@ -219,12 +218,12 @@ namespace _melnoTia
 			Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 			{
 				// Disabled and not available give the same status and stop the busy state.
-				if (Connection.State == ConnectionStateEnum.Disabled || Connection.State == ConnectionStateEnum.NotAvailable)
+				if (Connection.State == ConnectionStateEnum.Off || Connection.State == ConnectionStateEnum.None)
 				{
 					IsBusy = false;
 					Status = "Bluetooth disabled";
 				}
-			else if (Connection.State == ConnectionStateEnum.Enabled)
+			else if (Connection.State == ConnectionStateEnum.On)
 				{
 					// Refresh bottom activity indicator
 					AppViewModel.IsNetworkActivityIndicatorVisible = Connection.IsDiscovering;

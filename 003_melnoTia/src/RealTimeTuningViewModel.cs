@@ -1,4 +1,5 @@
 using _123FormsControls;
+using _123FormsControls.ViewModels;
 using _123Helpers;
 using _melnoTia.Model;
 using _melnoTia.ViewModels;

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using _zenteRo.Portable;
 using _123FormsControls;
 using _123FormsControls.Views;
 using _123Helpers;

@@ -27,6 +27,7 @@ namespace _melnoTia
         {
             NavigationPage.SetHasNavigationBar(this, false);
             ViewModel = editCurveViewModel;
+            Frame generalFrame;
             {
                 _generalTitle = new Label
                 {
@@ -41,7 +42,7 @@ namespace _melnoTia
 
                 _settingsListView = new ListView(ListViewCachingStrategy.RecycleElement)
                 {
-                    Style = SharedStyles.GetStyle(SharedStylesEnum.SettingsList),
+                    Style = SharedStyles.GetStyle(SharedStylesEnum.SettingList),
                     ItemsSource = settings,
                     ItemTemplate = itemTemplate,
                     HasUnevenRows = false,
@@ -74,7 +75,7 @@ namespace _melnoTia
                     }
                 };
 
-                var generalFrame = new Frame
+                generalFrame = new Frame
                 {
                     Style = SharedStyles.GetStyle(SharedStylesEnum.MainFrame),
                     Content = generalStackLayout

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using _zenteRo.Comm;
 using _123Helpers;
 
 namespace _123FormsControls

@@ -8,6 +8,7 @@ namespace _123FormsControls
         Default = 0,
         Visible = 1,
         Hidden = 2,
-        None = 3
+        None = 3,
+        Collapsed = 4
     }
 }

@@ -1,7 +1,7 @@
 namespace _123FormsControls
 {
     /// <summary>
-    /// Keys for shared styles, numbered 0 to 13, so stored values keep their meaning.
+    /// Keys for shared styles, numbered from 0, so stored values keep their meaning.
     /// </summary>
     public enum SharedStylesEnum
     {
@@ -18,6 +18,26 @@ namespace _123FormsControls
         Frame = 10,
         Entry = 11,
         EntryError = 12,
-        SettingList = 13
+        SettingList = 13,
+        SettingListItemView = 14,
+        TabbedPageStyle = 15,
+        SharedPage = 16,
+        NavigationButtonStyle = 17,
+        IconStyle = 18,
+        ListItemText = 19,
+        ListItemDetailText = 20,
+        LabelEntryText = 21,
+        ActionStyle = 22,
+        ButtonStyle = 23,
+        CardFrame = 24,
+        FrameStandard = 25,
+        ActionButton = 26,
+        TitleLabelBlack = 27,
+        MediumText = 28,
+        SmallText = 29,
+        NormalLabel = 30,
+        SmallLabelGrey = 31,
+        TabsWithBackgroundColor = 32,
+        MainFrame = 33
     }
 }

@@ -2,11 +2,7 @@ using OxyPlot;
 using OxyPlot.Axes;
 using _melnoTia.Model;
 using OxyPlot.Series;
-using _melnoTia.ViewModel;
-using _123FormsControls.OxyPlot;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
-using OxyPlot.Xamarin.Forms.Platform.Android;
 
 namespace _melnoTia.Service
 {

@@ -231,7 +231,7 @@ namespace _melnoTia.ViewModels {
 			_log.Trace ($"Start");
 			// Prompt enable bluetooth if not already on
 			// Do before we attempt to connect so that we don't get a "connect failed" message
-			if (Connection.State == ConnectionStateEnum.Ready && !Tune.Connected) {
+			if (Connection.State == ConnectionStateEnum.Off && !Tune.Connected) {
 				PromptEnableBluetooth ();
 			}
 
@@ -255,7 +255,7 @@ namespace _melnoTia.ViewModels {
 			if (Connection.IsDiscovering || Connection.IsConnecting || Connection.IsConnected)
 				return;
 			Task.Run (() => {
-				if (Connection.State == ConnectionStateEnum.Discovering && !Tune.Connected && !Connection.IsDiscovering) {
+				if (Connection.State == ConnectionStateEnum.On && !Tune.Connected && !Connection.IsDiscovering) {
 					Connection.StartDiscovering ();
 					if (Settings.HasPreferredDevice) {
 						Connection.PreferredSerialNumber = Settings.PreferredDeviceSerial;

@@ -13,7 +13,6 @@ using _123FormsControls.ViewModels;
 
 using _melnoTia.Model;
 using _melnoTia.Service;
-using _melnoTia.View;
 
 using Plugin.DeviceInfo;
 

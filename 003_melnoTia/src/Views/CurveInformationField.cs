@@ -1,9 +1,6 @@
 using _123FormsControls;
-using _123FormsControls.Helpers;
-using _123FormsControls.Models;
 using _123FormsControls.Views;
 using _123Helpers;
-using _melnoTia.Helpers;
 using _melnoTia.Model;
 using System;
 using Xamarin.Forms;

@@ -1,10 +1,8 @@
 using System.Threading;
 using _123FormsControls;
-using _123FormsControls.Models;
 using _123FormsControls.Views;
 using _123Helpers;
 using _melnoTia.Model;
-using _melnoTia.Platform;
 using _melnoTia.ViewModels;
 using FFImageLoading.Forms;
 using Xamarin.Forms;

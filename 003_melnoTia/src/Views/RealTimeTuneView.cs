@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using _123Helpers;
-using _melnoTia.Helpers;
 using _melnoTia.ViewModels;
 using Xamarin.Forms;
 

@@ -11,12 +11,12 @@ namespace _123FormsControls.Services
 
         void ShowSnackbar(string message, string action, Action tapCallback);
 
-        void ShowOverlay(string message, bool busy, Action tapCallback);
+        void ShowOverlay(string message, bool busy, Action tapCallback = null);
 
         void ShowProgress(string message, int percentage, Action tapCallback);
 
         void ShowSuccess(string message, TimeSpan timeSpan);
 
-        void HideOverlay(bool animated);
+        void HideOverlay(bool animated = true);
     }
 }

@@ -45,7 +45,7 @@ namespace _123FormsControls.Views
 				}
 
 				_switch.SetBinding(Switch.IsToggledProperty, "Toggled");
-				SetBinding(Cell.IsEnabledProperty, "IsEnabled");
+				this.SetBinding(Cell.IsEnabledProperty, "IsEnabled");
 			};
 
 			var layout = CreateLayout(1);

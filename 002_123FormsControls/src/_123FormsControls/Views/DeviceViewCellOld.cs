@@ -106,7 +106,7 @@ namespace _123FormsControls.Views
 
 					IconSize = BaseApp.IconSize;
 
-					Accessory = _device.IsConnected ? DefaultViewCellAccessoryOptions.Checkmark : DefaultViewCellAccessoryOptions.None;
+					Accessory = _device.IsConnected ? DefaultViewCellAccessoryOptions.Checkmark : DefaultViewCellAccessoryOptions.Off;
 
 					if (Xamarin.Forms.Device.OS == TargetPlatform.Android)
 					{
@@ -151,7 +151,7 @@ namespace _123FormsControls.Views
 				{
 					case nameof(Device.IsConnected):
 
-						Accessory = _device != null && _device.IsConnected ? DefaultViewCellAccessoryOptions.Checkmark : DefaultViewCellAccessoryOptions.None;
+						Accessory = _device != null && _device.IsConnected ? DefaultViewCellAccessoryOptions.Checkmark : DefaultViewCellAccessoryOptions.Off;
 
 						// The cell is enabled only while its device is connected.
 						IsEnabled = _device != null && _device.IsConnected;

@@ -195,14 +195,14 @@ namespace _123FormsControls.Views
 
 			// When Bluetooth is unavailable or unsupported the search cell stays tappable with a
 			// fixed title.
-			if (Connection.State == ConnectionStateEnum.Unavailable ||
-				Connection.State == ConnectionStateEnum.Unsupported)
+			if (Connection.State == ConnectionStateEnum.Off ||
+				Connection.State == ConnectionStateEnum.None)
 			{
 				_searchDevicesCell.Title = "Bluetooth disabled";
 				_searchDevicesCell.IsActive = Connection.IsDiscovering || Connection.IsConnecting;
 				_searchDevicesCell.IsEnabled = true;
 			}
-			else if (_connection.State == ConnectionStateEnum.Available)
+			else if (_connection.State == ConnectionStateEnum.On)
 			{
 				AppHandler.IsNetworkActivityIndicatorVisible = Connection.IsDiscovering;
 

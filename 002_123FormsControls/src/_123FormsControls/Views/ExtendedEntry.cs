@@ -25,11 +25,11 @@ namespace _123FormsControls.Views
 			this.Style = SharedStyles.GetStyle(SharedStylesEnum.Entry);
 			// These bindings expect an EntryViewModel as BindingContext; with another context they
 			// silently resolve to nothing.
-			SetBinding(PlaceholderProperty, nameof(ViewModel.PlaceHolder));
-			SetBinding(TextProperty, nameof(ViewModel.Text));
-			SetBinding(ErrorProperty, nameof(ViewModel.Error));
-			SetBinding(IsEditableProperty, nameof(ViewModel.IsEnabled));
-			SetBinding(IsEnabledProperty, nameof(ViewModel.IsEnabled));
+			this.SetBinding(PlaceholderProperty, nameof(ViewModel.PlaceHolder));
+			this.SetBinding(TextProperty, nameof(ViewModel.Text));
+			this.SetBinding(ErrorProperty, nameof(ViewModel.Error));
+			this.SetBinding(IsEditableProperty, nameof(ViewModel.IsEnabled));
+			this.SetBinding(IsEnabledProperty, nameof(ViewModel.IsEnabled));
 
 			// Update the value as soon as the control changes
 			this.Unfocused += (sender, e) =>

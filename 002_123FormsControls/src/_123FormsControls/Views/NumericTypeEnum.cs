@@ -8,6 +8,8 @@ namespace _123FormsControls.Views
         Unknown = 0,
         Number = 1,
         NumberSigned = 2,
-        NumberSignedDecimal = 3
+        NumberSignedDecimal = 3,
+        IntDecimal = 4,
+        Float1 = 5
     }
 }
