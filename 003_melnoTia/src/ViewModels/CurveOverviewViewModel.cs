@@ -335,7 +335,7 @@ namespace _melnoTia.ViewModels
 			if (!CanEditAdvanceCurve()) return;
 
 			// backup curve
-			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File.IgnitionTiming;
+			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File?.IgnitionTiming;
 			EditCurveViewModel = new EditCurveViewModel(AppViewModel, this, backup, DisplayCurve, IgnitionCurveType.Advance);
 			AppViewModel.ShowEditCurve(EditCurveViewModel);
 		}
@@ -356,7 +356,7 @@ namespace _melnoTia.ViewModels
 			if (!CanEditVacuumCurve()) return;
 
 			// backup curve
-			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File.IgnitionTiming;
+			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File?.IgnitionTiming;
 			EditCurveViewModel = new EditCurveViewModel(AppViewModel, this, backup, DisplayCurve, IgnitionCurveType.Vacuum);
 			AppViewModel.ShowEditCurve(EditCurveViewModel);
 		}

@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using _123FormsControls;
+using _123FormsControls.Services;
+using _123FormsControls.ViewModels;
+using _123FormsControls.Views;
+using _123Helpers;
+using _galsaFen;
+using _melnoTia;
+using _melnoTia.Model;
+using _melnoTia.ViewModels;
+using _zenteRo;
+using Stubs;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The app as its activity starts it, once per test run: Forms on the stand-in platform, the
+    /// services the app asks DependencyService for, and App with its main tabs.
+    /// </summary>
+    static class RunningApp
+    {
+        public static readonly Notifications Notifications = new Notifications();
+        static readonly Lazy<App> Instance = new Lazy<App>(Start);
+
+        public static App App => Instance.Value;
+
+        public static AppViewModel ViewModel => ((DashboardPage)App.Page.Children[0]).ViewModel.AppViewModel;
+
+        static App Start()
+        {
+            return MainLooper.Send(() =>
+            {
+                Forms.Init(new Android.App.Activity(), null);
+                DependencyService.RegisterSingleton<IInAppNotificationService>(Notifications);
+                DependencyService.Register<IVersionService, Versions>();
+                DependencyService.Register<ILocationService, LocationService>();
+                return new App(new AppHandler(), new Settings());
+            });
+        }
+
+        /// <summary>
+        /// Runs the action on the main thread, as a touch does, then what it posted there.
+        /// </summary>
+        public static void Touch(Action action)
+        {
+            MainLooper.Send(action);
+            MainLooper.Send(() => { });
+        }
+    }
+
+    class Notifications : IInAppNotificationService
+    {
+        public readonly List<string> Toasts = new List<string>();
+
+        public void ShowToast(string message) => Toasts.Add(message);
+        public void ShowSnackbar(string message, string action, Action tapCallback) { }
+        public void ShowOverlay(string message, bool busy, Action tapCallback) { }
+        public void ShowProgress(string message, int percentage, Action tapCallback) { }
+        public void ShowSuccess(string message, TimeSpan timeSpan) { }
+        public void HideOverlay(bool animated) { }
+    }
+
+    class Settings : ISettingsHandler
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public string GetString(string key) => _values.TryGetValue(key, out var value) ? (string)value : null;
+        public void SetString(string key, string value) => _values[key] = value;
+        public bool GetBool(string key, bool defaultValue) => _values.TryGetValue(key, out var value) ? (bool)value : defaultValue;
+        public void SetBool(string key, bool value) => _values[key] = value;
+    }
+
+    class Versions : IVersionService
+    {
+        public string Version => "1.0.0";
+        public string Build => "1";
+        public bool IsEmulator => false;
+        public string ConvertToDeviceShortDateFormat(DateTime inputDateTime) => inputDateTime.ToShortDateString();
+        public string ConvertToDeviceTimeFormat(DateTime inputDateTime) => inputDateTime.ToShortTimeString();
+    }
+
+    class AppHandler : IBaseAppHandler
+    {
+        readonly DeviceConnection _connection = new DeviceConnectionEmulatorAndroid();
+
+        public bool IsNetworkActivityIndicatorVisible { get; set; }
+        public DeviceConnection NativeConnection => _connection;
+        public DeviceConnection EmulatorConnection => _connection;
+        public void ShowLightStatusBar(bool visible) { }
+        public float GetStatusFontSize() => 12;
+        public Task<ModalDialogResult> DisplayAlertAsync(string title, string message, Exception exception = null) => Answer();
+        public Task<ModalDialogResult> DisplaySecureInputAsync(string title, string message, int maxLength, params string[] buttons) => Answer();
+        public Task<ModalDialogResult> DisplayConfirmationAsync(string title, string message, params string[] buttons) => Answer();
+        public Task<ModalDialogResult> DisplayGetTwoNumbersInputAsync(string title, string message, string hint1, string hint2, NumericTypeEnum pNumericType1, NumericTypeEnum pNumericType2, params string[] buttons) => Answer();
+        public Task<ModalDialogResult> DisplaySetPINAsync(string title, string message, params string[] buttons) => Answer();
+        public void CancelModalAlert() { }
+        static Task<ModalDialogResult> Answer() => Task.FromResult(new ModalDialogResult());
+    }
+
+    [Collection("App")]
+    public class AppPagesTests
+    {
+        readonly App _app = RunningApp.App;
+        readonly AppViewModel _vm = RunningApp.ViewModel;
+
+        [Fact]
+        public void AppShowsDashboardCurvesAndSettingsTabsOnItsNavigationPage()
+        {
+            var tabs = App.Main;
+            Assert.Same(_app.Page, tabs);
+            Assert.Same(tabs, ((NavigationPage)_app.MainPage).RootPage);
+            Assert.Equal(new[] { "Dashboard", "Curves", "Settings" }, tabs.Children.Select(p => p.Title));
+            Assert.Same(_vm.DashboardViewModel, ((DashboardPage)tabs.Children[0]).ViewModel);
+            Assert.Same(_vm.TuningViewModel, ((CurveOverviewPage)tabs.Children[1]).ViewModel);
+            Assert.Same(_vm.SettingsViewModel, ((SettingsPage)tabs.Children[2]).ViewModel);
+        }
+
+        [Fact]
+        public void PickedBatteryOptionReachesItsCommandAndTheSettings()
+        {
+            var battery = _vm.SettingsViewModel.BatteryScale;
+            Assert.Equal(new[] { "6 Volt", "12 Volt" }, battery.Options);
+            PickerContentPage picker = null;
+            RunningApp.Touch(() =>
+            {
+                battery.OnTapped();
+                picker = (PickerContentPage)App.Navigation.NavigationStack.Last();
+                var list = (ListView)picker.Content;
+                list.SelectedItem = list.ItemsSource.Cast<SingleOptionViewModel>().Single(o => o.Title == "6 Volt");
+            });
+            Assert.Equal(BatteryScaleEnum.Volt6, _vm.Settings.BatteryScale);
+            Assert.Equal(BatteryScaleEnum.Volt6, battery.SelectedOption);
+            Assert.Equal("6 Volt", battery.SubTitle);
+            Assert.DoesNotContain(picker, App.Navigation.NavigationStack);
+        }
+
+        [Fact]
+        public void OptionsWithoutTranslationAreTheEnumNames()
+        {
+            var rotation = _vm.SettingsViewModel.Rotation;
+            Assert.Equal(new[] { "Auto", "Portrait", "Landscape" }, rotation.Options);
+            RunningApp.Touch(() => rotation.InvokeSelectedEvent("Landscape"));
+            Assert.Equal(RotationPreferenceEnum.Landscape, _vm.Settings.Rotation);
+            Assert.Equal("Landscape", rotation.SubTitle);
+        }
+    }
+
+    [Collection("App")]
+    public class EditCurveTests
+    {
+        readonly CurveOverviewViewModel _overview = RunningApp.ViewModel.TuningViewModel;
+
+        /// <summary>
+        /// Shows the default timing on the overview and opens its advance curve in the editor page.
+        /// </summary>
+        EditCurveViewModel OpenAdvanceCurve()
+        {
+            RunningApp.Touch(() =>
+            {
+                _overview.ShowIgnitionTiming(_overview.CreateDefaultIgnitionTiming(), false);
+                _overview.EditAdvanceCurveCommand.Execute(null);
+            });
+            var page = (NavigationPage)App.Navigation.NavigationStack.Last();
+            Assert.Same(_overview.EditCurveViewModel, ((EditCurvePage)page.RootPage).EditCurveViewModel);
+            return _overview.EditCurveViewModel;
+        }
+
+        static int[] XValues(IgnitionCurve curve) => curve.Points.Select(p => p.XValue).ToArray();
+
+        [Fact]
+        public void PointsAreAddedChangedAndDeleted()
+        {
+            var editor = OpenAdvanceCurve();
+            Assert.Equal("Advance curve", editor.Title);
+            Assert.Equal(new[] { 500, 1000, 1500, 2500, 4000, 8000 }, editor.Points.Select(p => p.XValue.Value));
+
+            RunningApp.Touch(() => editor.AddPointCommand.Execute(null));
+            Assert.Equal(new[] { 500, 1000, 1500, 2500, 4000, 6000, 8000 }, XValues(editor.Curve));
+            Assert.Equal(29.0, editor.Curve.Points[5].Degrees);
+
+            RunningApp.Touch(() =>
+            {
+                editor.Points[1].XValue.UpdateValue("2000");
+                editor.Points[0].Degrees.UpdateValue("4.5");
+            });
+            Assert.Equal(new[] { 500, 1500, 2000, 2500, 4000, 6000, 8000 }, XValues(editor.Curve));
+            Assert.Equal(new[] { 1, 2, 3 }, editor.Points.Take(3).Select(p => p.No));
+            Assert.Equal(4.5, editor.Curve.Points[0].Degrees);
+
+            RunningApp.Touch(() => editor.Points[2].DeletePointCommand.Execute(null));
+            Assert.Equal(new[] { 500, 1500, 2500, 4000, 6000, 8000 }, XValues(editor.Curve));
+            Assert.Equal(6, editor.Points.Count);
+        }
+
+        [Fact]
+        public void InvalidPointIsRefusedWithItsMessage()
+        {
+            var editor = OpenAdvanceCurve();
+            var toasts = RunningApp.Notifications.Toasts;
+            toasts.Clear();
+
+            RunningApp.Touch(() => editor.Points[5].XValue.UpdateValue("7000"));
+
+            Assert.Equal("Advance curve: the last point must be at 8000", toasts.Last());
+            Assert.Equal(new[] { 500, 1000, 1500, 2500, 4000, 8000 }, XValues(editor.Curve));
+            Assert.Equal(8000, editor.Points[5].XValue.Value);
+        }
+
+        [Fact]
+        public void SaveHandsTheCurveBackAndCancelLeavesItUnchanged()
+        {
+            var editor = OpenAdvanceCurve();
+            var page = App.Navigation.NavigationStack.Last();
+            RunningApp.Touch(() =>
+            {
+                editor.AddPointCommand.Execute(null);
+                RunningApp.App.MainPage.SendBackButtonPressed();
+            });
+            Assert.Equal(6, _overview.DisplayCurve.AdvanceCurve.Points.Count);
+            Assert.DoesNotContain(page, App.Navigation.NavigationStack);
+
+            editor = OpenAdvanceCurve();
+            page = App.Navigation.NavigationStack.Last();
+            RunningApp.Touch(() =>
+            {
+                editor.AddPointCommand.Execute(null);
+                page.ToolbarItems.Single(i => i.Text == "Done").Command.Execute(null);
+            });
+            Assert.Equal(new[] { 500, 1000, 1500, 2500, 4000, 6000, 8000 }, XValues(_overview.DisplayCurve.AdvanceCurve));
+            Assert.Equal(5, _overview.DisplayCurve.VacuumCurve.Points.Count);
+            Assert.DoesNotContain(page, App.Navigation.NavigationStack);
+        }
+
+        [Fact]
+        public void LimitOutsideItsRangeIsRefused()
+        {
+            var editor = OpenAdvanceCurve();
+            RunningApp.Touch(() =>
+            {
+                editor.LimitSetting.UpdateValue("9000");
+                editor.SaveCommand.Execute(null);
+            });
+            Assert.Equal("'9000' is above maximum 8000", RunningApp.Notifications.Toasts.Last());
+            Assert.Equal(6000, editor.LimitSetting.Value);
+            Assert.Equal(6000, _overview.DisplayCurve.MaxRPM);
+        }
+    }
+
+    public class DeviceRowTests
+    {
+        [Fact]
+        public void DeviceRowFollowsItsDeviceUntilDetached()
+        {
+            var connection = new DeviceConnection();
+            var device = new _zenteRo.Device(connection) { Description = "Unit type 1", SerialNumber = "00042" };
+            _zenteRo.Device selected = null;
+            var row = new DeviceEntryViewModel(device, new Command<_zenteRo.Device>(d => selected = d));
+
+            device.SubTitle = "#00042, V2.3-4, last seen: 10:00:00";
+            connection.AttemptConnectDevice = device;
+            Assert.Equal("Unit type 1", row.Title);
+            Assert.Equal(device.SubTitle, row.SubTitle);
+            Assert.True(row.IsConnecting);
+            row.OnTapped();
+            Assert.Same(device, selected);
+
+            row.Device = null;
+            device.SubTitle = "#00042, V2.4-4, last seen: 10:01:00";
+            Assert.StartsWith("#00042, V2.3-4", row.SubTitle);
+        }
+    }
+}
