@@ -4,9 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
 using _123Helpers;
-using _123Tune.Messages;
-using _123Tune.ViewModels;
-using _melnoTia.Controls;
 using _melnoTia.Service;
 using OxyPlot;
 using Xamarin.Forms;
@@ -338,7 +335,7 @@ namespace _melnoTia.ViewModels
 			if (!CanEditAdvanceCurve()) return;
 
 			// backup curve
-			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File.IgnitionTiming;
+			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File?.IgnitionTiming;
 			EditCurveViewModel = new EditCurveViewModel(AppViewModel, this, backup, DisplayCurve, IgnitionCurveType.Advance);
 			AppViewModel.ShowEditCurve(EditCurveViewModel);
 		}
@@ -359,7 +356,7 @@ namespace _melnoTia.ViewModels
 			if (!CanEditVacuumCurve()) return;
 
 			// backup curve
-			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File.IgnitionTiming;
+			var backup = Tune.Connected ? Tune.IgnitionCurve1 : CurveFileViewModel.File?.IgnitionTiming;
 			EditCurveViewModel = new EditCurveViewModel(AppViewModel, this, backup, DisplayCurve, IgnitionCurveType.Vacuum);
 			AppViewModel.ShowEditCurve(EditCurveViewModel);
 		}
