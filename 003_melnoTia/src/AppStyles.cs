@@ -396,6 +396,15 @@ namespace _melnoTia
       SharedStyles.AddStyle(resources, SharedStylesEnum.Entry, entryStyle);
       SharedStyles.AddStyle(resources, SharedStylesEnum.EntryError, entryErrorStyle);
       SharedStyles.AddStyle(resources, SharedStylesEnum.ActionStyle, fontLabelStyle);
+      // The keys the pages ask for without a look of their own get the plainest style.
+      foreach (var key in new[] { SharedStylesEnum.ContentPage, SharedStylesEnum.Frame, SharedStylesEnum.Button, SharedStylesEnum.SettingList,
+        SharedStylesEnum.IconLabel, SharedStylesEnum.TitleLabel, SharedStylesEnum.SubTitleLabel, SharedStylesEnum.UnitLabel,
+        SharedStylesEnum.FrameStandard, SharedStylesEnum.ActionButton, SharedStylesEnum.TitleLabelBlack, SharedStylesEnum.MediumText,
+        SharedStylesEnum.SmallText, SharedStylesEnum.NormalLabel, SharedStylesEnum.SmallLabelGrey, SharedStylesEnum.TabsWithBackgroundColor,
+        SharedStylesEnum.MainFrame })
+      {
+        SharedStyles.AddStyle(resources, key, new Style(typeof(VisualElement)));
+      }
 
       return resources;
     }

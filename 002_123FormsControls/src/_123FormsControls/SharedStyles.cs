@@ -41,9 +41,8 @@ namespace _123FormsControls
 
 		public static Style GetStyle(SharedStylesEnum style)
 		{
-			// Needs Application.Current; a key no style is registered under gives no style.
-			Application.Current.Resources.TryGetValue(style.ToString(), out var found);
-			return (Style)found;
+			// Needs Application.Current with the style registered first; a missing key throws.
+			return (Style)Application.Current.Resources[style.ToString()];
 		}
 	}
 }
