@@ -169,12 +169,16 @@ namespace Android.Support.V7.App
         {
             private readonly Android.Content.Context _context;
             private string _title;
+            private string _message;
+            private Android.Views.View _view;
             private bool _cancelable = true;
             private string[] _items;
             private int _checkedItem = -1;
             private EventHandler<DialogClickEventArgs> _itemClick;
             private string _negativeText;
             private EventHandler<DialogClickEventArgs> _negativeClick;
+            private string _positiveText;
+            private EventHandler<DialogClickEventArgs> _positiveClick;
 
             public Builder(Android.Content.Context context)
             {
@@ -184,6 +188,18 @@ namespace Android.Support.V7.App
             public Builder SetTitle(string title)
             {
                 _title = title;
+                return this;
+            }
+
+            public Builder SetMessage(string message)
+            {
+                _message = message;
+                return this;
+            }
+
+            public Builder SetView(Android.Views.View view)
+            {
+                _view = view;
                 return this;
             }
 
@@ -208,11 +224,20 @@ namespace Android.Support.V7.App
                 return this;
             }
 
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
+            {
+                _positiveText = text;
+                _positiveClick = handler;
+                return this;
+            }
+
             public AlertDialog Create()
             {
                 var dialog = new AlertDialog(_context)
                 {
                     Title = _title,
+                    Message = _message,
+                    ContentView = _view,
                     Cancelable = _cancelable,
                     Items = _items,
                     CheckedItem = _checkedItem,
@@ -221,6 +246,10 @@ namespace Android.Support.V7.App
                 if (_negativeText != null)
                 {
                     dialog.SetButton(DialogButton.Negative, _negativeText, _negativeClick);
+                }
+                if (_positiveText != null)
+                {
+                    dialog.SetButton(DialogButton.Positive, _positiveText, _positiveClick);
                 }
                 return dialog;
             }

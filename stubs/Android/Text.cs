@@ -1,6 +1,6 @@
 // Stand-in for Android.Text and Android.Text.Format (Mono.Android): HTML turned into styled text
-// (here: its plain text), the input-type flags, the text-changed arguments, and the device's date
-// and time formats (the current culture's short patterns).
+// (here: its plain text), the input-type flags, the length filter of a text field, the text-changed
+// arguments, and the device's date and time formats (the current culture's short patterns).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Net;
@@ -40,9 +40,26 @@ namespace Android.Text
     [System.Flags]
     public enum InputTypes
     {
+        ClassText = 0x1,
         ClassNumber = 0x2,
+        TextVariationPassword = 0x80,
         NumberFlagSigned = 0x1000,
         NumberFlagDecimal = 0x2000
+    }
+
+    public interface IInputFilter
+    {
+    }
+
+    // Keeps a field's text to at most Max characters (TextView applies it).
+    public class InputFilterLengthFilter : Java.Lang.Object, IInputFilter
+    {
+        public InputFilterLengthFilter(int max)
+        {
+            Max = max;
+        }
+
+        internal int Max { get; }
     }
 
     public class TextChangedEventArgs : System.EventArgs

@@ -175,7 +175,7 @@ namespace Android.Views
             return index >= 0 && index < _children.Count ? _children[index] : null;
         }
 
-        internal void AddView(View child)
+        public void AddView(View child)
         {
             child.Parent = this;
             _children.Add(child);

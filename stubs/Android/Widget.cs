@@ -1,8 +1,9 @@
-// Stand-in for Android.Widget (Mono.Android): text views and fields (text, typeface, caps,
-// colour, input type, text-changed and editor-action events), buttons, image views, list views and
-// toasts, which show on Stubs.Phone. Typing is setting Text; pressing the keyboard's action key is
-// OnEditorAction.
+// Stand-in for Android.Widget (Mono.Android): text views and fields (text, hint, typeface, caps,
+// colour, input type, length filters, text-changed and editor-action events), buttons, image views,
+// linear layouts, list views and toasts, which show on Stubs.Phone. Typing is setting Text; pressing
+// the keyboard's action key is OnEditorAction.
 using System;
+using System.Linq;
 using Android.Content;
 using Android.Views;
 using Android.Views.InputMethods;
@@ -13,6 +14,7 @@ namespace Android.Widget
     public class TextView : View
     {
         private string _text = string.Empty;
+        private Android.Text.IInputFilter[] _filters = new Android.Text.IInputFilter[0];
 
         internal TextView(Context context) : base(context)
         {
@@ -22,16 +24,24 @@ namespace Android.Widget
 
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
-        // Setting the text raises TextChanged, whoever sets it.
+        // Setting the text raises TextChanged, whoever sets it. A length filter cuts the text to its
+        // length.
         public string Text
         {
             get { return _text; }
             set
             {
                 _text = value ?? string.Empty;
+                foreach (Android.Text.InputFilterLengthFilter filter in _filters.OfType<Android.Text.InputFilterLengthFilter>())
+                {
+                    _text = _text.Substring(0, Math.Min(_text.Length, filter.Max));
+                }
                 TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(_text));
             }
         }
+
+        // Shown while the field is empty.
+        public string Hint { get; set; }
 
         public Android.Graphics.Typeface Typeface { get; set; }
 
@@ -58,6 +68,11 @@ namespace Android.Widget
             SelectAllOnFocus = selectAllOnFocus;
         }
 
+        public void SetFilters(Android.Text.IInputFilter[] filters)
+        {
+            _filters = filters;
+        }
+
         // The keyboard's action key (Done, Next, ...).
         public void OnEditorAction(ImeAction actionCode)
         {
@@ -77,7 +92,7 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        internal EditText(Context context) : base(context)
+        public EditText(Context context) : base(context)
         {
         }
     }
@@ -98,6 +113,22 @@ namespace Android.Widget
 
         // What the view shows: an image file, a web address or a description of the source.
         internal string Image { get; set; }
+    }
+
+    public enum Orientation
+    {
+        Horizontal = 0,
+        Vertical = 1
+    }
+
+    // Its children one after another; nothing is laid out.
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context)
+        {
+        }
+
+        public Orientation Orientation { get; set; }
     }
 
     public class ListView : ViewGroup

@@ -68,7 +68,7 @@ namespace _galsaFen
 
             Device.BeginInvokeOnMainThread(() =>
             {
-                result.SetResult(AlertViewHelper.DisplayGetTwoNumbersInputAsync(CrossCurrentActivity.Current as Android.Content.Context, title, message, hint1, hint2, pNumericType1, pNumericType2, buttons));
+                result.SetResult(AlertViewHelper.DisplayGetTwoNumbersInputAsync(CrossCurrentActivity.Current.AppContext, title, message, hint1, hint2, pNumericType1, pNumericType2, buttons));
             });
 
             return await await result.Task;

@@ -6,6 +6,7 @@ using Xamarin.Forms.Platform.Android;
 using Android.Support.Design.Widget;
 using Plugin.CurrentActivity;
 using _123FormsControls;
+using Resource = _melnoTiaAndroid.Resource;
 
 namespace _galsaFen
 {

@@ -104,6 +104,8 @@ namespace _galsaFen
             Plugin.Geolocator.CrossGeolocator.Current.PositionError += PositionError;
 
             _timeoutLocationTimer.Change(1000, 1000);
+
+            _listening = true;
         }
 
         void PositionChanged(object sender, Plugin.Geolocator.Abstractions.PositionEventArgs e)

@@ -65,7 +65,7 @@ namespace _galsaFen
 
 		public bool GetBool(string pKey, bool defaultValue)
 		{
-            return mContext.GetSharedPreferences(mScope, FileCreationMode.Private).GetBoolean(pKey, false);
+            return mContext.GetSharedPreferences(mScope, FileCreationMode.Private).GetBoolean(pKey, defaultValue);
         }
 
 		public void SetBool(string pKey, bool pValue)

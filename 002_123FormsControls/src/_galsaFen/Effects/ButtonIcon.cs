@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using _123Helpers;
 using Android.Text;
 using Android.Content.Res;
-using _123FormsControls.Effects;
 
 namespace _galsaFen.Effects
 {

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Widget;
 using Android.Graphics;
-using _123FormsControls.Effects;
 using _galsaFen.Effects;
 using Xamarin.Forms.Internals;
 using _123Helpers;
