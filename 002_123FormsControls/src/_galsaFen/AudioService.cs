@@ -3,6 +3,8 @@ using Android.Media;
 using _123FormsControls.Services;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(_galsaFen.AudioService))]
+
 namespace _galsaFen
 {
     public class AudioService : IAudioService

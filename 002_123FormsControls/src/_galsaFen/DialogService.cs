@@ -7,6 +7,8 @@ using _123Helpers;
 using Plugin.CurrentActivity;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(_galsaFen.DialogService))]
+
 namespace _galsaFen
 {
     /// <summary>

@@ -1,6 +1,8 @@
 using Xamarin.Forms;
 using _123FormsControls.Services;
 
+[assembly: Dependency(typeof(_galsaFen.EmailService))]
+
 namespace _galsaFen
 {
     public class EmailService : IEmailService

@@ -4,6 +4,8 @@ using Xamarin.Forms.Platform.Android;
 using _123FormsControls.Services;
 using _123Helpers;
 
+[assembly: Dependency(typeof(_galsaFen.FullscreenService))]
+
 namespace _galsaFen
 {
     public class FullscreenService : IFullScreenService

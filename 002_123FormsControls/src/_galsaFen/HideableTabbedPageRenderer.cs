@@ -9,6 +9,8 @@ using _123FormsControls;
 using Android.Graphics;
 using Android.Content;
 
+[assembly: ExportRenderer(typeof(HideableTabbedPage), typeof(_galsaFen.HideableTabbedPageRenderer))]
+
 namespace _galsaFen
 {
     /// <summary>

@@ -8,6 +8,8 @@ using Plugin.CurrentActivity;
 using _123FormsControls;
 using Resource = _melnoTiaAndroid.Resource;
 
+[assembly: Dependency(typeof(_galsaFen.InAppNotificationService))]
+
 namespace _galsaFen
 {
     /// <summary>

@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using _123FormsControls.Services;
 using _123Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(_galsaFen.LocationService))]
+
 namespace _galsaFen
 {
     /// <summary>

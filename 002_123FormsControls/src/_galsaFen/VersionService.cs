@@ -12,6 +12,8 @@ using _123FormsControls.Helpers;
 using _123FormsControls.Services;
 using DateFormat = Java.Text.DateFormat;
 
+[assembly: Xamarin.Forms.Dependency(typeof(_galsaFen.VersionService))]
+
 namespace _galsaFen
 {
     public class VersionService : IVersionService

@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(_melnoTia.CurveFileListView), typeof(_melnoTia.Renderers.CurveFileListViewRenderer))]
+
 namespace _melnoTia.Renderers
 {
     using Android.Content;

@@ -9,6 +9,9 @@ using _123Helpers;
 using Android.Text;
 using Android.Content.Res;
 
+[assembly: ResolutionGroupName("torvolio")]
+[assembly: ExportEffect(typeof(_galsaFen.Effects.ButtonIcon), "ButtonIcon")]
+
 namespace _galsaFen.Effects
 {
     /// <summary>

@@ -9,6 +9,8 @@ using _galsaFen.Effects;
 using Xamarin.Forms.Internals;
 using _123Helpers;
 
+[assembly: ExportEffect(typeof(_galsaFen.Effects.ButtonNotAllCapsEffect), "ButtonNotAllCapsEffect")]
+
 namespace _galsaFen.Effects
 {
     /// <summary>

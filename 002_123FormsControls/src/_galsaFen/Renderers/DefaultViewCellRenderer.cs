@@ -7,6 +7,8 @@ using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
 using ListView = Android.Widget.ListView;
 
+[assembly: ExportRenderer(typeof(_123FormsControls.Views.DefaultViewCell), typeof(_galsaFen.Renderers.DefaultViewCellRenderer))]
+
 namespace _galsaFen.Renderers
 {
     /// <summary>

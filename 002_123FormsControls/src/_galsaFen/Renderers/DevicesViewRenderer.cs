@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(_123FormsControls.Views.DevicesView), typeof(_galsaFen.Renderers.DevicesViewRenderer))]
+
 namespace _galsaFen.Renderers
 {
     public class DevicesViewRenderer : TableViewRenderer

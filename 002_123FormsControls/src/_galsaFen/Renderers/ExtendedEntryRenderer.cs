@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ListView = Xamarin.Forms.ListView;
 
+[assembly: ExportRenderer(typeof(ExtendedEntry), typeof(_galsaFen.Renderers.ExtendedEntryRenderer))]
+
 namespace _galsaFen.Renderers
 {
 	/// <summary>

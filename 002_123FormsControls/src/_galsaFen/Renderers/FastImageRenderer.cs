@@ -6,6 +6,8 @@ using TwinTechs.Droid.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(FastImage), typeof(_galsaFen.Renderers.FastImageRenderer))]
+
 namespace _galsaFen.Renderers
 {
     /// <summary>

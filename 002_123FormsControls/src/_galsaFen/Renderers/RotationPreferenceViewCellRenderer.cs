@@ -10,6 +10,8 @@ using Xamarin.Forms.Platform.Android;
 using AAlertDialog = Android.Support.V7.App.AlertDialog;
 using Android.App;
 
+[assembly: ExportRenderer(typeof(RotationPreferenceViewCell), typeof(_galsaFen.Renderers.RotationPreferenceViewCellRenderer))]
+
 namespace _galsaFen.Renderers
 {
     /// <summary>

@@ -9,6 +9,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AAlertDialog = Android.Support.V7.App.AlertDialog;
 
+[assembly: ExportRenderer(typeof(SingleListOptionEntryViewCell), typeof(_galsaFen.Renderers.SingleListOptionEntryViewCellRenderer))]
+
 namespace _galsaFen.Renderers
 {
 	/// <summary>

@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AAlertDialog = Android.Support.V7.App.AlertDialog;
 
+[assembly: ExportRenderer(typeof(StringListOptionViewCell), typeof(_galsaFen.Renderers.StringListOptionViewCellRenderer))]
+
 namespace _galsaFen.Renderers
 {
 	/// <summary>

@@ -9,6 +9,8 @@ using Plugin.CurrentActivity;
 using Android.Hardware;
 using Android.Bluetooth;
 
+[assembly: Xamarin.Forms.Dependency(typeof(_galsaFen.Services.BluetoothService))]
+
 namespace _galsaFen.Services
 {
     public class BluetoothService : IBluetoothService

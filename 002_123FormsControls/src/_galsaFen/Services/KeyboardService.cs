@@ -8,6 +8,8 @@ using _123FormsControls;
 using _123Helpers;
 using Android.App;
 
+[assembly: Xamarin.Forms.Dependency(typeof(_galsaFen.Services.KeyboardService))]
+
 namespace _galsaFen.Services
 {
     public class KeyboardService : IKeyboardService

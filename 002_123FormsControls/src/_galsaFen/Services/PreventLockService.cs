@@ -3,6 +3,8 @@ using AndroidHUD;
 using Plugin.CurrentActivity;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(_galsaFen.Services.PreventLockService))]
+
 namespace _galsaFen.Services
 {
     public class PreventLockService : IPreventLockService

@@ -9,6 +9,8 @@ using Android;
 using Android.Net;
 using Android.OS;
 
+[assembly: Dependency(typeof(_galsaFen.Services.ShareFileService))]
+
 namespace _galsaFen.Services
 {
     /// <summary>
