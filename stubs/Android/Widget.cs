@@ -40,7 +40,7 @@ namespace Android.Widget
             }
         }
 
-        // Shown while the field is empty.
+        // What the field asks for while it is empty.
         public string Hint { get; set; }
 
         public Android.Graphics.Typeface Typeface { get; set; }
