@@ -6,6 +6,9 @@ using Xamarin.Forms.Platform.Android;
 using Android.Support.Design.Widget;
 using Plugin.CurrentActivity;
 using _123FormsControls;
+using Resource = _melnoTiaAndroid.Resource;
+
+[assembly: Dependency(typeof(_galsaFen.InAppNotificationService))]
 
 namespace _galsaFen
 {

@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using _123FormsControls.Services;
 using _123Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(_galsaFen.LocationService))]
+
 namespace _galsaFen
 {
     /// <summary>
@@ -104,6 +106,8 @@ namespace _galsaFen
             Plugin.Geolocator.CrossGeolocator.Current.PositionError += PositionError;
 
             _timeoutLocationTimer.Change(1000, 1000);
+
+            _listening = true;
         }
 
         void PositionChanged(object sender, Plugin.Geolocator.Abstractions.PositionEventArgs e)

@@ -8,7 +8,9 @@ using System.Collections.Generic;
 using _123Helpers;
 using Android.Text;
 using Android.Content.Res;
-using _123FormsControls.Effects;
+
+[assembly: ResolutionGroupName("torvolio")]
+[assembly: ExportEffect(typeof(_galsaFen.Effects.ButtonIcon), "ButtonIcon")]
 
 namespace _galsaFen.Effects
 {

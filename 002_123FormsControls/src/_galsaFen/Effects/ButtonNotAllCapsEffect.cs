@@ -5,10 +5,11 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Widget;
 using Android.Graphics;
-using _123FormsControls.Effects;
 using _galsaFen.Effects;
 using Xamarin.Forms.Internals;
 using _123Helpers;
+
+[assembly: ExportEffect(typeof(_galsaFen.Effects.ButtonNotAllCapsEffect), "ButtonNotAllCapsEffect")]
 
 namespace _galsaFen.Effects
 {
