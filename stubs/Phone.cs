@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.App;
+using Android.Content;
 
 namespace Stubs
 {
@@ -90,22 +91,52 @@ namespace Stubs
         public static bool KeepScreenOn { get; private set; }
 
         // Starts the app's launcher activity: creates it and runs OnCreate and OnResume on the main
-        // thread.
-        public static TActivity Launch<TActivity>() where TActivity : Activity, new()
+        // thread. A file given is handed to it as a VIEW intent, as when the user opens the file
+        // with the app.
+        public static TActivity Launch<TActivity>(string file = null) where TActivity : Activity, new()
         {
-            // The app's personal folder is its data folder, as Android gives it; the unit of
-            // Unit/unit.txt is next to the phone.
+            // The app's personal folder (Documents) is in its data folder, as Android gives it; the
+            // unit of Unit/unit.txt is next to the phone.
             Environment.SetEnvironmentVariable("HOME", DataFolder);
+            Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));
             _ = UnitPeripheral.InRange;
             return MainLooper.Send(() =>
             {
                 var activity = new TActivity();
+                activity.Intent = file == null ? null : ViewIntent(activity, file);
                 Activity = activity;
                 Report("[activity] " + typeof(TActivity).Name + " started");
                 activity.PerformCreate(null);
                 activity.PerformResume();
                 return activity;
             });
+        }
+
+        // The user opens a file with the app while it runs: the activity gets it as a new intent.
+        public static void Open(string file)
+        {
+            MainLooper.Send(() =>
+            {
+                Intent intent = ViewIntent(Activity, file);
+                if (intent != null)
+                {
+                    Activity.Intent = intent;
+                    Activity.PerformNewIntent(intent);
+                }
+            });
+        }
+
+        // A VIEW intent for the file, or null when the activity takes none.
+        private static Intent ViewIntent(Activity activity, string file)
+        {
+            bool takesView = activity.GetType().GetCustomAttributes(typeof(IntentFilterAttribute), true)
+                .Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(Intent.ActionView));
+            if (!takesView)
+            {
+                Report("[intent] the app opens no files");
+                return null;
+            }
+            return new Intent(Intent.ActionView, Android.Net.Uri.FromFile(new Java.IO.File(file)));
         }
 
         // The user leaves the app (home key): OnPause.

@@ -27,6 +27,7 @@ namespace Stubs
             "unit engine RPM | unit engine off | unit vacuum 0-200 | bluetooth on|off | gps KM/H | show | help | quit";
 
         private static readonly List<Touchable> Targets = new List<Touchable>();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>> Cells = new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
         private static string _shown;
 
         // Reads lines until "quit" or the end of input; prints the screen whenever it changes.
@@ -271,7 +272,7 @@ namespace Stubs
                     }
                     return;
                 case Button button:
-                    Add(text, depth, "(" + button.Text + (button.IsEnabled ? string.Empty : ", disabled") + ")",
+                    Add(text, depth, "(" + (string.IsNullOrEmpty(button.Text) ? Source(button.ImageSource) : button.Text) + (button.IsEnabled ? string.Empty : ", disabled") + ")",
                         button.IsEnabled ? new Touchable { Tap = button.SendClicked } : null);
                     return;
                 case ImageButton imageButton:
@@ -359,12 +360,26 @@ namespace Stubs
             }
         }
 
+        // A row's cell is made from the list's template once per item, as a list keeps the cells
+        // on screen.
         private static void DrawList(StringBuilder text, ListView list, int depth)
         {
-            var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            Dictionary<object, Cell> cells = Cells.GetOrCreateValue(list);
+            List<object> items = (list.ItemsSource ?? new object[0]).Cast<object>().ToList();
+            foreach (object gone in cells.Keys.Except(items).ToList())
+            {
+                cells.Remove(gone);
+            }
             for (int i = 0; i < items.Count; i++)
             {
-                Cell cell = items[i];
+                if (!cells.TryGetValue(items[i], out Cell cell))
+                {
+                    DataTemplate template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(items[i], list) : list.ItemTemplate;
+                    cell = template == null ? new TextCell { Text = items[i]?.ToString() } : (Cell)template.CreateContent();
+                    cell.BindingContext = items[i];
+                    cell.Parent = list;
+                    cells[items[i]] = cell;
+                }
                 int index = i;
                 DrawCell(text, cell, depth, () => list.NotifyRowTapped(index, cell));
             }

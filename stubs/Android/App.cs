@@ -1,7 +1,8 @@
 // Stand-in for Android.App (Mono.Android): the application context and main-thread
 // SynchronizationContext, the Activity with its window and the lifecycle calls Stubs.Phone makes,
 // activity results (the system's "turn on Bluetooth" request is answered by the user through a
-// dialog), and dialogs, which show on Stubs.Phone.
+// dialog), the intent an activity was started or handed with, the Activity and IntentFilter
+// attributes that declare it, and dialogs, which show on Stubs.Phone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +48,9 @@ namespace Android.App
         }
 
         public Window Window { get; }
+
+        // The intent that started the activity, or the last one handed to it.
+        public Intent Intent { get; set; }
 
         public bool IsFinishing { get; internal set; }
 
@@ -98,6 +102,15 @@ namespace Android.App
 
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
+        }
+
+        protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        internal void PerformNewIntent(Intent intent)
+        {
+            OnNewIntent(intent);
         }
 
         internal void PerformCreate(Bundle savedInstanceState)
@@ -256,5 +269,28 @@ namespace Android.App
         {
             return new Dialog(Activity);
         }
+    }
+
+    // Declares the activity; MainLauncher makes it the one the launcher starts.
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public bool MainLauncher { get; set; }
+    }
+
+    // The intents the activity takes: the phone hands it a file only for a VIEW filter.
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+            Actions = actions;
+        }
+
+        public string[] Actions { get; }
+
+        public string[] Categories { get; set; }
+
+        public string DataMimeType { get; set; }
     }
 }

@@ -544,8 +544,12 @@ namespace Android.Bluetooth
                 {
                     return;
                 }
+                // The callback hears of this value before the next notification sets another.
                 characteristic.SetValue(value);
-                Callback(c => c.OnCharacteristicChanged(this, characteristic));
+                if (!_closed)
+                {
+                    _callback.OnCharacteristicChanged(this, characteristic);
+                }
             });
         }
 

@@ -124,8 +124,10 @@ namespace Android.Content
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraStream = "android.intent.extra.STREAM";
 
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+
         internal const string ActionChooser = "android.intent.action.CHOOSER";
-        internal const string ActionView = "android.intent.action.VIEW";
         internal const string ExtraIntent = "android.intent.extra.INTENT";
         internal const string ExtraTitle = "android.intent.extra.TITLE";
 
@@ -136,11 +138,17 @@ namespace Android.Content
             Action = action;
         }
 
-        internal string Action { get; }
+        public Intent(string action, Android.Net.Uri uri)
+        {
+            Action = action;
+            Data = uri;
+        }
+
+        public string Action { get; }
 
         internal string Type { get; private set; }
 
-        internal string Data { get; set; }
+        public Android.Net.Uri Data { get; }
 
         internal ActivityFlags Flags { get; private set; }
 
@@ -221,7 +229,7 @@ namespace Android.Content
                         break;
                 }
             }
-            return new PhoneIntent(Action, Type, Data, extras, attachments, target);
+            return new PhoneIntent(Action, Type, Data?.ToString(), extras, attachments, target);
         }
 
         private Intent Put(string name, object value)

@@ -14,6 +14,11 @@ namespace Android.Net
 
         internal string FilePath { get; }
 
+        public string Path
+        {
+            get { return FilePath; }
+        }
+
         public static Uri FromFile(Java.IO.File file)
         {
             string path = System.IO.Path.GetFullPath(file.Path);

@@ -2,7 +2,8 @@
 // it runs the Forms Application's lifecycle with the activity's (first resume: OnStart; pause:
 // OnSleep; later resumes: OnResume) and keeps the page the app shows. As Android's renderers do,
 // the pages that come on screen (the main page, a pushed or popped page, the current tab) get
-// Appearing, and those that leave it Disappearing.
+// Appearing, and those that leave it Disappearing, and the pages on screen are laid out to the
+// phone's screen (360 by 640).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -99,6 +100,11 @@ namespace Xamarin.Forms.Platform.Android
                 page.SendAppearing();
             }
             _shown = shown;
+            MainPage?.Layout(new Rectangle(0, 0, 360, 640));
+            foreach (var page in shown)
+            {
+                page.ForceLayout();
+            }
         }
 
         private void OnNavigated(object sender, EventArgs e)

@@ -119,7 +119,7 @@ namespace Xamarin.Forms.Platform.Android
         // Hands the address to whichever app views it.
         public void OpenUriAction(Uri uri)
         {
-            var intent = new global::Android.Content.Intent(global::Android.Content.Intent.ActionView) { Data = uri.ToString() };
+            var intent = new global::Android.Content.Intent(global::Android.Content.Intent.ActionView, new global::Android.Net.Uri(uri.ToString(), null));
             global::Android.App.Application.Context.StartActivity(intent);
         }
 
