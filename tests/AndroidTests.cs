@@ -15,43 +15,11 @@ using AndroidApplication = Android.App.Application;
 
 namespace Tests
 {
-    // The app started on the stand-in phone once per test run, its data and personal folders in a
-    // temporary folder (.NET keeps the personal folder at $HOME/Documents).
-    static class TestPhone
-    {
-        static TestPhone()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(folder, "Documents"));
-            Environment.SetEnvironmentVariable("APP_DATA_DIR", folder);
-            Environment.SetEnvironmentVariable("HOME", folder);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(folder, true);
-            Forms.Init(Phone.Launch<BaseActivity>(), null);
-        }
-
-        public static void Start()
-        {
-        }
-
-        public static PhoneDialog Dialog(string title)
-        {
-            PhoneDialog dialog = null;
-            Assert.True(SpinWait.SpinUntil(() => (dialog = Phone.Dialogs.FirstOrDefault(d => d.Title == title)) != null, 5000), "no dialog " + title);
-            return dialog;
-        }
-
-        public static T Wait<T>(Task<T> task)
-        {
-            Assert.True(task.Wait(5000), "timed out");
-            return task.Result;
-        }
-    }
-
     public class SettingsAndroidTests
     {
         public SettingsAndroidTests()
         {
-            TestPhone.Start();
+            TheApp.Start();
         }
 
         [Fact]
@@ -87,7 +55,7 @@ namespace Tests
     {
         public TuneFileServiceTests()
         {
-            TestPhone.Start();
+            TheApp.Start();
         }
 
         static IgnitionTiming Timing()
@@ -150,19 +118,19 @@ namespace Tests
     {
         public DialogServiceTests()
         {
-            TestPhone.Start();
+            TheApp.Start();
         }
 
         [Fact]
         public void ConfirmationIsAnsweredByTheLastButton()
         {
             var answer = DependencyService.Get<IDialogService>().DisplayConfirmationAsync("Delete curve file", "Delete file 'race.123'?", "Cancel", "Delete");
-            var dialog = TestPhone.Dialog("Delete curve file");
+            var dialog = TheApp.Dialog("Delete curve file");
             Assert.Equal(new[] { "Cancel", "Delete" }, dialog.Buttons);
             Assert.False(dialog.Cancelable);
 
             dialog.Press("Delete");
-            Assert.True(TestPhone.Wait(answer).Ok);
+            Assert.True(TheApp.Wait(answer).Ok);
             Assert.False(dialog.IsOpen);
         }
 
@@ -170,12 +138,12 @@ namespace Tests
         public void SecureInputKeepsItsMaxLengthAndTheFirstButtonDeclines()
         {
             var answer = DependencyService.Get<IDialogService>().DisplaySecureInputAsync("PIN required", "Please enter your PIN", 4, "Cancel", "Enter");
-            var dialog = TestPhone.Dialog("PIN required");
+            var dialog = TheApp.Dialog("PIN required");
             dialog.Type(0, "123456");
             Assert.Equal("1234", dialog.Inputs[0].Text);
 
             dialog.Press("Cancel");
-            var result = TestPhone.Wait(answer);
+            var result = TheApp.Wait(answer);
             Assert.False(result.Ok);
             Assert.Equal("1234", result.Input1);
         }
@@ -184,12 +152,12 @@ namespace Tests
         public void SetPinGivesBothInputs()
         {
             var answer = DependencyService.Get<IDialogService>().DisplaySetPINAsync("Alter PIN", "Please enter new PIN", "Cancel", "Change");
-            var dialog = TestPhone.Dialog("Alter PIN");
+            var dialog = TheApp.Dialog("Alter PIN");
             dialog.Type(0, "4321");
             dialog.Type(1, "4322");
 
             dialog.Press("Change");
-            var result = TestPhone.Wait(answer);
+            var result = TheApp.Wait(answer);
             Assert.True(result.Ok);
             Assert.Equal("4321", result.Input1);
             Assert.Equal("4322", result.Input2);
@@ -199,7 +167,7 @@ namespace Tests
         public void CancelModalAlertClosesTheOpenDialog()
         {
             DependencyService.Get<IDialogService>().DisplayAlertAsync("Invalid PIN", "Invalid PIN, please try again");
-            var dialog = TestPhone.Dialog("Invalid PIN");
+            var dialog = TheApp.Dialog("Invalid PIN");
 
             DependencyService.Get<IDialogService>().CancelModalAlert();
             Assert.True(SpinWait.SpinUntil(() => !dialog.IsOpen, 5000));

@@ -18,95 +18,10 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// The app as its activity starts it, once per test run: Forms on the stand-in platform, the
-    /// services the app asks DependencyService for, and App with its main tabs.
-    /// </summary>
-    static class RunningApp
+        public class AppPagesTests
     {
-        public static readonly Notifications Notifications = new Notifications();
-        static readonly Lazy<App> Instance = new Lazy<App>(Start);
-
-        public static App App => Instance.Value;
-
-        public static AppViewModel ViewModel => ((DashboardPage)App.Page.Children[0]).ViewModel.AppViewModel;
-
-        static App Start()
-        {
-            return MainLooper.Send(() =>
-            {
-                Forms.Init(new Android.App.Activity(), null);
-                DependencyService.RegisterSingleton<IInAppNotificationService>(Notifications);
-                DependencyService.Register<IVersionService, Versions>();
-                DependencyService.Register<ILocationService, LocationService>();
-                return new App(new AppHandler(), new Settings());
-            });
-        }
-
-        /// <summary>
-        /// Runs the action on the main thread, as a touch does, then what it posted there.
-        /// </summary>
-        public static void Touch(Action action)
-        {
-            MainLooper.Send(action);
-            MainLooper.Send(() => { });
-        }
-    }
-
-    class Notifications : IInAppNotificationService
-    {
-        public readonly List<string> Toasts = new List<string>();
-
-        public void ShowToast(string message) => Toasts.Add(message);
-        public void ShowSnackbar(string message, string action, Action tapCallback) { }
-        public void ShowOverlay(string message, bool busy, Action tapCallback) { }
-        public void ShowProgress(string message, int percentage, Action tapCallback) { }
-        public void ShowSuccess(string message, TimeSpan timeSpan) { }
-        public void HideOverlay(bool animated) { }
-    }
-
-    class Settings : ISettingsHandler
-    {
-        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-        public string GetString(string key) => _values.TryGetValue(key, out var value) ? (string)value : null;
-        public void SetString(string key, string value) => _values[key] = value;
-        public bool GetBool(string key, bool defaultValue) => _values.TryGetValue(key, out var value) ? (bool)value : defaultValue;
-        public void SetBool(string key, bool value) => _values[key] = value;
-    }
-
-    class Versions : IVersionService
-    {
-        public string Version => "1.0.0";
-        public string Build => "1";
-        public bool IsEmulator => false;
-        public string ConvertToDeviceShortDateFormat(DateTime inputDateTime) => inputDateTime.ToShortDateString();
-        public string ConvertToDeviceTimeFormat(DateTime inputDateTime) => inputDateTime.ToShortTimeString();
-    }
-
-    class AppHandler : IBaseAppHandler
-    {
-        readonly DeviceConnection _connection = new DeviceConnectionEmulatorAndroid();
-
-        public bool IsNetworkActivityIndicatorVisible { get; set; }
-        public DeviceConnection NativeConnection => _connection;
-        public DeviceConnection EmulatorConnection => _connection;
-        public void ShowLightStatusBar(bool visible) { }
-        public float GetStatusFontSize() => 12;
-        public Task<ModalDialogResult> DisplayAlertAsync(string title, string message, Exception exception = null) => Answer();
-        public Task<ModalDialogResult> DisplaySecureInputAsync(string title, string message, int maxLength, params string[] buttons) => Answer();
-        public Task<ModalDialogResult> DisplayConfirmationAsync(string title, string message, params string[] buttons) => Answer();
-        public Task<ModalDialogResult> DisplayGetTwoNumbersInputAsync(string title, string message, string hint1, string hint2, NumericTypeEnum pNumericType1, NumericTypeEnum pNumericType2, params string[] buttons) => Answer();
-        public Task<ModalDialogResult> DisplaySetPINAsync(string title, string message, params string[] buttons) => Answer();
-        public void CancelModalAlert() { }
-        static Task<ModalDialogResult> Answer() => Task.FromResult(new ModalDialogResult());
-    }
-
-    [Collection("App")]
-    public class AppPagesTests
-    {
-        readonly App _app = RunningApp.App;
-        readonly AppViewModel _vm = RunningApp.ViewModel;
+        readonly App _app = TheApp.App;
+        readonly AppViewModel _vm = TheApp.ViewModel;
 
         [Fact]
         public void AppShowsDashboardCurvesAndSettingsTabsOnItsNavigationPage()
@@ -126,7 +41,7 @@ namespace Tests
             var battery = _vm.SettingsViewModel.BatteryScale;
             Assert.Equal(new[] { "6 Volt", "12 Volt" }, battery.Options);
             PickerContentPage picker = null;
-            RunningApp.Touch(() =>
+            TheApp.Touch(() =>
             {
                 battery.OnTapped();
                 picker = (PickerContentPage)App.Navigation.NavigationStack.Last();
@@ -144,23 +59,27 @@ namespace Tests
         {
             var rotation = _vm.SettingsViewModel.Rotation;
             Assert.Equal(new[] { "Auto", "Portrait", "Landscape" }, rotation.Options);
-            RunningApp.Touch(() => rotation.InvokeSelectedEvent("Landscape"));
+            TheApp.Touch(() => rotation.InvokeSelectedEvent("Landscape"));
             Assert.Equal(RotationPreferenceEnum.Landscape, _vm.Settings.Rotation);
             Assert.Equal("Landscape", rotation.SubTitle);
         }
     }
 
-    [Collection("App")]
-    public class EditCurveTests
+        public class EditCurveTests
     {
-        readonly CurveOverviewViewModel _overview = RunningApp.ViewModel.TuningViewModel;
+        readonly CurveOverviewViewModel _overview = TheApp.ViewModel.TuningViewModel;
+
+        public EditCurveTests()
+        {
+            TheApp.Offline();
+        }
 
         /// <summary>
         /// Shows the default timing on the overview and opens its advance curve in the editor page.
         /// </summary>
         EditCurveViewModel OpenAdvanceCurve()
         {
-            RunningApp.Touch(() =>
+            TheApp.Touch(() =>
             {
                 _overview.ShowIgnitionTiming(_overview.CreateDefaultIgnitionTiming(), false);
                 _overview.EditAdvanceCurveCommand.Execute(null);
@@ -179,11 +98,11 @@ namespace Tests
             Assert.Equal("Advance curve", editor.Title);
             Assert.Equal(new[] { 500, 1000, 1500, 2500, 4000, 8000 }, editor.Points.Select(p => p.XValue.Value));
 
-            RunningApp.Touch(() => editor.AddPointCommand.Execute(null));
+            TheApp.Touch(() => editor.AddPointCommand.Execute(null));
             Assert.Equal(new[] { 500, 1000, 1500, 2500, 4000, 6000, 8000 }, XValues(editor.Curve));
             Assert.Equal(29.0, editor.Curve.Points[5].Degrees);
 
-            RunningApp.Touch(() =>
+            TheApp.Touch(() =>
             {
                 editor.Points[1].XValue.UpdateValue("2000");
                 editor.Points[0].Degrees.UpdateValue("4.5");
@@ -192,7 +111,7 @@ namespace Tests
             Assert.Equal(new[] { 1, 2, 3 }, editor.Points.Take(3).Select(p => p.No));
             Assert.Equal(4.5, editor.Curve.Points[0].Degrees);
 
-            RunningApp.Touch(() => editor.Points[2].DeletePointCommand.Execute(null));
+            TheApp.Touch(() => editor.Points[2].DeletePointCommand.Execute(null));
             Assert.Equal(new[] { 500, 1500, 2500, 4000, 6000, 8000 }, XValues(editor.Curve));
             Assert.Equal(6, editor.Points.Count);
         }
@@ -201,12 +120,10 @@ namespace Tests
         public void InvalidPointIsRefusedWithItsMessage()
         {
             var editor = OpenAdvanceCurve();
-            var toasts = RunningApp.Notifications.Toasts;
-            toasts.Clear();
 
-            RunningApp.Touch(() => editor.Points[5].XValue.UpdateValue("7000"));
+            TheApp.Touch(() => editor.Points[5].XValue.UpdateValue("7000"));
 
-            Assert.Equal("Advance curve: the last point must be at 8000", toasts.Last());
+            Assert.Equal("Advance curve: the last point must be at 8000", TheApp.Toasts.Last());
             Assert.Equal(new[] { 500, 1000, 1500, 2500, 4000, 8000 }, XValues(editor.Curve));
             Assert.Equal(8000, editor.Points[5].XValue.Value);
         }
@@ -216,17 +133,17 @@ namespace Tests
         {
             var editor = OpenAdvanceCurve();
             var page = App.Navigation.NavigationStack.Last();
-            RunningApp.Touch(() =>
+            TheApp.Touch(() =>
             {
                 editor.AddPointCommand.Execute(null);
-                RunningApp.App.MainPage.SendBackButtonPressed();
+                TheApp.App.MainPage.SendBackButtonPressed();
             });
             Assert.Equal(6, _overview.DisplayCurve.AdvanceCurve.Points.Count);
             Assert.DoesNotContain(page, App.Navigation.NavigationStack);
 
             editor = OpenAdvanceCurve();
             page = App.Navigation.NavigationStack.Last();
-            RunningApp.Touch(() =>
+            TheApp.Touch(() =>
             {
                 editor.AddPointCommand.Execute(null);
                 page.ToolbarItems.Single(i => i.Text == "Done").Command.Execute(null);
@@ -240,12 +157,12 @@ namespace Tests
         public void LimitOutsideItsRangeIsRefused()
         {
             var editor = OpenAdvanceCurve();
-            RunningApp.Touch(() =>
+            TheApp.Touch(() =>
             {
                 editor.LimitSetting.UpdateValue("9000");
                 editor.SaveCommand.Execute(null);
             });
-            Assert.Equal("'9000' is above maximum 8000", RunningApp.Notifications.Toasts.Last());
+            Assert.Equal("'9000' is above maximum 8000", TheApp.Toasts.Last());
             Assert.Equal(6000, editor.LimitSetting.Value);
             Assert.Equal(6000, _overview.DisplayCurve.MaxRPM);
         }

@@ -434,9 +434,11 @@ namespace _lanbeTor
 				break;
 
 			case Android.Bluetooth.State.Off:
-			// TurningOff is treated as Off. The link is dropped and the list cleared before State
-			// becomes Off.
+			// TurningOff is treated as Off. State becomes Off first, so the disconnect handlers do
+			// not start a scan on the adapter that is going off; then the link is dropped and the
+			// list cleared.
 			case Android.Bluetooth.State.TurningOff:
+				State = ConnectionStateEnum.Off;
 				if (IsConnecting)
 				{
 					Disconnect(AttemptConnectDevice, false, null);
@@ -449,7 +451,6 @@ namespace _lanbeTor
 				_disconnecting = false;
 				StopDiscovering();
 				ClearDevices();
-				State = ConnectionStateEnum.Off;
 				break;
 			}
 		}
