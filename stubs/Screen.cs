@@ -272,7 +272,7 @@ namespace Stubs
                     }
                     return;
                 case Button button:
-                    Add(text, depth, "(" + (string.IsNullOrEmpty(button.Text) ? Source(button.ImageSource) : button.Text) + (button.IsEnabled ? string.Empty : ", disabled") + ")",
+                    Add(text, depth, "(" + (string.IsNullOrEmpty(button.Text) && button.ImageSource != null ? Source(button.ImageSource) : button.Text) + (button.IsEnabled ? string.Empty : ", disabled") + ")",
                         button.IsEnabled ? new Touchable { Tap = button.SendClicked } : null);
                     return;
                 case ImageButton imageButton:

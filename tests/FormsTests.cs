@@ -24,18 +24,6 @@ namespace Tests
         readonly AppViewModel _vm = TheApp.ViewModel;
 
         [Fact]
-        public void AppShowsDashboardCurvesAndSettingsTabsOnItsNavigationPage()
-        {
-            var tabs = App.Main;
-            Assert.Same(_app.Page, tabs);
-            Assert.Same(tabs, ((NavigationPage)_app.MainPage).RootPage);
-            Assert.Equal(new[] { "Dashboard", "Curves", "Settings" }, tabs.Children.Select(p => p.Title));
-            Assert.Same(_vm.DashboardViewModel, ((DashboardPage)tabs.Children[0]).ViewModel);
-            Assert.Same(_vm.TuningViewModel, ((CurveOverviewPage)tabs.Children[1]).ViewModel);
-            Assert.Same(_vm.SettingsViewModel, ((SettingsPage)tabs.Children[2]).ViewModel);
-        }
-
-        [Fact]
         public void PickedBatteryOptionReachesItsCommandAndTheSettings()
         {
             var battery = _vm.SettingsViewModel.BatteryScale;

@@ -96,6 +96,15 @@ namespace Tests
         }
 
         /// <summary>
+        /// Shows the main tab with this title: back to the tabs, then a tap on the tab.
+        /// </summary>
+        public static void ShowTab(string title)
+        {
+            Touch(() => App.Navigation.PopToRootAsync(false));
+            Touch(() => App.Main.CurrentPage = App.Main.Children.Single(p => p.Title == title));
+        }
+
+        /// <summary>
         /// The unit connected and authorized with its engine off: Bluetooth on, the welcome
         /// dialog answered and the PIN given when the app asks.
         /// </summary>

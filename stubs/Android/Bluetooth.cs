@@ -196,11 +196,15 @@ namespace Android.Bluetooth
             }
             if (!on)
             {
+                // The stack tears the links down while turning off, once the apps heard of it.
                 BroadcastState();
-                foreach (GattLink link in Radio.Links)
+                MainLooper.Post(() =>
                 {
-                    link.Disconnect();
-                }
+                    foreach (GattLink link in Radio.Links)
+                    {
+                        link.Disconnect();
+                    }
+                });
             }
             Phone.After(SwitchTime, () =>
             {

@@ -9,8 +9,8 @@ namespace _zenteRo
     /// echo calls OnReceivedCommandEcho, and the lines that follow it gather in _receivedData and
     /// call OnCurrentDataChanged. A bell from the unit sends the command again while Retry is set.
     /// The command ends once, through OnSuccess, OnFailure or OnTimeOut, which call the callback
-    /// with null or an exception. The timeout counts from the last command written or data
-    /// received.
+    /// with null or an exception. The timeout counts from the last command written, so data that
+    /// keeps coming without the answer (a running engine's) does not hold it off.
     /// </summary>
     public class BaseServiceCommand
     {
@@ -137,7 +137,6 @@ namespace _zenteRo
                     return;
                 }
                 _lastTimeDataReceived = DateTime.Now;
-                _timeOutTimer.Change(_timeOut, Timeout.Infinite);
 
                 if (!_echoReceived)
                 {

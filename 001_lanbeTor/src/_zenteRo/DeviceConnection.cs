@@ -16,6 +16,7 @@ namespace _zenteRo
     public class DeviceConnection : BaseObject
     {
         private readonly SystemLog _log = new SystemLog(typeof(DeviceConnection));
+        private readonly object _disconnectLock = new object();
 
         private ConnectionStateEnum _state;
         private bool _isDiscovering;
@@ -45,9 +46,12 @@ namespace _zenteRo
             set { RaiseAndSetIfChanged(ref _isDiscovering, value); }
         }
 
+        /// <summary>
+        /// A connect attempt is pending and nothing is connected yet.
+        /// </summary>
         public bool IsConnecting
         {
-            get { return AttemptConnectDevice != null; }
+            get { return AttemptConnectDevice != null && ConnectedDevice == null; }
         }
 
         public bool IsConnected
@@ -70,6 +74,7 @@ namespace _zenteRo
                 previous?.OnIsConnectedChanged();
                 value?.OnIsConnectedChanged();
                 RaisePropertyChanged(nameof(IsConnected));
+                RaisePropertyChanged(nameof(IsConnecting));
             }
         }
 
@@ -220,8 +225,14 @@ namespace _zenteRo
         /// </summary>
         public void OnDeviceDisconnected()
         {
-            var device = ConnectedDevice;
-            ConnectedDevice = null;
+            Device device;
+            // The link's own end and the app's disconnect may both report it: only the first
+            // one that finds the device tells the listeners.
+            lock (_disconnectLock)
+            {
+                device = ConnectedDevice;
+                ConnectedDevice = null;
+            }
             if (device != null)
             {
                 DeviceDisconnectedEvent?.Invoke(device);
