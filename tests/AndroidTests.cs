@@ -15,6 +15,19 @@ using AndroidApplication = Android.App.Application;
 
 namespace Tests
 {
+    public class VersionServiceTests
+    {
+        [Fact]
+        public void TheAppsVersionComesFromItsManifest()
+        {
+            TheApp.Start();
+            var versions = DependencyService.Get<IVersionService>();
+            Assert.Equal("1.0", versions.Version);
+            Assert.Equal("1", versions.Build);
+            Assert.Equal(new Version(1, 0), TheApp.ViewModel.Version);
+        }
+    }
+
     public class SettingsAndroidTests
     {
         public SettingsAndroidTests()
