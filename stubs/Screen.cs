@@ -301,7 +301,8 @@ namespace Stubs
                 case WebView web:
                     if (web.Source is HtmlWebViewSource html)
                     {
-                        foreach (string row in Regex.Split(html.Html ?? string.Empty, "</tr>|<br */?>", RegexOptions.IgnoreCase))
+                        string body = Regex.Replace(html.Html ?? string.Empty, "<head>.*</head>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                        foreach (string row in Regex.Split(body, "</tr>|</thead>|<br */?>", RegexOptions.IgnoreCase))
                         {
                             string cells = Regex.Replace(Regex.Replace(row, "</t[dh]>", " | ", RegexOptions.IgnoreCase), "<[^>]*>|&nbsp;", " ");
                             cells = Regex.Replace(cells, "\\s+", " ").Trim(' ', '|');

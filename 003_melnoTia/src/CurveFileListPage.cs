@@ -8,8 +8,8 @@ using Xamarin.Forms;
 namespace _melnoTia
 {
 	/// <summary>
-	/// Lists stored curve files with open, create, delete and copy actions. The buttons get their
-	/// commands only once a view model arrives.
+	/// Lists stored curve files with open, create, delete, copy and share actions. The buttons get
+	/// their commands only once a view model arrives.
 	/// </summary>
 	public class CurveFileListPage : BaseContentPage<CurveFileListViewModel>
     {
@@ -33,18 +33,15 @@ namespace _melnoTia
             var width = 60;
             this._createCurveFile = new ImageButton("Create", "curve_create.png") { WidthRequest = width, Margin = new Thickness( 0,0,5,0)};
             this._openCurveFile = new ImageButton("Open", "curve_open.png") { WidthRequest = width, Margin = new Thickness(0, 0, 5, 0) };
-            // The share button gets a command in OnViewModelChanged but is never added to the
-            // actions grid, so it is not shown.
             this._shareCurveFile = new ImageButton("Share", "curve_share.png") { WidthRequest = width, Margin = new Thickness(0, 0, 5, 0) };
             this._deleteCurveFile = new ImageButton("Delete", "curve_delete.png") { WidthRequest = width, Margin = new Thickness(0, 0, 5, 0)};
             this._copyCurveFile = new ImageButton("Copy", "curve_copy.png") { WidthRequest = width };
 
-            // The grid has five Auto columns but only four buttons, so the last column stays
-            // empty.
             actionsLayout.Children.Add(_openCurveFile, 0, 0);
             actionsLayout.Children.Add(_createCurveFile, 1, 0);
             actionsLayout.Children.Add(_deleteCurveFile, 2, 0);
             actionsLayout.Children.Add(_copyCurveFile, 3, 0);
+            actionsLayout.Children.Add(_shareCurveFile, 4, 0);
             
             actionsFrame.Content = actionsLayout;
 

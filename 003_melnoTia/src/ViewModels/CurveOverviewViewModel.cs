@@ -236,6 +236,7 @@ namespace _melnoTia.ViewModels
 					tuneFile.FullPath = file.FullName;
 					tuneFile.FileName = Path.GetFileName(tuneFile.FullPath);
 					tuneFile.LastModified = File.GetLastWriteTime(file.FullName);
+					tuneFile.IgnitionTiming = f;
 
 					// The opened file is registered with the file service so it appears among the
 					// stored curve files.
@@ -561,7 +562,7 @@ namespace _melnoTia.ViewModels
 			EditCurveFileViewModel = new SaveCurveFileViewModel(AppViewModel, CurveFileViewModel.Copy(), DisplayCurve, true, ok =>
 			{
 				// publish the settings we created
-				CurveFileViewModel.FileName = EditCurveFileViewModel.FileName + ".torvolio";
+				CurveFileViewModel.FileName = EditCurveFileViewModel.FileName + ".123";
 				if (CurveFileViewModel.File == null)
 				{
 					// When no file is associated yet, a new file object is created and marked
@@ -684,7 +685,7 @@ namespace _melnoTia.ViewModels
 			// as it is.
 			if (deletedFile.FileName == CurveFileViewModel.FileName)
 			{
-				CurveFileViewModel = null;
+				CurveFileViewModel = new CurveFileViewModel(null, 1);
 			}
 		}
 
