@@ -197,10 +197,14 @@ namespace Android.Bluetooth
             if (!on)
             {
                 BroadcastState();
-                foreach (GattLink link in Radio.Links)
+                // The stack drops the links once the app has heard of TurningOff, as Android's does.
+                MainLooper.Post(() =>
                 {
-                    link.Disconnect();
-                }
+                    foreach (GattLink link in Radio.Links)
+                    {
+                        link.Disconnect();
+                    }
+                });
             }
             Phone.After(SwitchTime, () =>
             {
