@@ -27,7 +27,7 @@ namespace Stubs
             "unit engine RPM | unit engine off | unit vacuum 0-200 | bluetooth on|off | gps KM/H | show | help | quit";
 
         private static readonly List<Touchable> Targets = new List<Touchable>();
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>> Cells = new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, ListCells> Cells = new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, ListCells>();
         private static string _shown;
 
         // Reads lines until "quit" or the end of input; prints the screen whenever it changes.
@@ -362,10 +362,25 @@ namespace Stubs
         }
 
         // A row's cell is made from the list's template once per item, as a list keeps the cells
-        // on screen.
+        // on screen, and made anew after a reset of its items (a Clear), as Android's adapter does.
         private static void DrawList(StringBuilder text, ListView list, int depth)
         {
-            Dictionary<object, Cell> cells = Cells.GetOrCreateValue(list);
+            ListCells kept = Cells.GetOrCreateValue(list);
+            if (kept.Source != list.ItemsSource)
+            {
+                kept.Source = list.ItemsSource;
+                kept.Reset = true;
+                if (list.ItemsSource is System.Collections.Specialized.INotifyCollectionChanged changing)
+                {
+                    changing.CollectionChanged += (sender, e) => kept.Reset |= sender == kept.Source && e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset;
+                }
+            }
+            Dictionary<object, Cell> cells = kept.ByItem;
+            if (kept.Reset)
+            {
+                kept.Reset = false;
+                cells.Clear();
+            }
             List<object> items = (list.ItemsSource ?? new object[0]).Cast<object>().ToList();
             foreach (object gone in cells.Keys.Except(items).ToList())
             {
@@ -455,6 +470,14 @@ namespace Stubs
                     return "(none)";
             }
             return source.ToString();
+        }
+
+        // The cells a list keeps, by item, and whether its items were reset since the last draw.
+        private sealed class ListCells
+        {
+            public object Source;
+            public bool Reset;
+            public readonly Dictionary<object, Cell> ByItem = new Dictionary<object, Cell>();
         }
 
         private sealed class Touchable
