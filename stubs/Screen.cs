@@ -27,6 +27,7 @@ namespace Stubs
             "unit engine RPM | unit engine off | unit vacuum 0-200 | bluetooth on|off | gps KM/H | show | help | quit";
 
         private static readonly List<Touchable> Targets = new List<Touchable>();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<TabbedPage, global::Android.Views.ViewGroup> TabRenderers = new System.Runtime.CompilerServices.ConditionalWeakTable<TabbedPage, global::Android.Views.ViewGroup>();
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, ListCells> Cells = new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, ListCells>();
         private static string _shown;
 
@@ -198,7 +199,7 @@ namespace Stubs
                 for (; page is IPageContainer<Page> container; page = container.CurrentPage)
                 {
                     toolbar.AddRange(page.ToolbarItems);
-                    if (page is TabbedPage tabs)
+                    if (page is TabbedPage tabs && TabBarShown(tabs))
                     {
                         text.AppendLine("Tabs: " + string.Join(" | ", tabs.Children.Select(p => p == tabs.CurrentPage ? "[" + p.Title + "]" : p.Title)));
                     }
@@ -238,6 +239,19 @@ namespace Stubs
                 }
             }
             return text.ToString().TrimEnd();
+        }
+
+        // The tab bar as the tabbed page's renderer shows it (a renderer may hide it).
+        private static bool TabBarShown(TabbedPage tabs)
+        {
+            var renderer = TabRenderers.GetValue(tabs, page =>
+            {
+                var made = Registrar.Registered.GetHandlerForObject<IRegisterable>(page, Phone.Activity) as IElementRenderer;
+                made?.SetElement(page);
+                return made as global::Android.Views.ViewGroup;
+            });
+            var bar = renderer?.Descendants().OfType<global::Android.Support.Design.Widget.TabLayout>().FirstOrDefault();
+            return bar == null || bar.Visibility == global::Android.Views.ViewStates.Visible;
         }
 
         private static void Add(StringBuilder text, int depth, string line, Touchable target)
