@@ -29,6 +29,7 @@ namespace Stubs
         private static readonly List<Touchable> Targets = new List<Touchable>();
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>> Cells = new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
         private static string _shown;
+        private static bool _untouchable;
 
         // Reads lines until "quit" or the end of input; prints the screen whenever it changes.
         public static void Run(TextReader input, TextWriter output)
@@ -242,7 +243,7 @@ namespace Stubs
 
         private static void Add(StringBuilder text, int depth, string line, Touchable target)
         {
-            if (target != null)
+            if (target != null && !_untouchable)
             {
                 Targets.Add(target);
                 line = "[" + Targets.Count + "] " + line;
@@ -404,10 +405,12 @@ namespace Stubs
             }
         }
 
-        // A row: a renderer's native view takes the touch when it handles clicks, else the list.
+        // A row: a renderer's native view takes the touch when it handles clicks, else the list. A
+        // disabled row takes none, nor does anything in its view (Android's cell container
+        // intercepts the touch).
         private static void DrawCell(StringBuilder text, Cell cell, int depth, Action rowTapped)
         {
-            if (!cell.IsEnabled && !(cell is ViewCell))
+            if (!cell.IsEnabled)
             {
                 rowTapped = null;
             }
@@ -436,8 +439,11 @@ namespace Stubs
                     Add(text, depth, textCell.Text + (string.IsNullOrEmpty(textCell.Detail) ? string.Empty : " - " + textCell.Detail), tap == null ? null : new Touchable { Tap = tap });
                     return;
                 case ViewCell viewCell:
-                    Add(text, depth, "row", tap == null ? null : new Touchable { Tap = tap });
+                    Add(text, depth, cell.IsEnabled ? "row" : "row, disabled", tap == null ? null : new Touchable { Tap = tap });
+                    bool untouchable = _untouchable;
+                    _untouchable |= !cell.IsEnabled;
                     DrawView(text, viewCell.View, depth + 1);
+                    _untouchable = untouchable;
                     return;
             }
         }
