@@ -197,10 +197,15 @@ namespace Android.Bluetooth
             if (!on)
             {
                 BroadcastState();
-                foreach (GattLink link in Radio.Links)
+                // The links drop while the radio turns off, once the app has been told, as on
+                // Android, where the stack closes them after its profiles stop.
+                MainLooper.Post(() =>
                 {
-                    link.Disconnect();
-                }
+                    foreach (GattLink link in Radio.Links)
+                    {
+                        link.Disconnect();
+                    }
+                });
             }
             Phone.After(SwitchTime, () =>
             {
