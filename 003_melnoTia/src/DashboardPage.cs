@@ -341,8 +341,8 @@ namespace _melnoTia
             switch (propertyName)
             {
                 case "PressureScale":
-                    // Any scale other than InHgMap shows the psi face.
-                    _vacuumGauge.BackgroundImage = ViewModel.PressureScale == PressureScaleEnum.InHgMap ? "map_bar.png" : "map_psi.png";
+                    // Any scale other than InHgMap shows the bar face, as the gauge starts with.
+                    _vacuumGauge.BackgroundImage = ViewModel.PressureScale == PressureScaleEnum.InHgMap ? "map_psi.png" : "map_bar.png";
                     break;
 
                 case "BatteryScale":

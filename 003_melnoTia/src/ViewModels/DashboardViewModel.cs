@@ -85,6 +85,10 @@ namespace _melnoTia.ViewModels
         {
             base.Start();
             AppViewModel.StartAfterLaunch();
+            // Tune changes are ignored while stopped, so these are read again before the speed
+            // gauge is attached (SpeedScale) and bound to them.
+            IsConnected = Tune.Connected;
+            Speed = Tune.Speed;
             PressureScale = AppViewModel.Settings.PressureScale;
             BatteryScale = AppViewModel.Settings.BatteryScale;
             TemperatureScale = AppViewModel.Settings.TemperatureScale;

@@ -325,7 +325,7 @@ namespace _melnoTia.ViewModels
 		{
 			_log.Trace( "ExecuteBatteryScale: " + batteryScale );
 
-			Settings.BatteryScale = batteryScale;
+			AppViewModel.SetBatteryScale( batteryScale );
 
 			BatteryScale.SelectedOption = batteryScale;
 		}
@@ -519,6 +519,9 @@ namespace _melnoTia.ViewModels
 		private async void PINWritten( Exception exception )
 		{
 			var readTask = await Tune.Service.ReadPIN();
+			// The read leaves the state at ServiceCommand; it goes back to Idle, as after the
+			// immobilize write, so the entries are configurable again.
+			Tune.State = TunePlusStateEnum.Idle;
 
 			if ( readTask.Item1 )
 			{
