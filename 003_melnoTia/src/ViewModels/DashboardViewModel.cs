@@ -46,6 +46,13 @@ namespace _melnoTia.ViewModels
             set { RaiseAndSetIfChanged(ref _temperatureScale, value); }
         }
 
+        ClockScaleEnum _clockScale;
+        public ClockScaleEnum ClockScale
+        {
+            get { return _clockScale; }
+            set { RaiseAndSetIfChanged(ref _clockScale, value); }
+        }
+
         SpeedScaleEnum _speedScale;
         public SpeedScaleEnum SpeedScale
         {
@@ -85,11 +92,16 @@ namespace _melnoTia.ViewModels
         {
             base.Start();
             AppViewModel.StartAfterLaunch();
+            // Tune changes are ignored while stopped, so these are read again before the speed
+            // gauge is attached (SpeedScale) and bound to them.
+            IsConnected = Tune.Connected;
+            Speed = Tune.Speed;
             PressureScale = AppViewModel.Settings.PressureScale;
             BatteryScale = AppViewModel.Settings.BatteryScale;
             TemperatureScale = AppViewModel.Settings.TemperatureScale;
+            ClockScale = AppViewModel.Settings.ClockScale;
             SpeedScale = AppViewModel.Settings.SpeedScale;
-            // Speed is hidden only when the speed unit setting is Disabled.
+            // Speed is hidden only when the speed unit setting is RealTime.
             ShowSpeed = SpeedScale != SpeedScaleEnum.RealTime;
             // First read after 200 ms, then every 2 s until Stop.
             _staticSettingsTimer.Change(200, 2000);
