@@ -54,7 +54,7 @@ namespace _melnoTia.Model
             curve.ClearPoints();
             foreach (var point in points)
             {
-                var degrees = Math.Max(curve.GetMinDegrees(point.XValue), Math.Min(curve.GetMaxDegrees(point.XValue), point.Degrees));
+                var degrees = Math.Max(IgnitionCurve.GetMinDegrees(curve.Type, point.XValue), Math.Min(IgnitionCurve.GetMaxDegrees(curve.Type, point.XValue), point.Degrees));
                 curve.InsertPoint(point.XValue, degrees, false);
             }
         }

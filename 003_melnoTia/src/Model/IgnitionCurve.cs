@@ -158,9 +158,9 @@ namespace _melnoTia.Model
                 {
                     return name + ": point " + no + " must be higher than point " + i;
                 }
-                if (point.Degrees < this.GetMinDegrees(point.XValue) || point.Degrees > this.GetMaxDegrees(point.XValue))
+                if (point.Degrees < GetMinDegrees(this.Type, point.XValue) || point.Degrees > GetMaxDegrees(this.Type, point.XValue))
                 {
-                    return name + ": degrees of point " + no + " not within " + this.GetMinDegrees(point.XValue) + " and " + this.GetMaxDegrees(point.XValue);
+                    return name + ": degrees of point " + no + " not within " + GetMinDegrees(this.Type, point.XValue) + " and " + GetMaxDegrees(this.Type, point.XValue);
                 }
             }
             if (points[points.Count - 1].XValue != this.MaxXValue)
@@ -170,18 +170,21 @@ namespace _melnoTia.Model
             return string.Empty;
         }
 
-        public int GetMinDegrees(int xValue)
+        /// <summary>
+        /// The degrees a curve of this type allows at the given X.
+        /// </summary>
+        public static int GetMinDegrees(IgnitionCurveType type, int xValue)
         {
-            if (this.Type == IgnitionCurveType.Advance)
+            if (type == IgnitionCurveType.Advance)
             {
                 return MinRPMDegrees;
             }
             return xValue > 100 ? MinVacuumDegreesAbove100 : MinVacuumDegreesBelow100;
         }
 
-        public int GetMaxDegrees(int xValue)
+        public static int GetMaxDegrees(IgnitionCurveType type, int xValue)
         {
-            if (this.Type == IgnitionCurveType.Advance)
+            if (type == IgnitionCurveType.Advance)
             {
                 return MaxRPMDegrees;
             }

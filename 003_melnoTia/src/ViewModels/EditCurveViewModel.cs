@@ -108,10 +108,8 @@ namespace _melnoTia.ViewModels
         /// </summary>
         public static void UpdateMinMax(IgnitionCurveType curveType, int xValue, DoubleEntryViewModel degrees)
         {
-            // The limits are the curve's own, asked of an empty curve of that type.
-            var curve = new IgnitionCurve(curveType, 1);
-            degrees.Minimum = curve.GetMinDegrees(xValue);
-            degrees.Maximum = curve.GetMaxDegrees(xValue);
+            degrees.Minimum = IgnitionCurve.GetMinDegrees(curveType, xValue);
+            degrees.Maximum = IgnitionCurve.GetMaxDegrees(curveType, xValue);
         }
 
         /// <summary>
