@@ -50,7 +50,7 @@ namespace _123FormsControls.ViewModels
 
 		public bool IsConnecting
 		{
-			get { return _device != null && _device.Connection.AttemptConnectDevice == _device; }
+			get { return _device != null && _device.Connection.IsConnecting && _device.Connection.AttemptConnectDevice == _device; }
 		}
 
 		public override void OnTapped()
