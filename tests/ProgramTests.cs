@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using _123FormsControls;
 using _melnoTia;
 using _melnoTia.Model;
@@ -45,6 +46,18 @@ namespace Tests
             TheApp.Until(() => devices.Devices.Count == 1 && devices.Devices[0].IsConnected, "the unit listed");
             Assert.StartsWith("#00042, V2.3-4", devices.Devices[0].SubTitle);
             Assert.Equal("Connected to 00042", devices.Status);
+
+            // A tap on the connected row disconnects it, which stays listed, with no reconnect;
+            // the next tap connects it again.
+            for (var i = 0; i < 2; i++)
+            {
+                TheApp.OnScreen("tab Settings", "tap 2");
+                TheApp.Until(() => !TheApp.Tune.Connected && devices.Devices.Count == 1 && !devices.Devices[0].IsConnected, "the unit disconnected and listed");
+                Thread.Sleep(1000);
+                Assert.False(TheApp.ViewModel.Connection.IsConnecting || TheApp.Tune.Connected);
+                TheApp.OnScreen("tab Settings", "tap 2");
+                TheApp.Until(() => TheApp.Tune.Authorized && devices.Devices.Count == 1 && devices.Devices[0].IsConnected, "the unit connected again");
+            }
         }
 
         [Fact]
@@ -52,6 +65,8 @@ namespace Tests
         {
             TheApp.Offline();
             SetUnitPin("4321");
+            // Curve 1's first advance point out of range: the app repairs it before it asks the PIN.
+            TheApp.Unit.Receive("\rFF>003\r");
             try
             {
                 Radio.SetBluetooth(true);
@@ -65,11 +80,14 @@ namespace Tests
                 ask.Press("Enter");
                 TheApp.Until(() => TheApp.Tune.Authorized, "the authorization");
                 Assert.True(AuthorizedDevices.IsDeviceAuthorized("00042", "4321"));
+                Assert.Equal(0xFA, TheApp.Unit.Read(3));
+                Assert.Equal(50, TheApp.Tune.IgnitionCurve1.AdvanceCurve.Points[0].Degrees, 1);
             }
             finally
             {
                 TheApp.Offline();
                 SetUnitPin("1234");
+                TheApp.Unit.Receive("\r00>003\r");
             }
         }
 

@@ -96,6 +96,14 @@ namespace Tests
         }
 
         /// <summary>
+        /// Lines typed at the console screen, as a user types them (see the README).
+        /// </summary>
+        public static void OnScreen(params string[] lines)
+        {
+            Screen.Run(new StringReader(string.Join("\n", lines)), TextWriter.Null);
+        }
+
+        /// <summary>
         /// Shows the main tab with this title: back to the tabs, then a tap on the tab.
         /// </summary>
         public static void ShowTab(string title)

@@ -31,6 +31,7 @@ namespace _lanbeTor
 		private BluetoothLeScanner _scanner;
 		private BLEScanCallback _scanCallback;
 		private bool _firstData;
+		private const int AttemptConnectionTimeout = 15000;
 		private Timer _attemptConnectionTimeoutTimer;
 		private Timer _timeoutStaleDevicesTimer;
 		private bool _cyclingAdapter;
@@ -80,6 +81,7 @@ namespace _lanbeTor
 			if (state == BrspStateEnum.Ready)
 			{
 				_disconnecting = false;
+				_attemptConnectionTimeoutTimer.Change(-1, -1);
 				ConnectedDevice = AttemptConnectDevice;
 				_log.Trace("Device connecting time: " + (DateTime.Now - _startConnectingTime));
 				OnDeviceConnected();
@@ -296,6 +298,7 @@ namespace _lanbeTor
 			_log.Trace("Connect " + xd.Native.Address);
 			AttemptConnectDevice = device;
 			_disconnecting = false;
+			_attemptConnectionTimeoutTimer.Change(AttemptConnectionTimeout, -1);
 
 			// A false return fails at once. Success arrives later through BrspOnStateChangedEvent
 			// reaching Ready.

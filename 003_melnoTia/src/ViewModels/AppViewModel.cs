@@ -411,15 +411,15 @@ namespace _melnoTia.ViewModels {
 					var (success, _) = await Tune.Service.ReadIgnitionTiming ();
 					_log.Trace ($"CheckReadSettings: settings and timing read");
 					// A non-null result means curve 1 needs repair. The repair is stored, then the
-					// curve is cleared and the whole read runs again. _readingSettings is cleared
-					// before the rerun so the guard lets it through. The early return leaves
-					// Authorizing set until that rerun.
+					// curve is cleared and the whole read runs again. _readingSettings and
+					// Authorizing are cleared before the rerun so the guard lets it through.
 					var fixIgnitionTiming = CheckFixIgnitionTiming.Execute (Tune.IgnitionCurve1);
 					if (fixIgnitionTiming != null) {
 						NotificationService.ShowOverlay ("Fixing 123\\Tune+...", true, TapOverlayAction);
 						Tune.Service.StoreIgnitionTiming (Tune.IgnitionCurve1, fixIgnitionTiming, ex => {
 							Tune.IgnitionCurve1 = null;
 							_readingSettings = false;
+							Authorizing = false;
 							CheckReadSettings ();
 						});
 						return;

@@ -53,9 +53,12 @@ namespace _123FormsControls.ViewModels
 			get { return _device != null && _device.Connection.IsConnecting && _device.Connection.AttemptConnectDevice == _device; }
 		}
 
-		public override void OnTapped()
+		/// <summary>
+		/// Hides BaseEntryViewModel.OnTapped: the row's cell calls this one, while the list's own
+		/// tap handler calls the base one, so one tap selects the device once.
+		/// </summary>
+		public new void OnTapped()
 		{
-			base.OnTapped();
 			_selectCommand.Execute(_device);
 		}
 
