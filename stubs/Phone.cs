@@ -1,6 +1,6 @@
 // Stand-in for the phone itself, outside any one Android API: the app's folders, and what the phone
 // shows besides the Forms pages (dialogs, the HUD overlay, toasts, the snackbar), the intents the
-// app starts, the sounds it plays and the screen-on flag. Every change raises Changed and is written
+// app starts, the sounds it plays, the screen-on flag and which way the screen is turned. Every change raises Changed and is written
 // as one line to Console.Out. Launch/Pause/Resume run the activity lifecycle as Android does.
 // The touch methods on PhoneDialog, PhoneOverlay and PhoneSnackbar run on the main thread, as a
 // touch does.
@@ -89,6 +89,8 @@ namespace Stubs
         }
 
         public static bool KeepScreenOn { get; private set; }
+
+        public static bool Landscape { get; private set; }
 
         // Starts the app's launcher activity: creates it and runs OnCreate and OnResume on the main
         // thread. A file given is handed to it as a VIEW intent, as when the user opens the file
@@ -265,6 +267,18 @@ namespace Stubs
             }
             KeepScreenOn = on;
             Report(on ? "[screen] kept on" : "[screen] may lock");
+        }
+
+        // Turns the screen; false when it is turned so already.
+        internal static bool Turn(bool landscape)
+        {
+            if (Landscape == landscape)
+            {
+                return false;
+            }
+            Landscape = landscape;
+            Report(landscape ? "[screen] turned to landscape" : "[screen] turned to portrait");
+            return true;
         }
 
         // Runs the action on the main thread once the time is up.

@@ -90,16 +90,24 @@ namespace Tests
             ShowTab("Settings");
             Pick(Settings.PressureScale, "InHgMap");
             Pick(Settings.ClockScale, "12-Hour");
+            Pick(Settings.Rotation, "Landscape");
             ShowTab("Dashboard");
 
             Assert.Equal(PressureScaleEnum.InHgMap, Dashboard.PressureScale);
             Assert.Contains(Gauges(), g => g.BackgroundImage == "map_psi.png");
             var clock = ((Grid)((ContentPage)App.Main.Children[0]).Content).Children.OfType<ClockView>().Single();
             Assert.Equal("hh:mm", clock.TimeFormat);
+            // The landscape layout puts the clock on the left.
+            Assert.True(Phone.Landscape);
+            Assert.Equal(1, Grid.GetColumn(clock));
             var restarted = new TuneSettings(new SettingsAndroid(AndroidApplication.Context));
             Assert.Equal(PressureScaleEnum.InHgMap, restarted.PressureScale);
             Assert.Equal(ClockScaleEnum.Clock12H, restarted.ClockScale);
+            Assert.Equal(RotationPreferenceEnum.Landscape, restarted.Rotation);
             Pick(Settings.ClockScale, "24-Hour");
+            Pick(Settings.Rotation, "Auto");
+            Assert.False(Phone.Landscape);
+            Assert.NotEqual(1, Grid.GetColumn(clock));
         }
 
         [Fact]
@@ -140,6 +148,12 @@ namespace Tests
             Assert.True(Phone.KeepScreenOn);
             TheApp.Connect();
             TheApp.Until(() => Phone.Sounds.Skip(sounds).Contains("short_double_high.mp3"), "the connect sound");
+
+            // A tap on the row, not its switch, flips it each time.
+            TheApp.Touch(() => Settings.PreventAutoLock.OnTapped());
+            Assert.False(Phone.KeepScreenOn || Settings.PreventAutoLock.Toggled);
+            TheApp.Touch(() => Settings.PreventAutoLock.OnTapped());
+            Assert.True(Phone.KeepScreenOn && Settings.PreventAutoLock.Toggled);
         }
 
         [Fact]

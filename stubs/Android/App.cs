@@ -1,7 +1,7 @@
 // Stand-in for Android.App (Mono.Android): the application context and main-thread
 // SynchronizationContext, the Activity with its window and the lifecycle calls Stubs.Phone makes,
 // activity results (the system's "turn on Bluetooth" request is answered by the user through a
-// dialog), the intent an activity was started or handed with, the Activity and IntentFilter
+// dialog), the orientation it asks for (the screen turns to it), the intent an activity was started or handed with, the Activity and IntentFilter
 // attributes that declare it, and dialogs, which show on Stubs.Phone.
 using System;
 using System.Collections.Generic;
@@ -53,6 +53,28 @@ namespace Android.App
         public Intent Intent { get; set; }
 
         public bool IsFinishing { get; internal set; }
+
+        // The screen turns to the orientation asked for; the phone is held upright, so
+        // Unspecified shows portrait.
+        public Android.Content.PM.ScreenOrientation RequestedOrientation
+        {
+            get { return _requestedOrientation; }
+            set
+            {
+                _requestedOrientation = value;
+                if (Phone.Turn(value == Android.Content.PM.ScreenOrientation.Landscape))
+                {
+                    OnScreenTurned();
+                }
+            }
+        }
+
+        private Android.Content.PM.ScreenOrientation _requestedOrientation = Android.Content.PM.ScreenOrientation.Unspecified;
+
+        // The screen has turned: its width and height swapped.
+        internal virtual void OnScreenTurned()
+        {
+        }
 
         public View CurrentFocus
         {

@@ -477,6 +477,14 @@ namespace Android.Content.PM
     {
         MetaData = 0x80
     }
+
+    // The orientations an activity asks for; Unspecified leaves it to the phone.
+    public enum ScreenOrientation
+    {
+        Unspecified = -1,
+        Landscape = 0,
+        Portrait = 1
+    }
 }
 
 namespace Android.Content.Res

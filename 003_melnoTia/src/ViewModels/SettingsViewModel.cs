@@ -266,7 +266,7 @@ namespace _melnoTia.ViewModels
 			Settings.PreventLock = enable;
 
 			AppViewModel.PreventLock( enable );
-			PreventAutoLock.Selected = enable;
+			PreventAutoLock.Toggled = enable;
 		}
 
 

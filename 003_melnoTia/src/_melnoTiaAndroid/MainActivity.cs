@@ -11,6 +11,7 @@ using _zenteRo;
 using Android.App;
 using Android.Bluetooth;
 using Android.Content;
+using Android.Content.PM;
 using Android.OS;
 using Xamarin.Forms;
 
@@ -18,7 +19,8 @@ namespace _melnoTiaAndroid
 {
 	/// <summary>
 	/// The launcher activity: starts Forms and the app with its Bluetooth and emulator connections,
-	/// shows the app's dialogs, and hands a curve file opened with the app to it.
+	/// shows the app's dialogs, turns the screen as the app's settings ask, and hands a curve file
+	/// opened with the app to it.
 	/// </summary>
 	[Activity(MainLauncher = true)]
 	[IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault }, DataMimeType = "*/*")]
@@ -36,7 +38,19 @@ namespace _melnoTiaAndroid
 			EmulatorConnection = new DeviceConnectionEmulatorAndroid();
 			_app = new App(this, new SettingsAndroid(this));
 			LoadApplication(_app);
+			ApplyRotation();
+			_app.AppViewModel.SettingsViewModel.Rotation.PropertyChanged += (sender, e) => ApplyRotation();
 			OpenDocument(Intent);
+		}
+
+		/// <summary>
+		/// The screen follows the rotation picked in Settings; Auto leaves it to the phone.
+		/// </summary>
+		private void ApplyRotation()
+		{
+			var rotation = _app.AppViewModel.Settings.Rotation;
+			RequestedOrientation = rotation == RotationPreferenceEnum.Portrait ? ScreenOrientation.Portrait
+				: rotation == RotationPreferenceEnum.Landscape ? ScreenOrientation.Landscape : ScreenOrientation.Unspecified;
 		}
 
 		protected override void OnNewIntent(Intent intent)

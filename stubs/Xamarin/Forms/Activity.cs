@@ -3,7 +3,7 @@
 // OnSleep; later resumes: OnResume) and keeps the page the app shows. As Android's renderers do,
 // the pages that come on screen (the main page, a pushed or popped page, the current tab) get
 // Appearing, and those that leave it Disappearing, and the pages on screen are laid out to the
-// phone's screen (360 by 640).
+// phone's screen (360 by 640, or 640 by 360 turned), again when it turns.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -100,14 +100,20 @@ namespace Xamarin.Forms.Platform.Android
                 page.SendAppearing();
             }
             _shown = shown;
-            MainPage?.Layout(new Rectangle(0, 0, 360, 640));
+            var screen = new Rectangle(0, 0, PhoneScreen.WidthPixels / PhoneScreen.Density, PhoneScreen.HeightPixels / PhoneScreen.Density);
             foreach (var page in shown)
             {
+                page.Layout(screen);
                 page.ForceLayout();
             }
         }
 
         private void OnNavigated(object sender, EventArgs e)
+        {
+            UpdateShownPages();
+        }
+
+        internal override void OnScreenTurned()
         {
             UpdateShownPages();
         }

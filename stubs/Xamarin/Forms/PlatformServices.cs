@@ -1,7 +1,7 @@
 // Stand-in for the Forms Android platform's services (Xamarin.Forms.Platform.Android.dll): what
 // Forms asks of the phone (main thread, timers, the animation ticker, named font sizes, the
 // system text styles, hashes, the app's storage under Stubs.Phone.DataFolder, opening a URI, the
-// screen: 1080 x 1920 pixels at density 3).
+// screen: 1080 x 1920 pixels at density 3, turned to landscape 1920 x 1080).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -19,8 +19,8 @@ namespace Xamarin.Forms.Platform.Android
 {
     internal static class PhoneScreen
     {
-        internal const int WidthPixels = 1080;
-        internal const int HeightPixels = 1920;
+        internal static int WidthPixels => Phone.Landscape ? 1920 : 1080;
+        internal static int HeightPixels => Phone.Landscape ? 1080 : 1920;
         internal const double Density = 3;
     }
 
