@@ -48,10 +48,10 @@ namespace Tests
         static double[] PlotDegrees(OxyPlot.PlotModel plot) => ((LineSeries)plot.Series.Single()).Points.Select(p => p.Y).ToArray();
 
         /// <summary>
-        /// Runs the editor's command on the overview and changes the degrees of the points given
-        /// by index, then taps Done.
+        /// Runs the editor's command on the overview and changes the X (unless null) and the
+        /// degrees of the points given by index, then adds the points asked for and taps Done.
         /// </summary>
-        void Edit(Command command, params (int Point, string Degrees)[] changes)
+        void Edit(Command command, int add, params (int Point, string X, string Degrees)[] changes)
         {
             TheApp.Touch(() => command.Execute(null));
             var editor = _overview.EditCurveViewModel;
@@ -59,7 +59,15 @@ namespace Tests
             {
                 foreach (var change in changes)
                 {
+                    if (change.X != null)
+                    {
+                        editor.Points[change.Point].XValue.UpdateValue(change.X);
+                    }
                     editor.Points[change.Point].Degrees.UpdateValue(change.Degrees);
+                }
+                for (var i = 0; i < add; i++)
+                {
+                    editor.AddPointCommand.Execute(null);
                 }
             });
             Toolbar("Done");
@@ -121,20 +129,23 @@ namespace Tests
             Assert.Equal(Degrees(shown.VacuumCurve), PlotDegrees(_overview.VacuumCurvePlot));
             Assert.Equal((6000, 1500), (shown.MaxRPM, shown.StartVacuumRPM));
 
-            Edit(_overview.EditAdvanceCurveCommand, (2, "8"), (3, "16"));
-            Edit(_overview.EditVacuumCurveCommand, (2, "12"));
-            var before = Enumerable.Range(0, 0x40).Select(TheApp.Unit.Read).ToArray();
+            // What is typed goes on the unit's steps (50 RPM, 0.2 degrees), as does an added point:
+            // halfway between 100 kP at 0 and 200 kP at -5 degrees.
+            Edit(_overview.EditAdvanceCurveCommand, 0, (2, "1720", "8"), (3, null, "9.5"));
+            Edit(_overview.EditVacuumCurveCommand, 1, (2, null, "12"), (6, null, "-5"));
+            var written = _overview.DisplayCurve.Copy();
+            Assert.Equal((1700, 9.6, -2.6), (written.AdvanceCurve.Points[2].XValue, Math.Round(written.AdvanceCurve.Points[3].Degrees, 6), Math.Round(written.VacuumCurve.Points[6].Degrees, 6)));
+            var before = Enumerable.Range(0, 0x20).Select(TheApp.Unit.Read).ToArray();
             seen = Seen();
             TheApp.Touch(() => _overview.StoreCurveCommand.Execute(null));
             After(seen, "[toast] Ignition timing stored");
-            Assert.Equal(new[] { 0x07, 0x09, 0x27 }, Enumerable.Range(0, 0x40).Where(a => TheApp.Unit.Read(a) != before[a]));
-            Assert.Equal(new[] { 8 * 5, 16 * 5, 12 * 5 }, new[] { 0x07, 0x09, 0x27 }.Select(a => (int)TheApp.Unit.Read(a)));
+            Assert.Equal(new[] { 0x06, 0x07, 0x09 }, Enumerable.Range(0, 0x20).Where(a => TheApp.Unit.Read(a) != before[a]));
+            Assert.Equal(new[] { 1700 / 50, 8 * 5, 48 }, new[] { 0x06, 0x07, 0x09 }.Select(a => (int)TheApp.Unit.Read(a)));
 
             seen = Seen();
             TheApp.Touch(() => _overview.ReadCurveCommand.Execute(null));
             After(seen, "[toast] Curves read");
-            Assert.Equal(new[] { 8.0, 16.0 }, Degrees(_overview.DisplayCurve.AdvanceCurve).Skip(2).Take(2));
-            Assert.Equal(12.0, _overview.DisplayCurve.VacuumCurve.Points[2].Degrees);
+            Assert.False(_overview.DisplayCurve.IsDifferent(written));
             Assert.False(_overview.StoreCurveCommand.CanExecute(null));
             PutBack(original);
         }
@@ -164,6 +175,7 @@ namespace Tests
                 var saved = _files.GetFile("saved.123").IgnitionTiming;
                 Assert.False(saved.IsDifferent(timing));
                 Assert.Equal("Ann Volvo P1800 B18 first try", string.Join(" ", saved.Description.Author, saved.Description.Brand, saved.Description.Model, saved.Description.Engine, saved.Description.Comments));
+                Assert.Equal("Ann", TheApp.ViewModel.Settings.LastAuthor);
 
                 TheApp.Touch(() =>
                 {
@@ -196,12 +208,17 @@ namespace Tests
             TheApp.Offline();
             try
             {
+                // The author of the last file saved, as an earlier session kept it.
+                TheApp.ViewModel.Settings.LastAuthor = "Bob";
                 var list = OpenList();
                 TheApp.Touch(() => list.CreateCurveFileCommand.Execute(null));
-                TheApp.Touch(() => ((SaveCurveFilePage)((NavigationPage)App.Navigation.NavigationStack.Last()).RootPage).ViewModel.FileName = "base");
+                var create = ((SaveCurveFilePage)((NavigationPage)App.Navigation.NavigationStack.Last()).RootPage).ViewModel;
+                Assert.Equal("Bob", create.Author);
+                TheApp.Touch(() => create.FileName = "base");
                 Toolbar("Save");
                 Assert.Equal("base.123", _overview.CurveFileViewModel.FileName);
                 Assert.False(_files.GetFile("base.123").IgnitionTiming.IsDifferent(_overview.DisplayCurve));
+                Assert.Equal("Bob", _files.GetFile("base.123").IgnitionTiming.Description.Author);
 
                 list = OpenList();
                 Select(list, "base.123", list.ShareCurveFileCommand);

@@ -15,6 +15,12 @@ namespace _melnoTia.ViewModels
     /// </summary>
     public class EditCurveViewModel : BaseAppViewModel
     {
+        /// <summary>
+        /// The unit keeps RPM in steps of 50 and degrees in steps of 0.2.
+        /// </summary>
+        public const int RPMStep = 50;
+        public const double DegreesStep = 0.2;
+
         private readonly SystemLog _log = new SystemLog(typeof(EditCurveViewModel));
 
         private readonly CurveOverviewViewModel _curveOverviewViewModel;
@@ -90,6 +96,7 @@ namespace _melnoTia.ViewModels
                 Minimum = advance ? IgnitionCurve.MinRPM : IgnitionCurve.MinVacuum,
                 Maximum = advance ? IgnitionCurve.MaxRPM : IgnitionCurve.MaxVacuum,
                 Unit = advance ? "RPM" : "kP",
+                RoundBy = advance ? RPMStep : -1,
                 IsEnabled = isEnabled
             };
             viewModel.UpdateText();
@@ -98,7 +105,7 @@ namespace _melnoTia.ViewModels
 
         public static DoubleEntryViewModel GetDegreesViewModel(IgnitionCurveType curveType, double degrees, bool isEnabled)
         {
-            var viewModel = new DoubleEntryViewModel { Value = degrees, Unit = "°", IsEnabled = isEnabled };
+            var viewModel = new DoubleEntryViewModel { Value = degrees, Unit = "°", RoundBy = DegreesStep, IsEnabled = isEnabled };
             viewModel.UpdateText();
             return viewModel;
         }
@@ -113,16 +120,22 @@ namespace _melnoTia.ViewModels
         }
 
         /// <summary>
-        /// The new point goes halfway between the last two points, so the curve keeps its end at
-        /// the highest X.
+        /// The new point goes halfway between the last two points, on the unit's steps, so the
+        /// curve keeps its end at the highest X.
         /// </summary>
         private void AddPoint()
         {
             var points = Curve.Points;
             var last = points.Count > 0 ? points[points.Count - 1] : new IgnitionCurvePoint { XValue = Curve.MaxXValue };
             var before = points.Count > 1 ? points[points.Count - 2] : new IgnitionCurvePoint();
-            Curve.InsertPoint((before.XValue + last.XValue) / 2, Math.Round((before.Degrees + last.Degrees) / 2, 1), false);
+            var xStep = CurveType == IgnitionCurveType.Advance ? RPMStep : 1;
+            Curve.InsertPoint((int)RoundTo((before.XValue + last.XValue) / 2, xStep), RoundTo((before.Degrees + last.Degrees) / 2, DegreesStep), false);
             CheckCurve();
+        }
+
+        private static double RoundTo(double value, double step)
+        {
+            return Math.Round(value / step, 0, MidpointRounding.AwayFromZero) * step;
         }
 
         private void DeletePoint(EditCurvePointViewModel point)

@@ -38,8 +38,6 @@ namespace _melnoTia.ViewModels
             var description = Timing.Description ?? new TunePlusDescription() { Author = app.Settings.LastAuthor };
             Timing.Description = description;
 
-            LoadData(description);
-            
             // A null File means a new curve. The file is created here with an empty name, so the
             // name box starts empty and Save stays disabled until a name is typed.
             if (curveFileViewModel.File == null)
@@ -57,6 +55,7 @@ namespace _melnoTia.ViewModels
                 IsNew = false;
             }
 
+            LoadData(description);
             File = curveFileViewModel.File;
             // The ".123" extension is hidden while editing and added back on save. For example,
             // "race.123" is edited as "race".

@@ -6,8 +6,8 @@ using Xamarin.Forms;
 namespace _123FormsControls.ViewModels
 {
 	/// <summary>
-	/// Decimal entry that accepts comma or point, stores input multiplied by DivideBy and checks
-	/// the range scaled by DivideBy.
+	/// Decimal entry that accepts comma or point, stores input multiplied by DivideBy and rounded
+	/// to a multiple of RoundBy, and checks the range scaled by DivideBy.
 	/// </summary>
 	public class DoubleEntryViewModel : EntryViewModel
 	{
@@ -68,9 +68,10 @@ namespace _123FormsControls.ViewModels
 
 			if (valid == true && Value != inputDouble) {
 
-				// Stored value is the input times DivideBy. Example: input "2,5" with DivideBy 10
-				// stores 25.
-				Value = inputDouble * DivideBy;
+				// Stored value is the input times DivideBy, rounded to RoundBy. Example: input "2,5"
+				// with DivideBy 10 stores 25; "9,5" with RoundBy 0.2 stores 9.6 (halves round away
+				// from zero).
+				Value = Math.Round(inputDouble * DivideBy / RoundBy, 0, MidpointRounding.AwayFromZero) * RoundBy;
 			}
 
 			if (valid == true)
