@@ -27,16 +27,6 @@ namespace Stubs
             }
         }
 
-        public static double Latitude
-        {
-            get { lock (Gate) { Advance(); return _latitude; } }
-        }
-
-        public static double Longitude
-        {
-            get { lock (Gate) { return _longitude; } }
-        }
-
         // Where the phone is now: latitude, longitude, speed.
         internal static Tuple<double, double, double> Read()
         {

@@ -1,7 +1,8 @@
 // Stand-in for the phone itself, outside any one Android API: the app's folders, and what the phone
 // shows besides the Forms pages (dialogs, the HUD overlay, toasts, the snackbar), the intents the
-// app starts, the sounds it plays, the screen-on flag and which way the screen is turned. Every change raises Changed and is written
-// as one line to Console.Out. Launch/Pause/Resume run the activity lifecycle as Android does.
+// app starts, the sounds it plays, the screen-on flag and which way the screen is turned. Every
+// change raises Changed and is written as one line to Console.Out. Launch/Pause run the activity
+// lifecycle as Android does.
 // The touch methods on PhoneDialog, PhoneOverlay and PhoneSnackbar run on the main thread, as a
 // touch does.
 using System;
@@ -148,16 +149,6 @@ namespace Stubs
             {
                 Report("[activity] paused");
                 Activity?.PerformPause();
-            });
-        }
-
-        // The user comes back to the app: OnResume.
-        public static void Resume()
-        {
-            MainLooper.Send(() =>
-            {
-                Report("[activity] resumed");
-                Activity?.PerformResume();
             });
         }
 

@@ -43,11 +43,6 @@ namespace Stubs
             }
         }
 
-        public static bool BluetoothOn
-        {
-            get { return BluetoothAdapter.DefaultAdapter.State == State.On; }
-        }
-
         // The user turns Bluetooth on or off in the phone's settings.
         public static void SetBluetooth(bool on)
         {

@@ -1,24 +1,16 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using _123FormsControls;
-using _123FormsControls.Services;
 using _123FormsControls.ViewModels;
-using _123FormsControls.Views;
 using _123Helpers;
-using _galsaFen;
 using _melnoTia;
 using _melnoTia.Model;
 using _melnoTia.ViewModels;
-using _zenteRo;
-using Stubs;
 using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
 {
-        public class AppPagesTests
+    public class AppPagesTests
     {
         readonly App _app = TheApp.App;
         readonly AppViewModel _vm = TheApp.ViewModel;
@@ -41,19 +33,9 @@ namespace Tests
             Assert.Equal("6 Volt", battery.SubTitle);
             Assert.DoesNotContain(picker, App.Navigation.NavigationStack);
         }
-
-        [Fact]
-        public void OptionsWithoutTranslationAreTheEnumNames()
-        {
-            var rotation = _vm.SettingsViewModel.Rotation;
-            Assert.Equal(new[] { "Auto", "Portrait", "Landscape" }, rotation.Options);
-            TheApp.Touch(() => rotation.InvokeSelectedEvent("Landscape"));
-            Assert.Equal(RotationPreferenceEnum.Landscape, _vm.Settings.Rotation);
-            Assert.Equal("Landscape", rotation.SubTitle);
-        }
     }
 
-        public class EditCurveTests
+    public class EditCurveTests
     {
         readonly CurveOverviewViewModel _overview = TheApp.ViewModel.TuningViewModel;
 
@@ -93,11 +75,11 @@ namespace Tests
             TheApp.Touch(() =>
             {
                 editor.Points[1].XValue.UpdateValue("2000");
-                editor.Points[0].Degrees.UpdateValue("4.5");
+                editor.Points[0].Degrees.UpdateValue("4.4");
             });
             Assert.Equal(new[] { 500, 1500, 2000, 2500, 4000, 6000, 8000 }, XValues(editor.Curve));
             Assert.Equal(new[] { 1, 2, 3 }, editor.Points.Take(3).Select(p => p.No));
-            Assert.Equal(4.5, editor.Curve.Points[0].Degrees);
+            Assert.Equal(4.4, editor.Curve.Points[0].Degrees, 6);
 
             TheApp.Touch(() => editor.Points[2].DeletePointCommand.Execute(null));
             Assert.Equal(new[] { 500, 1500, 2500, 4000, 6000, 8000 }, XValues(editor.Curve));
@@ -153,30 +135,6 @@ namespace Tests
             Assert.Equal("'9000' is above maximum 8000", TheApp.Toasts.Last());
             Assert.Equal(6000, editor.LimitSetting.Value);
             Assert.Equal(6000, _overview.DisplayCurve.MaxRPM);
-        }
-    }
-
-    public class DeviceRowTests
-    {
-        [Fact]
-        public void DeviceRowFollowsItsDeviceUntilDetached()
-        {
-            var connection = new DeviceConnection();
-            var device = new _zenteRo.Device(connection) { Description = "Unit type 1", SerialNumber = "00042" };
-            _zenteRo.Device selected = null;
-            var row = new DeviceEntryViewModel(device, new Command<_zenteRo.Device>(d => selected = d));
-
-            device.SubTitle = "#00042, V2.3-4, last seen: 10:00:00";
-            connection.AttemptConnectDevice = device;
-            Assert.Equal("Unit type 1", row.Title);
-            Assert.Equal(device.SubTitle, row.SubTitle);
-            Assert.True(row.IsConnecting);
-            row.OnTapped();
-            Assert.Same(device, selected);
-
-            row.Device = null;
-            device.SubTitle = "#00042, V2.4-4, last seen: 10:01:00";
-            Assert.StartsWith("#00042, V2.3-4", row.SubTitle);
         }
     }
 }

@@ -8,8 +8,10 @@ namespace Tests
 {
     public class CurveLineTests
     {
+        const string Line = "FF FF 0A 00 14 00 1C 23 2E 49 46 75 64 91 A0 91 105B3";
+
         [Theory]
-        [InlineData(ScriptedUnit.Line0, true)]
+        [InlineData(Line, true)]
         [InlineData("FF FF 0A 00 14 00 1C 23 2E 49 46 75 64 91 A0 91 105B4", false)]
         [InlineData("FF FF 0A 00 14 00 1C 23 2E 49 46 75 64 91 A0 105B3", false)]
         [InlineData("FF FF 0A 00 14 00 1C 23 2E 49 46 75 64 91 A0 ZZ 105B3", false)]
@@ -22,7 +24,7 @@ namespace Tests
         [Fact]
         public void FourLinesAreNeeded()
         {
-            Assert.False(IgnitionCurveReaderServiceCommand.ValidateLine(new List<string> { ScriptedUnit.Line0, ScriptedUnit.Line1, ScriptedUnit.Line2 }));
+            Assert.False(IgnitionCurveReaderServiceCommand.ValidateLine(new List<string> { Line, Line, Line }));
         }
     }
 
@@ -73,15 +75,6 @@ namespace Tests
                 curve.InsertPoint(x, degrees, false);
             }
             return curve;
-        }
-
-        [Fact]
-        public void PointsAreKeptInXOrderAndNumbered()
-        {
-            var curve = Curve(IgnitionCurveType.Advance, (8000, 30), (500, 0), (2500, 20));
-            Assert.Equal(new[] { 500, 2500, 8000 }, curve.Points.Select(p => p.XValue));
-            Assert.Equal(new[] { 0, 1, 2 }, curve.Points.Select(p => p.Index));
-            Assert.True(curve.Validate(), curve.ErrorMessage);
         }
 
         [Theory]

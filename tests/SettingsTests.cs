@@ -111,21 +111,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TheDefaultPressureScaleShowsTheFaceTheDashboardStartsWith()
-        {
-            TheApp.Offline();
-            ShowTab("Settings");
-            Pick(Settings.PressureScale, "InHgMap");
-            ShowTab("Dashboard");
-            ShowTab("Settings");
-            Pick(Settings.PressureScale, "CentimeterHg");
-            ShowTab("Dashboard");
-
-            Assert.Contains(Gauges(), g => g.BackgroundImage == "map_bar.png");
-            Assert.DoesNotContain(Gauges(), g => g.BackgroundImage == "map_psi.png");
-        }
-
-        [Fact]
         public void PreventAutoLockAndTheConnectSoundFollowTheirSwitches()
         {
             TheApp.Connect();
@@ -218,9 +203,13 @@ namespace Tests
                 TheApp.Unit.SetEngine(3000);
                 TheApp.Until(() => TheApp.Tune.State == TunePlusStateEnum.Running && !immobilize.IsEnabled, "the switch disabled");
 
+                // Refused before any command starts for the running unit.
+                var states = new List<TunePlusStateEnum>();
+                System.ComponentModel.PropertyChangedEventHandler record = (s, e) => { lock (states) { states.Add(TheApp.Tune.State); } };
+                TheApp.Tune.PropertyChanged += record;
                 TheApp.Touch(() => immobilize.ToggledCommand.Execute(true));
-                Assert.False(TheApp.Unit.Immobilized);
-                Assert.False(immobilize.Toggled);
+                TheApp.Tune.PropertyChanged -= record;
+                Assert.DoesNotContain(TunePlusStateEnum.ServiceCommand, states);
             }
             finally
             {

@@ -46,10 +46,8 @@ namespace Tests
                     lines.Add(line);
                 }
             };
-            Activity = Phone.Launch<MainActivity>();
+            Phone.Launch<MainActivity>();
         }
-
-        public static MainActivity Activity { get; }
 
         public static void Start()
         {

@@ -6,6 +6,7 @@ using _123FormsControls;
 using _123FormsControls.ViewModels;
 using _123Helpers;
 using _melnoTia.ViewModels;
+using Plugin.CurrentActivity;
 using Xamarin.Forms;
 using Device = _zenteRo.Device;
 

@@ -255,7 +255,6 @@ namespace Android.App
     {
         internal const int Positive = -1;
         internal const int Negative = -2;
-        internal const int Neutral = -3;
 
         internal DialogButton(int which, string text, EventHandler<DialogClickEventArgs> handler)
         {

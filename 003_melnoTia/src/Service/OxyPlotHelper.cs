@@ -3,6 +3,8 @@ using OxyPlot.Axes;
 using _melnoTia.Model;
 using OxyPlot.Series;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using OxyPlot.Xamarin.Forms.Platform.Android;
 
 namespace _melnoTia.Service
 {

@@ -1,4 +1,5 @@
 using _123FormsControls;
+using _123FormsControls.Helpers;
 using _123FormsControls.Views;
 using _123Helpers;
 using _melnoTia.Model;
