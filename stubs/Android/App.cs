@@ -1,8 +1,9 @@
 // Stand-in for Android.App (Mono.Android): the application context and main-thread
 // SynchronizationContext, the Activity with its window and the lifecycle calls Stubs.Phone makes,
 // activity results (the system's "turn on Bluetooth" request is answered by the user through a
-// dialog), the orientation it asks for (the screen turns to it), the intent an activity was started or handed with, the Activity and IntentFilter
-// attributes that declare it, and dialogs, which show on Stubs.Phone.
+// dialog), the orientation it asks for (the screen turns to it), the intent an activity was
+// started or handed with, the Activity and IntentFilter attributes that declare it, and dialogs,
+// which show on Stubs.Phone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
