@@ -31,19 +31,6 @@ namespace Tests
         DashboardViewModel Dashboard => _vm.DashboardViewModel;
 
         /// <summary>
-        /// Brings the tab to the front, as a tap on it does, over any page another test left open;
-        /// the pages appear and disappear.
-        /// </summary>
-        static void ShowTab(string title)
-        {
-            TheApp.Touch(() =>
-            {
-                App.Navigation.PopToRootAsync(false);
-                App.Main.CurrentPage = App.Main.Children.Single(p => p.Title == title);
-            });
-        }
-
-        /// <summary>
         /// A text picked from an option row's list.
         /// </summary>
         static void Pick<T>(EnumListOptionEntryViewModel<T> row, string option) where T : struct
@@ -87,11 +74,11 @@ namespace Tests
         public void PickedScaleShowsOnTheDashboardAndIsKeptAcrossARestart()
         {
             TheApp.Offline();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             Pick(Settings.PressureScale, "InHgMap");
             Pick(Settings.ClockScale, "12-Hour");
             Pick(Settings.Rotation, "Landscape");
-            ShowTab("Dashboard");
+            TheApp.ShowTab("Dashboard");
 
             Assert.Equal(PressureScaleEnum.InHgMap, Dashboard.PressureScale);
             Assert.Contains(Gauges(), g => g.BackgroundImage == "map_psi.png");
@@ -114,7 +101,7 @@ namespace Tests
         public void PreventAutoLockAndTheConnectSoundFollowTheirSwitches()
         {
             TheApp.Connect();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             TheApp.Touch(() =>
             {
                 Settings.PreventAutoLock.ToggledCommand.Execute(false);
@@ -145,7 +132,7 @@ namespace Tests
         public void PinChangeRefusesAShortPinThenStoresTheNewOne()
         {
             TheApp.Connect();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             ChangePin("123", "123");
             TheApp.Dialog("PIN must be 4 numbers").Press("OK");
             Assert.Equal("1234", TheApp.Unit.PIN);
@@ -170,7 +157,7 @@ namespace Tests
         public void PinEntriesThatDifferOrHoldALetterAreRefused(string pin, string repeat, string refusal)
         {
             TheApp.Connect();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             ChangePin(pin, repeat);
             TheApp.Dialog(refusal).Press("OK");
             Assert.Equal("1234", TheApp.Unit.PIN);
@@ -180,7 +167,7 @@ namespace Tests
         public void ImmobilizeAndReleaseReachTheUnitAndTheSwitch()
         {
             TheApp.Connect();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             var immobilize = Settings.Immobilize;
             var toasts = TheApp.Toasts.Count(t => t == "Immobilize ON");
 
@@ -196,7 +183,7 @@ namespace Tests
         public void ImmobilizeIsRefusedWhileTheEngineRuns()
         {
             TheApp.Connect();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             var immobilize = Settings.Immobilize;
             try
             {
@@ -221,7 +208,7 @@ namespace Tests
         public void GpsSpeedReachesTheDashboardsSpeedometer()
         {
             TheApp.Connect();
-            ShowTab("Dashboard");
+            TheApp.ShowTab("Dashboard");
             try
             {
                 Pick(Settings.SpeedScale, "MPH");
@@ -238,16 +225,16 @@ namespace Tests
         public void SpeedReachedWhileTheDashboardIsHiddenShowsWhenItAppears()
         {
             TheApp.Connect();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             Pick(Settings.SpeedScale, "KPH");
-            ShowTab("Dashboard");
-            ShowTab("Settings");
+            TheApp.ShowTab("Dashboard");
+            TheApp.ShowTab("Settings");
             try
             {
                 Pick(Settings.SpeedScale, "MPH");
                 Gps.Speed = 20;
                 TheApp.Until(() => TheApp.Tune.Speed == 44, "44 mph from the GPS");
-                ShowTab("Dashboard");
+                TheApp.ShowTab("Dashboard");
                 Assert.Equal(44, Speedometer().Value);
                 Assert.True(Speedometer().IsConnected);
             }
@@ -261,9 +248,9 @@ namespace Tests
         public void RealTimeScaleStopsTheGpsAndHidesTheSpeed()
         {
             TheApp.Connect();
-            ShowTab("Settings");
+            TheApp.ShowTab("Settings");
             Pick(Settings.SpeedScale, "RealTime");
-            ShowTab("Dashboard");
+            TheApp.ShowTab("Dashboard");
 
             Assert.False(Dashboard.ShowSpeed);
             Assert.False(DependencyService.Get<ILocationService>().IsListening);
