@@ -1,7 +1,8 @@
 // Stand-in for the air around the phone's Bluetooth LE radio: the peripherals in range (a
 // registry; the phone's start puts the unit stand-in there), the Bluetooth switch, and the links
-// a connected GATT client holds to a peripheral. A peripheral derives from Peripheral, lists its GATT table in
-// Services and answers reads, writes and descriptor writes; it notifies through its GattLink.
+// a connected GATT client holds to a peripheral. A peripheral derives from Peripheral, lists its
+// GATT table in Services and answers reads, writes and descriptor writes; it notifies through its
+// GattLink.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
