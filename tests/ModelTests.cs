@@ -63,6 +63,24 @@ namespace Tests
             tune.ProcessData(Packet("014"));
             Assert.Equal(1000, tune.RPM);
         }
+
+        [Fact]
+        public void SpeedReportedFromTwoThreadsAtOnceKeepsItsRunningMean()
+        {
+            // The location watchdog reports 0 on a pool thread while fixes arrive on the main one.
+            var tune = new TunePlus();
+            var watchdog = System.Threading.Tasks.Task.Run(() => { for (int i = 0; i < 200000; i++) tune.ProcessRawSpeed(0, 0); });
+            for (int i = 0; i < 200000; i++)
+            {
+                tune.ProcessRawSpeed(20, 0);
+            }
+            watchdog.Wait();
+            for (int i = 0; i < 3; i++)
+            {
+                tune.ProcessRawSpeed(20, 0);
+            }
+            Assert.Equal(72, tune.Speed);
+        }
     }
 
     public class CurveTests

@@ -564,7 +564,12 @@ namespace _melnoTia.Model
             // convert to mph on the phones
             double finalRate = SpeedScale == SpeedScaleEnum.MPH ? kph * 0.621371192 : kph;
             _lastRawSpeed = finalRate; // last raw comparison must be on the same scale
-            Speed = ComputeAverage(finalRate);
+            // The location watchdog reports from a thread-pool thread while fixes arrive on the
+            // main thread, so the running mean is updated by one caller at a time.
+            lock (_speedSamples)
+            {
+                Speed = ComputeAverage(finalRate);
+            }
         }
 
         /// <summary>
