@@ -129,13 +129,8 @@ namespace _melnoTia.ViewModels
             var last = points.Count > 0 ? points[points.Count - 1] : new IgnitionCurvePoint { XValue = Curve.MaxXValue };
             var before = points.Count > 1 ? points[points.Count - 2] : new IgnitionCurvePoint();
             var xStep = CurveType == IgnitionCurveType.Advance ? RPMStep : 1;
-            Curve.InsertPoint((int)RoundTo((before.XValue + last.XValue) / 2, xStep), RoundTo((before.Degrees + last.Degrees) / 2, DegreesStep), false);
+            Curve.InsertPoint((int)DoubleEntryViewModel.RoundTo((before.XValue + last.XValue) / 2, xStep), DoubleEntryViewModel.RoundTo((before.Degrees + last.Degrees) / 2, DegreesStep), false);
             CheckCurve();
-        }
-
-        private static double RoundTo(double value, double step)
-        {
-            return Math.Round(value / step, 0, MidpointRounding.AwayFromZero) * step;
         }
 
         private void DeletePoint(EditCurvePointViewModel point)

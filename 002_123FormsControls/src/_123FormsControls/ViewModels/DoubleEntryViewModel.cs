@@ -27,6 +27,14 @@ namespace _123FormsControls.ViewModels
 			UpdateText();
 		}
 
+		/// <summary>
+		/// The multiple of step nearest to value; halves round away from zero.
+		/// </summary>
+		public static double RoundTo(double value, double step)
+		{
+			return Math.Round(value / step, 0, MidpointRounding.AwayFromZero) * step;
+		}
+
 		public override string PlaceHolder
 		{
 			get
@@ -71,7 +79,7 @@ namespace _123FormsControls.ViewModels
 				// Stored value is the input times DivideBy, rounded to RoundBy. Example: input "2,5"
 				// with DivideBy 10 stores 25; "9,5" with RoundBy 0.2 stores 9.6 (halves round away
 				// from zero).
-				Value = Math.Round(inputDouble * DivideBy / RoundBy, 0, MidpointRounding.AwayFromZero) * RoundBy;
+				Value = RoundTo(inputDouble * DivideBy, RoundBy);
 			}
 
 			if (valid == true)
