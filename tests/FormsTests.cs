@@ -127,14 +127,16 @@ namespace Tests
         public void LimitOutsideItsRangeIsRefused()
         {
             var editor = OpenAdvanceCurve();
+            TheApp.Touch(() => editor.LimitSetting.UpdateValue("5520"));
+            Assert.Equal("5500", editor.LimitSetting.Text);
             TheApp.Touch(() =>
             {
                 editor.LimitSetting.UpdateValue("9000");
                 editor.SaveCommand.Execute(null);
             });
             Assert.Equal("'9000' is above maximum 8000", TheApp.Toasts.Last());
-            Assert.Equal(6000, editor.LimitSetting.Value);
-            Assert.Equal(6000, _overview.DisplayCurve.MaxRPM);
+            Assert.Equal(5500, editor.LimitSetting.Value);
+            Assert.Equal(5500, _overview.DisplayCurve.MaxRPM);
         }
     }
 }

@@ -44,8 +44,8 @@ namespace _melnoTia.ViewModels
             // The advance curve's limit is the maximum RPM, the vacuum curve's the RPM where
             // vacuum advance starts.
             LimitSetting = curveType == IgnitionCurveType.Advance
-                ? new IntegerEntryViewModel { Title = "RPM limit", Value = _timing.MaxRPM, Minimum = IgnitionTiming.MinLimitRPM, Maximum = IgnitionTiming.MaxLimitRPM }
-                : new IntegerEntryViewModel { Title = "Starts @ RPM", Value = _timing.StartVacuumRPM, Minimum = IgnitionTiming.MinRPMStartVacuum, Maximum = IgnitionTiming.MaxRPMStartVacuum };
+                ? new IntegerEntryViewModel { Title = "RPM limit", Value = _timing.MaxRPM, Minimum = IgnitionTiming.MinLimitRPM, Maximum = IgnitionTiming.MaxLimitRPM, RoundBy = RPMStep }
+                : new IntegerEntryViewModel { Title = "Starts @ RPM", Value = _timing.StartVacuumRPM, Minimum = IgnitionTiming.MinRPMStartVacuum, Maximum = IgnitionTiming.MaxRPMStartVacuum, RoundBy = RPMStep };
             LimitSetting.Unit = "RPM";
             LimitSetting.UpdateText();
             LimitSetting.ValueEditedEvent += OnLimitEdited;
