@@ -142,5 +142,24 @@ namespace Tests
             Assert.False(read.IsDescriptionDifferent(timing));
             Assert.Null(new TunePlusFileImportExport().FromXml("<Tune><IgnitionCurves /></Tune>"));
         }
+
+        [Fact]
+        public void EditingACopysDescriptionLeavesTheOriginal()
+        {
+            var description = new TunePlusDescription { Author = "A" };
+            var timing = new IgnitionTiming(1, Curve(IgnitionCurveType.Advance), Curve(IgnitionCurveType.Vacuum)) { Description = description };
+            timing.Copy().Description.Author = "B";
+            Assert.Same(description, timing.Description);
+            Assert.Equal("A", description.Author);
+        }
+    }
+
+    public class InjectionCurveTests
+    {
+        [Fact]
+        public void AnEmptyMapPrints()
+        {
+            new InjectionCurve(1).PrintCurve();
+        }
     }
 }

@@ -75,7 +75,7 @@ namespace _melnoTia.Model
         public IgnitionTiming Copy()
         {
             var copy = (IgnitionTiming)this.MemberwiseClone();
-            this.Description = this.Description?.Copy();
+            copy.Description = this.Description?.Copy();
             copy.AdvanceCurve = this.AdvanceCurve.Copy();
             copy.VacuumCurve = this.VacuumCurve.Copy();
             return copy;

@@ -277,11 +277,11 @@ namespace _melnoTia.ViewModels
 			// the same reason, IsDifferent against the source still detects unwritten changes.
 			DisplayCurve = timing?.Copy();
 
-			// A curve read from the unit may carry no description. In that case it takes the
-			// description of the matched file so the file details stay visible.
+			// A curve read from the unit may carry no description. In that case it takes a copy of
+			// the description of the matched file so the file details stay visible.
 			if (DisplayCurve != null && DisplayCurve.Description == null && CurveFileViewModel.File != null && CurveFileViewModel.File.IgnitionTiming.Description != null)
 			{
-				DisplayCurve.Description = CurveFileViewModel.File.IgnitionTiming.Description;
+				DisplayCurve.Description = CurveFileViewModel.File.IgnitionTiming.Description.Copy();
 			}
 
 			RaiseExecuteChanged();
@@ -623,7 +623,7 @@ namespace _melnoTia.ViewModels
 			// after the write is confirmed. Cancelling the overwrite therefore leaves the current
 			// file state untouched.
 			fileVm.File.IgnitionTiming = DisplayCurve.Copy();
-			fileVm.LoadDescription(DisplayCurve.Description);
+			fileVm.LoadDescription(fileVm.File.IgnitionTiming.Description);
 
 			var fileService = DependencyService.Get<ITuneFileService>();
 			var exists = fileService.Exists(fileVm.File);
