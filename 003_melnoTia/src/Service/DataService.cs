@@ -310,9 +310,9 @@ namespace _melnoTia.Service
         /// </summary>
         private Task<Tuple<bool, Exception>> RunCommand2(TuneServiceCommand command)
         {
-            // Each call replaces the shared completion source, so starting a second command before
-            // the first ends leaves the first task unanswered.
-            _tcs2 = new TaskCompletionSource<Tuple<bool, Exception>>();
+            // Each call gets its own completion source, so a command started before the last one
+            // ends answers only its own task.
+            var tcs = _tcs2 = new TaskCompletionSource<Tuple<bool, Exception>>();
             _tune.State = TunePlusStateEnum.ServiceCommand;
             _currentCommand = command;
             // The state set above stays ServiceCommand after completion; only live data or
@@ -321,10 +321,10 @@ namespace _melnoTia.Service
             {
                 _currentCommand = null;
                 // Completes with (true, null) on success or (false, exception) on failure.
-                _tcs2.TrySetResult(new Tuple<bool, Exception>(e == null, e));
+                tcs.TrySetResult(new Tuple<bool, Exception>(e == null, e));
             });
 
-            return _tcs2.Task;
+            return tcs.Task;
         }
 
         /// <summary>

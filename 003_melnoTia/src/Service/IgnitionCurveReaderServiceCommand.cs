@@ -104,10 +104,9 @@ namespace _melnoTia.Service
             else
             {
                 _currentIgnitionTiming = _ignitionTimingDefinitions[IgnitionTiming.Count].Copy();
-                // The line number is still from the last read here, then reset; on the first call
-                // this gives "10@".
-                var command = $"{_currentIgnitionTiming.No}{_readCurveLineNr}@";
+                // Each timing is read from its line 0, so curve 1 starts with "10@".
                 _readCurveLineNr = 0;
+                var command = $"{_currentIgnitionTiming.No}{_readCurveLineNr}@";
                 _dataLines = new List<string>();
 
                 WriteCommand(command);
@@ -145,7 +144,10 @@ namespace _melnoTia.Service
                 return;
             }
 
-            IgnitionTiming.Add(ParseIgnitionTiming(_currentIgnitionTiming, _dataLines));
+            var timing = ParseIgnitionTiming(_currentIgnitionTiming, _dataLines);
+            if (timing == null)
+                return;
+            IgnitionTiming.Add(timing);
             StartReadNextTiming();
         }
 
@@ -156,18 +158,18 @@ namespace _melnoTia.Service
         /// <param name="lines">A list of 4 lines of data</param>
         internal IgnitionTiming ParseIgnitionTiming(IgnitionTiming ignitionTiming, List<string> lines)
         {
-            // Failures report through the callback but still return the timing, which may be only
-            // partly filled.
+            // Failures end the command through OnFailure and return null, so a timing that is
+            // only partly filled is never stored.
             if (lines.Count != 4)
             {
-                _callback(new Exception("Not enough lines"));
-                return ignitionTiming;
+                OnFailure("Not enough lines");
+                return null;
             }     
 
             if (!ValidateLine(lines))
             {
-                _callback(new Exception("No valid data received to parse curve"));
-                return ignitionTiming;
+                OnFailure("No valid data received to parse curve");
+                return null;
             }
             try
             {
@@ -181,7 +183,8 @@ namespace _melnoTia.Service
             }
             catch (Exception e)
             {
-                _callback(new Exception("Error parsing lines: "  + e.Message));
+                OnFailure("Error parsing lines: "  + e.Message);
+                return null;
             }
             return ignitionTiming;
         }

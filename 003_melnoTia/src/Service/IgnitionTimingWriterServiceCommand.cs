@@ -48,11 +48,12 @@ namespace _melnoTia.Service
             _writeIndex = 0;
             _writePointIndex = 0;
 
-            // On validation failure, OnFailure is called but execution continues to the writes
-            // below.
+            // On validation failure the callback gets the failure and nothing is written.
             if (!_newTiming.Validate())
             {
+                _callback = callback;
                 this.OnFailure("Invalid curve");
+                return;
             }
 
             string commandText = GetNextCommand();

@@ -203,9 +203,9 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.PowerUpRevolutions:
                     if (_storeCurve.PowerupRevolutions != _originalCurve.PowerupRevolutions)
                     {
-                        // PowerupRevolutions is written to both D3 and D4 with the same full
-                        // value, while parsing reads it as two concatenated bytes.
-                        var hex = (_storeCurve.PowerupRevolutions).ToString("X2");
+                        // PowerupRevolutions is two bytes, high at D3 and low at D4, as parsing
+                        // reads them: 300 is written as "01" and "2C".
+                        var hex = (_storeCurve.PowerupRevolutions >> 8).ToString("X2");
                         WriteCommand(_powerupRevolutions1Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -213,7 +213,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.PowerUpRevolutions2:
                     if (_storeCurve.PowerupRevolutions != _originalCurve.PowerupRevolutions)
                     {
-                        var hex = (_storeCurve.PowerupRevolutions).ToString("X2");
+                        var hex = (_storeCurve.PowerupRevolutions & 0xFF).ToString("X2");
                         WriteCommand(_powerupRevolutions2Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -269,8 +269,8 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.InjectorDeadTime0_12:
                     if (!(Math.Abs(_storeCurve.InjectorDeadTime0_12 - _originalCurve.InjectorDeadTime0_12) < 0.01))
                     {
-                        // Dead times are stored in hundredths: 0.85 becomes 85, hex "55".
-                        var hex = ((int) (_storeCurve.InjectorDeadTime0_12*100)).ToString("X2");
+                        // Dead times are stored in hundredths, rounded: 0.85 becomes 85, hex "55".
+                        var hex = ((int) Math.Round(_storeCurve.InjectorDeadTime0_12*100)).ToString("X2");
                         WriteCommand(_injectorDeadTime0_12Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -278,7 +278,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.InjectorDeadTime12_14:
                     if (!(Math.Abs(_storeCurve.InjectorDeadTime12_14 - _originalCurve.InjectorDeadTime12_14) < 0.01))
                     {
-                        var hex = ((int)(_storeCurve.InjectorDeadTime12_14 * 100)).ToString("X2");
+                        var hex = ((int)Math.Round(_storeCurve.InjectorDeadTime12_14 * 100)).ToString("X2");
                         WriteCommand(_injectorDeadTime12_14Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -286,7 +286,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.InjectorDeadTime14Plus:
                     if (!(Math.Abs(_storeCurve.InjectorDeadTime14Plus - _originalCurve.InjectorDeadTime14Plus) < 0.01))
                     {
-                        var hex = ((int)(_storeCurve.InjectorDeadTime14Plus * 100)).ToString("X2");
+                        var hex = ((int)Math.Round(_storeCurve.InjectorDeadTime14Plus * 100)).ToString("X2");
                         WriteCommand(_injectorDeadTime14PlusAddress, _storeCurve.Nr, hex);
                         return;
                     }
@@ -294,8 +294,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentTimeMin20:
                     if (!(Math.Abs(_storeCurve.ColdEnrichmentTimeMinus20 - _originalCurve.ColdEnrichmentTimeMinus20) < 0.1))
                     {
-                        // Cold enrichment times are sent in tenths here but parsed in hundredths
-                        // in ParseFLine.
+                        // Cold enrichment times are sent in tenths, as ParseFLine reads them.
                         var hex = ((int)(_storeCurve.ColdEnrichmentTimeMinus20 * 10)).ToString("X2");
                         WriteCommand(_coldEnrichmentTimeMinus20Address, _storeCurve.Nr, hex);
                         return;
@@ -425,7 +424,7 @@ namespace _melnoTia.Service
 			if (!closedLoopChanged)
 				_closedLoopPointWritten = true;
 			
-			if (timePointChanged) 
+			if (!_injectionTimePointWritten) 
 			{
 				// Time is sent in tenths: 3.2 becomes 32, hex "20".
 				var hex = ((int)(changedPoint.Time * 10)).ToString("X2");
@@ -679,6 +678,7 @@ namespace _melnoTia.Service
 		public static void ParseELine(string line, InjectionCurve curve)
 		{
 			var items = line.Split(' ');
+			curve.NrCylinders = int.Parse(items[2], System.Globalization.NumberStyles.HexNumber);
 			curve.InjectionMode = (EInjectionMode) int.Parse(items[3], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationVacuumChangeTreshold = int.Parse(items[4], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationVacuumLimit = int.Parse(items[5], System.Globalization.NumberStyles.HexNumber);
@@ -693,19 +693,19 @@ namespace _melnoTia.Service
 			curve.InjectorDeadTime12_14 = int.Parse(items[2], System.Globalization.NumberStyles.HexNumber)/100.0;
 			curve.InjectorDeadTime14Plus = int.Parse(items[3], System.Globalization.NumberStyles.HexNumber)/100.0;
 			
-			curve.ColdEnrichmentTimeMinus20 = int.Parse(items[4], System.Globalization.NumberStyles.HexNumber)/100.0;
+			curve.ColdEnrichmentTimeMinus20 = int.Parse(items[4], System.Globalization.NumberStyles.HexNumber)/10.0;
 			curve.ColdEnrichmentPercentageMinus20 = int.Parse(items[5], System.Globalization.NumberStyles.HexNumber);
 			
-			curve.ColdEnrichmentTime0 = int.Parse(items[6], System.Globalization.NumberStyles.HexNumber)/100.0;
+			curve.ColdEnrichmentTime0 = int.Parse(items[6], System.Globalization.NumberStyles.HexNumber)/10.0;
 			curve.ColdEnrichmentPercentage0 = int.Parse(items[7], System.Globalization.NumberStyles.HexNumber);
 			
-			curve.ColdEnrichmentTime20 = int.Parse(items[8], System.Globalization.NumberStyles.HexNumber)/100.0;
+			curve.ColdEnrichmentTime20 = int.Parse(items[8], System.Globalization.NumberStyles.HexNumber)/10.0;
 			curve.ColdEnrichmentPercentage20 = int.Parse(items[9], System.Globalization.NumberStyles.HexNumber);
 			
-			curve.ColdEnrichmentTime40 = int.Parse(items[10], System.Globalization.NumberStyles.HexNumber)/100.0;
+			curve.ColdEnrichmentTime40 = int.Parse(items[10], System.Globalization.NumberStyles.HexNumber)/10.0;
 			curve.ColdEnrichmentPercentage40 = int.Parse(items[_curveOffsetMatrix], System.Globalization.NumberStyles.HexNumber);
 			
-			curve.ColdEnrichmentTime60 = int.Parse(items[12], System.Globalization.NumberStyles.HexNumber)/100.0;
+			curve.ColdEnrichmentTime60 = int.Parse(items[12], System.Globalization.NumberStyles.HexNumber)/10.0;
 			curve.ColdEnrichmentPercentage60 = int.Parse(items[13], System.Globalization.NumberStyles.HexNumber);			
 		}
 
@@ -750,11 +750,14 @@ namespace _melnoTia.Service
 			var check = 0; 
 			for (var i = 0; i < items.Length - 1; i++) 
 			{
-				var value = int.Parse(items[i], System.Globalization.NumberStyles.HexNumber);
+				if (!int.TryParse(items[i], System.Globalization.NumberStyles.HexNumber, null, out var value))
+					return false;
 				check += value;
 			}
 			
-			var checkSum = int.Parse(items[items.Length - 1].Substring(1), System.Globalization.NumberStyles.HexNumber);
+			var checkText = items[items.Length - 1];
+			if (checkText.Length < 2 || !int.TryParse(checkText.Substring(1), System.Globalization.NumberStyles.HexNumber, null, out var checkSum))
+				return false;
 			
 			return check == checkSum;
 		}
