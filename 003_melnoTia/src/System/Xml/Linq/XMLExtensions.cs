@@ -78,10 +78,10 @@ namespace System.Xml.Linq
             if (pValue is Decimal)
                 lvAdd = ((Decimal)pValue).ToString(CultureInfo.InvariantCulture);
 
-            // Invariant DateTime text is "MM/dd/yyyy HH:mm:ss" with no Kind, so milliseconds and
-            // offset are lost when read back.
+            // The round-trip "o" form keeps fractions of a second and the Kind, which
+            // DateTimeValue reads back.
             if (pValue is DateTime)
-                lvAdd = ((DateTime)pValue).ToString(CultureInfo.InvariantCulture);
+                lvAdd = ((DateTime)pValue).ToString("o", CultureInfo.InvariantCulture);
 
             if (pValue is bool)
                 lvAdd = ((bool)pValue).ToString();
