@@ -488,6 +488,11 @@ namespace _melnoTia.Model
             ShiftIndicator = false;
             IsLambda = false;
             _lastRawSpeed = 0;
+            lock (_speedSamples)
+            {
+                _speedSamples.Clear();
+                _totalSpeed = 0;
+            }
             Speed = 0;
         }
 
@@ -547,7 +552,7 @@ namespace _melnoTia.Model
         /// </summary>
         public void ProcessRawSpeed(double rawSpeedMetersSecond, double minDelta = 0.3)
         {
-            double kph = _lastRawSpeed;
+            double kph = Math.Round(_lastRawSpeed * 3.6f, 1);
             if (Math.Abs(minDelta) < 0.01 || Math.Abs(_lastRawSpeed - rawSpeedMetersSecond) > 0.3)
             {
                 // For example, 10 m/s * 3.6 gives 36.0 kph.
@@ -563,7 +568,7 @@ namespace _melnoTia.Model
 
             // convert to mph on the phones
             double finalRate = SpeedScale == SpeedScaleEnum.MPH ? kph * 0.621371192 : kph;
-            _lastRawSpeed = finalRate; // last raw comparison must be on the same scale
+            _lastRawSpeed = rawSpeedMetersSecond; // compared in m/s, the input's scale
             // The location watchdog reports from a thread-pool thread while fixes arrive on the
             // main thread, so the running mean is updated by one caller at a time.
             lock (_speedSamples)
