@@ -28,7 +28,14 @@ namespace _123FormsControls
 		{
 			while (true)
 			{
-				waiting.Set();
+				lock (queue)
+				{
+					// Set only with nothing queued, so Flush returns once every queued write has run.
+					if (queue.Count == 0)
+					{
+						waiting.Set();
+					}
+				}
 				// Index 1 is terminate; when both are signalled WaitAny returns the lower index,
 				// so pending work runs first.
 				int i = WaitHandle.WaitAny(new WaitHandle[] { hasNewItems, terminate });
@@ -68,6 +75,7 @@ namespace _123FormsControls
 					(
 						() => AsyncLogMessage(file, row)
 					);
+				waiting.Reset();
 			}
 			hasNewItems.Set();
 		}
@@ -91,7 +99,7 @@ namespace _123FormsControls
 		//of the logging code slowing your app down.
 		public void Flush()
 		{
-			// Only waits until the worker reaches its wait point.
+			// Waits until the worker has run every write queued so far.
 			waiting.WaitOne();
 		}
 
