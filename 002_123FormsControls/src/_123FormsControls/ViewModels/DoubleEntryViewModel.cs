@@ -24,7 +24,7 @@ namespace _123FormsControls.ViewModels
 
 		public DoubleEntryViewModel(string text) : this()
 		{					
-			UpdateText();
+			Text = text;
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace _123FormsControls.ViewModels
 
 		public void UpdateText()
 		{			
-			Text = Value.ToString(FormatString);
+			Text = (Value / DivideBy).ToString(FormatString);
 		}
 
 		public override void UpdateValue(string input)
@@ -74,7 +74,7 @@ namespace _123FormsControls.ViewModels
 
 			var valid = Double.TryParse (inputSanitized, NumberStyles.Number, CultureInfo.InvariantCulture, out inputDouble);
 
-			if (valid == true && Value != inputDouble) {
+			if (valid == true && Value != inputDouble * DivideBy) {
 
 				// Stored value is the input times DivideBy, rounded to RoundBy. Example: input "2,5"
 				// with DivideBy 10 stores 25; "9,5" with RoundBy 0.2 stores 9.6 (halves round away
@@ -88,11 +88,11 @@ namespace _123FormsControls.ViewModels
 				// DivideBy.
 				if (inputDouble < (Minimum / DivideBy))
 				{
-					Error = "'" + inputDouble.ToString (FormatString) + "' is below minimum " + Minimum.ToString (FormatString);
+					Error = "'" + inputDouble.ToString (FormatString) + "' is below minimum " + (Minimum / DivideBy).ToString (FormatString);
 				}
 				else if (inputDouble > (Maximum / DivideBy))
 				{
-					Error = "'" + inputDouble.ToString (FormatString) + "' is above maximum " + Maximum.ToString (FormatString);
+					Error = "'" + inputDouble.ToString (FormatString) + "' is above maximum " + (Maximum / DivideBy).ToString (FormatString);
 				}
 				else
 				{

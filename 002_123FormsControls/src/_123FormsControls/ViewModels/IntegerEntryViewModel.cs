@@ -24,7 +24,7 @@ namespace _123FormsControls.ViewModels
 
 		public IntegerEntryViewModel(string text) : this()
 		{					
-			UpdateText();
+			Text = text;
 		}
 
 		public override string PlaceHolder
@@ -116,15 +116,15 @@ namespace _123FormsControls.ViewModels
 
 			if (valid == true)
 			{
-				// The range check uses the parsed number before rounding, while the message prints
-				// the unscaled limit.
+				// The range check uses the parsed number before rounding, and the message prints
+				// the limit divided by DivideBy.
 				if (valueInt < (Minimum / DivideBy))
 				{
-					Error = "'" + valueInt.ToString(FormatString) + "' is below minimum " + Minimum.ToString(FormatString);
+					Error = "'" + valueInt.ToString(FormatString) + "' is below minimum " + (Minimum / DivideBy).ToString(FormatString);
 				}
 				else if (valueInt > (Maximum / DivideBy))
 				{
-					Error = "'" + valueInt.ToString(FormatString) + "' is above maximum " + Maximum.ToString(FormatString);
+					Error = "'" + valueInt.ToString(FormatString) + "' is above maximum " + (Maximum / DivideBy).ToString(FormatString);
 				}
 				else
 				{
