@@ -101,9 +101,9 @@ namespace _123FormsControls.Views
 			var isNumeric = double.TryParse (inputCulture, NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value);
 
 			if (isNumeric) {
-				// The parsed value is compared before scaling. The stored value is updated even
+				// The parsed value is compared after scaling. The stored value is updated even
 				// when it is out of range, and the range check only sets Error.
-				if (Value != value) {
+				if (Value != value * DivideBy) {
 					Value = value * DivideBy;
 				}
 			}

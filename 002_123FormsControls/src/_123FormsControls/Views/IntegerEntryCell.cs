@@ -7,8 +7,8 @@ using _123Helpers;
 namespace _123FormsControls.Views
 {
 	/// <summary>
-	/// Whole-number entry cell. Value holds the number as entered. Only the display and the range
-	/// limits are divided by DivideBy.
+	/// Whole-number entry cell. Value holds the number as entered multiplied by DivideBy; the
+	/// display and the range limits are divided by DivideBy.
 	/// </summary>
 	public class IntegerEntryCell : DefaultEntryCell
     {
@@ -94,8 +94,8 @@ namespace _123FormsControls.Views
 			var isNumeric = int.TryParse (input, NumberStyles.Integer, CultureInfo.CurrentUICulture, out value);
 
 			if (isNumeric) {
-				if (Value != value) {
-					Value = value;
+				if (Value != value * DivideBy) {
+					Value = value * DivideBy;
 				}
 			}
 				
