@@ -39,7 +39,7 @@ namespace _123FormsControls.Views
 				_activeIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsBusy");
 			};
 
-			layout.Children.Add(_activeIndicator, 2, 0);
+			View = layout;
 		}
 	}
 }
