@@ -57,11 +57,11 @@ namespace _123FormsControls.Views
         }
 
         /// <summary>
-        /// Changes to Toggled refresh the switch; a OneWay default means bindings only push values
-        /// into the cell.
+        /// Changes to Toggled refresh the switch; a TwoWay default keeps a binding when a flip of
+        /// the switch sets Toggled, and writes the flip back to the source.
         /// </summary>
         public static readonly BindableProperty ToggledProperty =
-            BindableProperty.Create<SwitchViewCell, bool>(p => p.Toggled, false, BindingMode.OneWay, null, OnSwitchPropertyChanged);
+            BindableProperty.Create<SwitchViewCell, bool>(p => p.Toggled, false, BindingMode.TwoWay, null, OnSwitchPropertyChanged);
 
         public event EventHandler<ToggledEventArgs> ToggledEvent;
 
