@@ -8,10 +8,9 @@ namespace _123FormsControls.Views
 		private const double defaultFontSize = 28;
 
 		/// <summary>
-		/// FontSize defaults to -1, and Refresh copies it to both labels, so the first property
-		/// change replaces the 28 set in the constructor with -1 unless FontSize was set.
+		/// FontSize defaults to the 28 set in the constructor, and Refresh copies it to both labels.
 		/// </summary>
-		public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(DigitLabel), -1.0, BindingMode.TwoWay, null, OnPropertyChanged);
+		public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(DigitLabel), defaultFontSize, BindingMode.TwoWay, null, OnPropertyChanged);
 		/// <summary>
 		/// Every property routes to Refresh, so setting several properties redraws once per
 		/// property.
