@@ -12,12 +12,12 @@ namespace _123FormsControls.Views
 		public static readonly BindableProperty PlaceholderFormatStringProperty = BindableProperty.Create("PlaceholderFormatString", typeof(string), typeof(ExtendedEntry), "#", BindingMode.TwoWay, null, OnPropertyChanged);
 		public static readonly BindableProperty FormatStringProperty = BindableProperty.Create("FormatString", typeof(string), typeof(ExtendedEntry), "#", BindingMode.TwoWay, null, OnPropertyChanged);
 		/// <summary>
-		/// The registered names differ from the property names, and SelectAllOnFocus reuses
-		/// "NumericTypeProperty", so bindings by name must use these strings.
+		/// The registered names differ from the property names, so bindings by name must use these
+		/// strings.
 		/// </summary>
 		public static readonly BindableProperty ErrorProperty = BindableProperty.Create("ErrorProperty", typeof(string), typeof(ExtendedEntry), "", BindingMode.TwoWay, null, OnErrorPropertyChanged);
 		public static readonly BindableProperty NumericTypeProperty = BindableProperty.Create("NumericTypeProperty", typeof(NumericTypeEnum), typeof(ExtendedEntry), NumericTypeEnum.Unknown, BindingMode.TwoWay, null, OnPropertyChanged);
-		public static readonly BindableProperty SelectAllOnFocusProperty = BindableProperty.Create("NumericTypeProperty", typeof(bool), typeof(ExtendedEntry), false, BindingMode.TwoWay, null, OnPropertyChanged);
+		public static readonly BindableProperty SelectAllOnFocusProperty = BindableProperty.Create("SelectAllOnFocusProperty", typeof(bool), typeof(ExtendedEntry), false, BindingMode.TwoWay, null, OnPropertyChanged);
 		public static readonly BindableProperty IsEditableProperty = BindableProperty.Create("IsEditableProperty", typeof(bool), typeof(ExtendedEntry), true, BindingMode.TwoWay, null, OnPropertyChanged);
 
 		public ExtendedEntry()
@@ -111,13 +111,13 @@ namespace _123FormsControls.Views
 
 		/// <summary>
 		/// The first call caches the current TextColor as the normal colour. If that colour is
-		/// Color.Default it is never cached and is re-read on each call, so a later red can be
-		/// saved as normal.
+		/// Color.Default it is never cached and is re-read on each call, except while the error red
+		/// shows.
 		/// </summary>
 		public void UpdateError()
 		{
 			// If we don't have a normal color, save the default
-			if (_normalColor == Color.Default)
+			if (_normalColor == Color.Default && TextColor != Color.Red)
 			{
 				_normalColor = TextColor;
 			}
