@@ -92,8 +92,8 @@ namespace _123FormsControls.Views
 		}
 
 		/// <summary>
-		/// A source that does not raise CollectionChanged is never populated; only observable
-		/// collections fill the layout.
+		/// Every source fills the layout, and a null source empties it; only observable collections
+		/// also refill it when they change.
 		/// </summary>
 		public void OnItemsSourceCollectionChanged()
 		{
@@ -104,9 +104,9 @@ namespace _123FormsControls.Views
 				if (observable != null)
 				{
 					observable.CollectionChanged += ItemsSourceCollectionChanged;
-					PopulateItems();
 				}
 			}
+			PopulateItems();
 		}
 
 		void ItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -118,7 +118,12 @@ namespace _123FormsControls.Views
 		#region ItemTemplate
 
 		public static readonly BindableProperty ItemDataTemplateProperty = BindableProperty.Create(
-			nameof(ItemDataTemplate), typeof(DataTemplate), typeof(FieldLayout), default(DataTemplate), BindingMode.TwoWay);
+			nameof(ItemDataTemplate), typeof(DataTemplate), typeof(FieldLayout), default(DataTemplate), BindingMode.TwoWay, null, OnItemDataTemplatePropertyChanged);
+
+		static void OnItemDataTemplatePropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
+		{
+			((FieldLayout)bindable).PopulateItems();
+		}
 
 		public DataTemplate ItemDataTemplate
 		{
@@ -139,8 +144,8 @@ namespace _123FormsControls.Views
 			}
 			if (ItemDataTemplate == null)
 			{
-				// Only thrown when there are items to build, since a null source returns first.
-				throw new Exception("ItemDataTemplate is not set");
+				// The items are built when the template is set.
+				return;
 			}
 			foreach (var item in ItemsSource)
 			{
