@@ -9,7 +9,7 @@ namespace _123FormsControls.Views
 {
 	/// <summary>
 	/// Cell with an icon, a title and an optional subtitle. Every bindable property funnels into
-	/// UpdateUi, which does nothing until InitializeCell has finished.
+	/// UpdateUi, which does nothing until InitializeCell has built the views.
 	/// </summary>
 	public class DefaultViewCell : ViewCell
 	{
@@ -355,16 +355,16 @@ namespace _123FormsControls.Views
 		}
 
 		/// <summary>
-		/// Order matters: the views are built, then filled once, and only then is IsInitialized
-		/// set. Later property changes can update the UI from that point on.
+		/// Order matters: the views are built, then IsInitialized is set, so the first fill and
+		/// later property changes update the UI.
 		/// </summary>
 		protected void InitializeCell()
 		{
 			InitializeComponent();
 
-			SetupCell(false);
-
 			IsInitialized = true;
+
+			SetupCell(false);
 		}
 
 		public void SetupCell(bool isRecycled)

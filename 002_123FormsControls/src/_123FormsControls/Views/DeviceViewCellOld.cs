@@ -172,6 +172,7 @@ namespace _123FormsControls.Views
 					case nameof(Device.Description):
 					case nameof(Device.FirmwareVersion):
 					case nameof(Device.SerialNumber):
+						UpdateTitle();
 						UpdateSubTitle();
 						break;
 				}
