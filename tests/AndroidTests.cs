@@ -43,6 +43,16 @@ namespace Tests
             settings.SetLastFile("00042", string.Empty);
             Assert.Equal(string.Empty, new TuneSettings(new SettingsAndroid(AndroidApplication.Context)).GetLastFile("00042"));
         }
+
+        [Fact]
+        public void ADeletedPasswordIsGone()
+        {
+            var settings = new SettingsAndroid(AndroidApplication.Context);
+            settings.SavePassword("ann@example.com", "secret");
+            Assert.Equal("secret", settings.GetPassword("ann@example.com"));
+            settings.DeletePassword("ann@example.com");
+            Assert.Equal(string.Empty, new SettingsAndroid(AndroidApplication.Context).GetPassword("ann@example.com"));
+        }
     }
 
     public class TuneFileServiceTests

@@ -6,8 +6,8 @@ using Xamarin.Forms;
 namespace _galsaFen
 {
 	/// <summary>
-	/// Strings are encrypted and kept in the default shared preferences. Booleans and removals use
-	/// the private file named by the scope.
+	/// Strings are encrypted and kept in the default shared preferences. Booleans use the private
+	/// file named by the scope.
 	/// </summary>
 	public class SettingsAndroid : ISettingsHandler
 	{
@@ -91,7 +91,7 @@ namespace _galsaFen
 
 		public bool DeletePassword(string pUserName)
 		{
-            var editor = mContext.GetSharedPreferences(mScope, FileCreationMode.Private).Edit();
+            var editor = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(mContext).Edit();
             editor.Remove("Password");
             editor.Commit();
 
