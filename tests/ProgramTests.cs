@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using _123FormsControls;
+using _123FormsControls.Services;
 using _melnoTia;
 using _melnoTia.Model;
 using _zenteRo;
@@ -184,6 +186,12 @@ namespace Tests
             var devices = TheApp.ViewModel.SettingsViewModel.DeviceListViewModel;
             TheApp.Until(() => devices.Status == "Bluetooth disabled" && TheApp.ViewModel.Connection.State == ConnectionStateEnum.Off, "Bluetooth off shown");
             Assert.Empty(devices.Devices);
+
+            // A refusal is reported.
+            Task<bool> asked = null;
+            TheApp.Touch(() => asked = DependencyService.Get<IBluetoothService>().RequestBluetooth());
+            TheApp.Dialog("An app wants to turn on Bluetooth").Press("Deny");
+            Assert.False(TheApp.Wait(asked));
 
             TheApp.Touch(() => TheApp.ViewModel.StartAfterLaunch());
             TheApp.Dialog("An app wants to turn on Bluetooth").Press("Allow");

@@ -75,6 +75,7 @@ namespace _galsaFen.Services
                     var enableBTIntent = new Intent(BluetoothAdapter.ActionRequestEnable);
                     // Request code 2 is what the activity receives back with the result.
                     Activity?.StartActivityForResult(enableBTIntent, 2);
+                    return listener.Task;
                 }
 
             }
