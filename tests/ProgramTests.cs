@@ -147,11 +147,17 @@ namespace Tests
         {
             TheApp.Offline();
             var unit = UnitPeripheral.InRange;
+            var connection = TheApp.ViewModel.Connection;
+            _zenteRo.Device failed = null;
+            Action<_zenteRo.Device> onFailed = d => failed = d;
+            connection.DeviceAttemptConnectTimeoutEvent += onFailed;
             Radio.SetBluetooth(true);
             TheApp.Until(() => TheApp.ViewModel.Connection.IsConnecting, "the connect attempt");
             System.Threading.Thread.Sleep(300);
             Radio.Remove(unit);
             TheApp.Until(() => TheApp.Toasts.Contains("Failed to connect"), "the failed attempt");
+            connection.DeviceAttemptConnectTimeoutEvent -= onFailed;
+            Assert.Equal("00042", failed?.SerialNumber);
             Assert.Null(TheApp.Tune.Device);
             Radio.Add(unit);
             TheApp.Connect();

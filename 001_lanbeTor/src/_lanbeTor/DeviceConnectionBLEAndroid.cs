@@ -323,7 +323,7 @@ namespace _lanbeTor
 				_log.Trace("OnAttemptConnectionTimeOut: " + device.Native.Address);
 				_brsp.Disconnect();
 				HandleFailedToConnect();
-				InvokeDeviceAttemptConnectTimeoutEvent(AttemptConnectDevice);
+				InvokeDeviceAttemptConnectTimeoutEvent(device);
 			}
 		}
 			
