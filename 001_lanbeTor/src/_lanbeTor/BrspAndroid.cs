@@ -44,8 +44,8 @@ namespace _lanbeTor
 
         /// <summary>
         /// True from the moment a packet is handed to the GATT write until OnCharacteristicWrite
-        /// for the RX characteristic clears it; while set, SendPacket does nothing, so only one
-        /// packet is ever in flight.
+        /// for the RX characteristic clears it (or WritePacket, when the stack refuses the write);
+        /// while set, SendPacket does nothing, so only one packet is ever in flight.
         /// </summary>
         internal bool IsSendingPacket { get; set; }
 
@@ -321,8 +321,8 @@ namespace _lanbeTor
 
         /// <summary>
         /// If the stack refuses the write, for example because another GATT operation is still
-        /// pending, it waits 100 ms and tries once more. The result of the second try is not
-        /// checked.
+        /// pending, it waits 100 ms and tries once more. If that is refused too, no write callback
+        /// follows, so the packet is dropped and the pending flag cleared for the next send.
         /// </summary>
         private void WritePacket(BluetoothGattCharacteristic brspRx)
         {
@@ -331,7 +331,10 @@ namespace _lanbeTor
                 _log.Trace("SendPacket write failure");
                 // give it a chance to try again
                 Thread.Sleep(100);
-                Gatt.WriteCharacteristic(brspRx);
+                if (!Gatt.WriteCharacteristic(brspRx))
+                {
+                    IsSendingPacket = false;
+                }
             }
         }
 
