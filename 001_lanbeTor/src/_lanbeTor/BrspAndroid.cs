@@ -82,6 +82,7 @@ namespace _lanbeTor
             // A new callback is created for each connection so its init step counter starts again
             // at zero.
             _callback = new BrspCallback(this, _manager, device.Native);
+            _connectionThread = connectionThread;
 
             // connect to Gatt using BLE!
             Gatt = device.Native.ConnectGatt( _context, false, _callback );
