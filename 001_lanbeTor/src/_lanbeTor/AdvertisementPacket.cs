@@ -124,9 +124,8 @@ namespace _lanbeTor
                             result.MaxSlaveConnectionInterval = BitConverter.ToUInt16(data, 2) * 1.25f;
                             break;
                         case (int)AdvertisementType.TRANSMIT_POWER:
-                            // The byte is read unsigned, so a negative dBm value is stored as 128
-                            // to 255.
-                            result.TransmitPower = data[0];
+                            // The byte is a signed dBm value, -127 to 127.
+                            result.TransmitPower = (sbyte)data[0];
                             break;
                         case (int)AdvertisementType.MANUFACTURER_SPECIFIC_DATA:
                             // The first two data bytes are the company identifier; any bytes after
