@@ -65,8 +65,7 @@ namespace _lanbeTor
                     int length = advertisedData[i];
                     if (length == 0) break;
                     int type = advertisedData[i + 1];
-                    // Slice returns null for a length of 1, and data.Length below then throws, so
-                    // the whole parse returns null.
+                    // A length of 1 gives empty data.
                     byte[] data = Slice(advertisedData, i + 2, length - 1);
                     if (!BitConverter.IsLittleEndian)
                     {
@@ -150,19 +149,18 @@ namespace _lanbeTor
         }
 
         /// <summary>
-        /// Returns null for a length of 0. A range past the end is cut short, but the cut length is
-        /// one too long and the copy then throws.
+        /// Returns an empty array for a length of 0. A range past the end is cut short at the end.
         /// </summary>
         public static byte[] Slice(byte[] source, int start, int length)
         {
             if (length == 0)
             {
-                return null;
+                return new byte[0];
             }
 
             if (start + length > source.Length)
             {
-                length = source.Length - (start - 1);
+                length = source.Length - start;
             }
 
             byte[] toreturn = new byte[length];
