@@ -58,17 +58,26 @@ namespace _galsaFen
                 }
             }
 
-            // PropertyChanging fires before the new value is applied, so TabBarHidden still holds
-            // the old value here. Old true means the bar is being shown.
-            Element.PropertyChanging += (object sender, Xamarin.Forms.PropertyChangingEventArgs args) =>
+            if (e.OldElement != null)
             {
-                if (args.PropertyName == "TabBarHidden")
-                {
-                    TabsLayout.Visibility = CurrentTabbedPage.TabBarHidden ? ViewStates.Visible : ViewStates.Gone;
-                    // Relayout so the pager takes or gives up the tab bar's space.
-                    this.RequestLayout();
-                }
-            };
+                e.OldElement.PropertyChanging -= OnElementPropertyChanging;
+            }
+            if (e.NewElement != null)
+            {
+                e.NewElement.PropertyChanging += OnElementPropertyChanging;
+            }
+        }
+
+        // PropertyChanging fires before the new value is applied, so TabBarHidden still holds
+        // the old value here. Old true means the bar is being shown.
+        void OnElementPropertyChanging(object sender, Xamarin.Forms.PropertyChangingEventArgs args)
+        {
+            if (args.PropertyName == "TabBarHidden")
+            {
+                TabsLayout.Visibility = CurrentTabbedPage.TabBarHidden ? ViewStates.Visible : ViewStates.Gone;
+                // Relayout so the pager takes or gives up the tab bar's space.
+                this.RequestLayout();
+            }
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
