@@ -39,11 +39,14 @@ namespace _galsaFen.Renderers
         }
 
         /// <summary>
-        /// Title comes from the property and is not read from the bundle. Options is non-null only
-        /// when the fragment was built by NewInstance.
+        /// Title comes from the property and is not read from the bundle. A fragment that Android
+        /// recreates (e.g. on rotation) has no Options, so they are read again from its arguments.
         /// </summary>
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
+            if (Options == null)
+                Options = new List<string>(Arguments.GetStringArrayList("Options") ?? new List<string>());
+
             return new Android.Support.V7.App.AlertDialog.Builder(Activity)
                 .SetTitle(Title).SetSingleChoiceItems(Options.ToArray(), -1, (sender, args) =>
                 {
