@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Android.Support.V7.App;
 using Android.Views;
@@ -21,15 +23,20 @@ namespace _galsaFen.Renderers
     public class RotationPreferenceViewCellRenderer : ViewCellRenderer
     {
             private readonly SystemLog _log = new SystemLog(typeof(RotationPreferenceViewCell));
+            // The click handler each native cell view holds: a recycled view drops the one of the cell
+            // it showed before.
+            static readonly ConditionalWeakTable<Android.Views.View, EventHandler> _clicks = new ConditionalWeakTable<Android.Views.View, EventHandler>();
             protected override Android.Views.View GetCellCore(Cell item, Android.Views.View convertView, ViewGroup parent, Context context)
             {
                 Android.Views.View cell = base.GetCellCore(item, convertView, parent, context);
+                if (_clicks.TryGetValue(cell, out EventHandler previous))
+                    cell.Click -= previous;
                 RotationPreferenceViewCell formsCell = item as RotationPreferenceViewCell;
 
                 if (formsCell == null)
                     return cell;
 
-                cell.Click += (sender, args) =>
+                EventHandler click = (sender, args) =>
                 {
                     var act = context as Activity;
                     // Declared before the handlers so they can capture it. It is assigned by
@@ -69,6 +76,8 @@ namespace _galsaFen.Renderers
                     }
                     
                 };
+                _clicks.AddOrUpdate(cell, click);
+                cell.Click += click;
 
                 return cell;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Android.Support.V7.App;
 using Android.Views;
@@ -20,10 +21,15 @@ namespace _galsaFen.Renderers
 	public class SingleListOptionEntryViewCellRenderer : ViewCellRenderer
 	{
 		private readonly SystemLog _log = new SystemLog(typeof(SingleListOptionEntryViewCellRenderer));
+		// The click handler each native cell view holds: a recycled view drops the one of the cell
+		// it showed before.
+		static readonly ConditionalWeakTable<Android.Views.View, EventHandler> _clicks = new ConditionalWeakTable<Android.Views.View, EventHandler>();
 
 		protected override Android.Views.View GetCellCore(Cell item, Android.Views.View convertView, ViewGroup parent, Context context)
 		{
             Android.Views.View cell = base.GetCellCore(item, convertView, parent, context);
+			if (_clicks.TryGetValue(cell, out EventHandler previous))
+				cell.Click -= previous;
 			SingleListOptionEntryViewCell formsCell = item as SingleListOptionEntryViewCell;
 			SingleListOptionEntryViewModel vm = item.BindingContext as SingleListOptionEntryViewModel;
 
@@ -32,7 +38,7 @@ namespace _galsaFen.Renderers
 			if (formsCell == null || vm == null)
 				return cell;
 
-			cell.Click += (sender, args) =>
+			EventHandler click = (sender, args) =>
 				{
 					var act = context as Android.App.Activity;
 					AAlertDialog alert = null;
@@ -64,6 +70,8 @@ namespace _galsaFen.Renderers
 						alert.Show();
 					}
 				};
+			_clicks.AddOrUpdate(cell, click);
+			cell.Click += click;
 
 			return cell;
 		}
