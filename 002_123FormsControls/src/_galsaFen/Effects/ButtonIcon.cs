@@ -56,7 +56,7 @@ namespace _galsaFen.Effects
         static Dictionary<string, Typeface> _typeFaces = new Dictionary<string, Typeface>();
 
         /// <summary>
-        /// Tries the name as an asset path, then "fonts/" plus the name as a file path, then
+        /// Tries the name as an asset path, then in the assets' "fonts" folder, then
         /// Typeface.Default. Failures are cached as Default, so a missing "Icons.ttf" is never
         /// retried.
         /// </summary>
@@ -78,8 +78,7 @@ namespace _galsaFen.Effects
                 {
                     try
                     {
-                        // CreateFromFile takes a filesystem path, not an asset path.
-                        typeFace = Typeface.CreateFromFile("fonts/" + fontName);
+                        typeFace = Typeface.CreateFromAsset(Forms.Context.Assets, "fonts/" + fontName);
                     }
                     catch (Exception)
                     {
