@@ -52,6 +52,10 @@ namespace _galsaFen.Renderers
 				}
 			}
 
+            // Removed first, so a new element on the same control does not add them twice.
+            Control.TextChanged -= OnControlTextChanged;
+            Control.FocusChange -= OnControlFocusChange;
+            Control.EditorAction -= OnControlEditorAction;
             Control.TextChanged += OnControlTextChanged;
             Control.FocusChange += OnControlFocusChange;
             Control.EditorAction += OnControlEditorAction;
