@@ -214,6 +214,7 @@ namespace Tests
                 Pick(Settings.SpeedScale, "MPH");
                 Gps.Speed = 20;
                 TheApp.Until(() => Speedometer().Value == 44 && Speedometer().IsConnected, "44 mph on the dashboard");
+                Assert.True(DependencyService.Get<ILocationService>().IsListening);
             }
             finally
             {
