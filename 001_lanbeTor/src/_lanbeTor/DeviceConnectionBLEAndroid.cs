@@ -197,7 +197,8 @@ namespace _lanbeTor
 			{
 			try
 			{
-				_scanner.StopScan(_scanCallback);
+				// StartDiscovering runs on a pool thread and sets IsDiscovering before the scanner.
+				_scanner?.StopScan(_scanCallback);
                 _bluetoothManager.Adapter.CancelDiscovery();
 			}
 			catch (Java.Lang.IllegalStateException e)
