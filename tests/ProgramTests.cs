@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using _123FormsControls;
+using _123FormsControls.Services;
 using _melnoTia;
 using _melnoTia.Model;
 using _zenteRo;
@@ -145,11 +147,17 @@ namespace Tests
         {
             TheApp.Offline();
             var unit = UnitPeripheral.InRange;
+            var connection = TheApp.ViewModel.Connection;
+            _zenteRo.Device failed = null;
+            Action<_zenteRo.Device> onFailed = d => failed = d;
+            connection.DeviceAttemptConnectTimeoutEvent += onFailed;
             Radio.SetBluetooth(true);
             TheApp.Until(() => TheApp.ViewModel.Connection.IsConnecting, "the connect attempt");
             System.Threading.Thread.Sleep(300);
             Radio.Remove(unit);
             TheApp.Until(() => TheApp.Toasts.Contains("Failed to connect"), "the failed attempt");
+            connection.DeviceAttemptConnectTimeoutEvent -= onFailed;
+            Assert.Equal("00042", failed?.SerialNumber);
             Assert.Null(TheApp.Tune.Device);
             Radio.Add(unit);
             TheApp.Connect();
@@ -184,6 +192,12 @@ namespace Tests
             var devices = TheApp.ViewModel.SettingsViewModel.DeviceListViewModel;
             TheApp.Until(() => devices.Status == "Bluetooth disabled" && TheApp.ViewModel.Connection.State == ConnectionStateEnum.Off, "Bluetooth off shown");
             Assert.Empty(devices.Devices);
+
+            // A refusal is reported.
+            Task<bool> asked = null;
+            TheApp.Touch(() => asked = DependencyService.Get<IBluetoothService>().RequestBluetooth());
+            TheApp.Dialog("An app wants to turn on Bluetooth").Press("Deny");
+            Assert.False(TheApp.Wait(asked));
 
             TheApp.Touch(() => TheApp.ViewModel.StartAfterLaunch());
             TheApp.Dialog("An app wants to turn on Bluetooth").Press("Allow");

@@ -65,8 +65,7 @@ namespace _lanbeTor
                     int length = advertisedData[i];
                     if (length == 0) break;
                     int type = advertisedData[i + 1];
-                    // Slice returns null for a length of 1, and data.Length below then throws, so
-                    // the whole parse returns null.
+                    // A length of 1 gives empty data.
                     byte[] data = Slice(advertisedData, i + 2, length - 1);
                     if (!BitConverter.IsLittleEndian)
                     {
@@ -124,9 +123,8 @@ namespace _lanbeTor
                             result.MaxSlaveConnectionInterval = BitConverter.ToUInt16(data, 2) * 1.25f;
                             break;
                         case (int)AdvertisementType.TRANSMIT_POWER:
-                            // The byte is read unsigned, so a negative dBm value is stored as 128
-                            // to 255.
-                            result.TransmitPower = data[0];
+                            // The byte is a signed dBm value, -127 to 127.
+                            result.TransmitPower = (sbyte)data[0];
                             break;
                         case (int)AdvertisementType.MANUFACTURER_SPECIFIC_DATA:
                             // The first two data bytes are the company identifier; any bytes after
@@ -151,19 +149,18 @@ namespace _lanbeTor
         }
 
         /// <summary>
-        /// Returns null for a length of 0. A range past the end is cut short, but the cut length is
-        /// one too long and the copy then throws.
+        /// Returns an empty array for a length of 0. A range past the end is cut short at the end.
         /// </summary>
         public static byte[] Slice(byte[] source, int start, int length)
         {
             if (length == 0)
             {
-                return null;
+                return new byte[0];
             }
 
             if (start + length > source.Length)
             {
-                length = source.Length - (start - 1);
+                length = source.Length - start;
             }
 
             byte[] toreturn = new byte[length];
