@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using _123FormsControls;
 using _123FormsControls.ViewModels;
+using _123FormsControls.Views;
 using _123Helpers;
 using _melnoTia;
 using _melnoTia.Model;
@@ -32,6 +35,38 @@ namespace Tests
             Assert.Equal(BatteryScaleEnum.Volt6, battery.SelectedOption);
             Assert.Equal("6 Volt", battery.SubTitle);
             Assert.DoesNotContain(picker, App.Navigation.NavigationStack);
+        }
+    }
+
+    /// <summary>
+    /// The entry and layout rules that the curve editor and the file pages rest on.
+    /// </summary>
+    public class EntryControlTests
+    {
+        public EntryControlTests()
+        {
+            TheApp.Start();
+        }
+
+        [Fact]
+        public void ScaledEntryShowsTheNumberTyped()
+        {
+            var entry = new DoubleEntryViewModel { DivideBy = 10, Maximum = 1000 };
+            entry.UpdateValue("2.5");
+            Assert.Equal(25, entry.Value);
+            Assert.Equal("2.5", entry.Text);
+        }
+
+        [Fact]
+        public void FieldLayoutShowsAnyItemsSourceOnceItHasATemplateAndNothingForNull()
+        {
+            var layout = new FieldLayout { AddSeparator = false, ItemsSource = new ObservableCollection<string> { "a", "b" } };
+            layout.ItemDataTemplate = new DataTemplate(typeof(Label));
+            Assert.Equal(2, layout.Children.Count);
+            layout.ItemsSource = new List<string> { "c" };
+            Assert.Single(layout.Children);
+            layout.ItemsSource = null;
+            Assert.Empty(layout.Children);
         }
     }
 
