@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using _123FormsControls.Views;
 using _melnoTia;
 using _melnoTia.Model;
 using _melnoTia.Service;
@@ -192,6 +193,15 @@ namespace Tests
                 TheApp.Touch(() => _overview.EditCurveInformationCommand.Execute(null));
                 TheApp.Touch(() => _overview.EditCurveFileViewModel.Model = "Amazon");
                 Toolbar("Done");
+                // Declined, the file keeps what it held and no toast says it was saved; the answer
+                // reaches the save through two awaits.
+                TheApp.Touch(() => _overview.SaveFileCurveCommand.Execute(null));
+                var toasts = TheApp.Toasts.Count;
+                TheApp.Dialog("Overwrite file?").Press("Cancel");
+                TheApp.Touch(() => { });
+                TheApp.Touch(() => { });
+                Assert.Empty(TheApp.Toasts.Skip(toasts));
+                Assert.Equal("P1800", _files.GetFile("saved.123").IgnitionTiming.Description.Model);
                 TheApp.Touch(() => _overview.SaveFileCurveCommand.Execute(null));
                 TheApp.Dialog("Overwrite file?").Press("Overwrite");
                 TheApp.Until(() => _files.GetFile("saved.123").IgnitionTiming.Description.Model == "Amazon", "the changed information in the file");
@@ -199,6 +209,37 @@ namespace Tests
             finally
             {
                 File.Delete(Documents("saved.123"));
+            }
+        }
+
+        [Fact]
+        public void AFileIsSavedWhileTheUnitIsConnectedBeforeItsCurveIsRead()
+        {
+            TheApp.Connect();
+            TheApp.Offline();
+            TheApp.Unit.SetEngine(2000);
+            var file = new TunePlusFile { FileName = "running.123", IgnitionTiming = _overview.CreateDefaultIgnitionTiming() };
+            var described = file.IgnitionTiming.Copy();
+            described.Description.Comments = "richer";
+            try
+            {
+                // The engine runs, so the app reads no curve from the unit.
+                Radio.SetBluetooth(true);
+                TheApp.Until(() => TheApp.Tune.Connected && TheApp.Tune.RPM > 1900, "the unit connected with its engine running");
+                Assert.Null(TheApp.Tune.IgnitionCurve1);
+                TheApp.Touch(() =>
+                {
+                    _overview.ShowFile(new CurveFileViewModel(file));
+                    _overview.ShowIgnitionTiming(described, false);
+                    _overview.SaveFileCurveCommand.Execute(null);
+                });
+                Assert.Equal("richer", _files.GetFile("running.123").IgnitionTiming.Description.Comments);
+                Assert.Contains("Saved curve file: 'running.123'", TheApp.Toasts);
+            }
+            finally
+            {
+                TheApp.Offline();
+                File.Delete(Documents("running.123"));
             }
         }
 
@@ -220,6 +261,21 @@ namespace Tests
                 Assert.False(_files.GetFile("base.123").IgnitionTiming.IsDifferent(_overview.DisplayCurve));
                 Assert.Equal("Bob", _files.GetFile("base.123").IgnitionTiming.Description.Author);
 
+                // Another file under the same name, the overwrite declined: nothing is written,
+                // and no toast says it was.
+                list = OpenList();
+                TheApp.Touch(() => list.CreateCurveFileCommand.Execute(null));
+                var again = (NavigationPage)App.Navigation.NavigationStack.Last();
+                TheApp.Touch(() => ((SaveCurveFilePage)again.RootPage).ViewModel.FileName = "base");
+                var toasts = TheApp.Toasts.Count;
+                Toolbar("Save");
+                TheApp.Dialog("Overwrite file?").Press("Cancel");
+                TheApp.Until(() => !App.Navigation.NavigationStack.Contains(again), "the save page closed");
+                TheApp.Touch(() => { });
+                Assert.Empty(TheApp.Toasts.Skip(toasts));
+                Assert.Equal("base.123", _overview.CurveFileViewModel.FileName);
+                TheApp.Touch(() => list.CancelCommand.Execute(null));
+
                 list = OpenList();
                 Select(list, "base.123", list.ShareCurveFileCommand);
                 Assert.Equal(Documents("base.123"), Phone.Intents.Last().Target.Attachments.Single());
@@ -240,6 +296,31 @@ namespace Tests
             {
                 File.Delete(Documents("base.123"));
                 File.Delete(Documents("base(copy).123"));
+            }
+        }
+
+        [Fact]
+        public void WhatIsTypedIsSavedByTheToolbarsSaveWithoutDone()
+        {
+            TheApp.Offline();
+            try
+            {
+                var list = OpenList();
+                TheApp.Touch(() => list.CreateCurveFileCommand.Execute(null));
+                var page = (NavigationPage)App.Navigation.NavigationStack.Last();
+                TheApp.Touch(() =>
+                {
+                    var fields = page.RootPage.Descendants().OfType<StringEntryField>().ToList();
+                    fields[0].Text = "typed";
+                    fields[2].Text = "Saab";
+                    // A tap on the toolbar item leaves the field focused, as on the phone.
+                    ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
+                });
+                Assert.Equal("Saab", _files.GetFile("typed.123").IgnitionTiming.Description.Brand);
+            }
+            finally
+            {
+                File.Delete(Documents("typed.123"));
             }
         }
 
@@ -272,6 +353,32 @@ namespace Tests
             {
                 PutBack(original);
                 File.Delete(Documents("unit.123"));
+            }
+        }
+
+        [Fact]
+        public void TheFileListIsFilledOnTheMainThread()
+        {
+            TheApp.Offline();
+            _files.SaveFile(new TunePlusFile { FileName = "listed.123", IgnitionTiming = _overview.CreateDefaultIgnitionTiming() });
+            try
+            {
+                var list = OpenList();
+                var changes = 0;
+                var elsewhere = 0;
+                list.Files.CollectionChanged += (s, e) =>
+                {
+                    elsewhere += MainLooper.IsMainThread ? 0 : 1;
+                    changes++;
+                };
+                TheApp.Touch(() => list.RefreshFiles());
+                TheApp.Until(() => changes > list.Files.Count, "the list filled again");
+                Assert.Equal(0, elsewhere);
+                TheApp.Touch(() => list.CancelCommand.Execute(null));
+            }
+            finally
+            {
+                File.Delete(Documents("listed.123"));
             }
         }
 

@@ -145,8 +145,8 @@ namespace _melnoTia
                 BarTextColor = Color.White
             };
 
-            // This action stores the page fields, then the Command saves, assuming the action runs
-            // before the command.
+            // The Command saves first; this action then stores the page fields, which the fields
+            // have already handed to the view model as they were typed.
             ToolbarItem item = new ToolbarItem(saveButtonCaption, "", () =>
             {
                 _saveCurveFilePage.StoreFields();

@@ -29,14 +29,15 @@ namespace _melnoTia
             var layout = new FieldLayout();
 
             var label = this.GetCardTitleLabel("Curve information");
-            // The file name field takes a second callback and the ".123" argument, which the other
-            // fields do not.
+            // Each field also hands its text to the view model as it is typed, so the toolbar's
+            // Save, whose command runs before its clicked handler (StoreFields), sees it. Only the
+            // file name field takes the ".123" argument.
             _fileNameEntry =  new StringEntryField("curvefile_filename.svg", "File name", ".123", x => this.ViewModel.FileName = x, x => this.ViewModel.FileName = x);
-            _authorEntry = new StringEntryField("curvefile_author.svg", "Author", x => this.ViewModel.Author = x);
-            _brandEntry = new StringEntryField("curvefile_brand.svg", "Brand", x => this.ViewModel.Brand = x);
-            _modelEntry = new StringEntryField("curvefile_model.svg", "Model", x => this.ViewModel.Model = x);
-            _engineEntry = new StringEntryField("curvefile_engine.svg", "Engine", x => this.ViewModel.Engine = x);
-            _commentsEntry = new StringEntryField("curvefile_comments.svg", "Comments", x => this.ViewModel.Comments = x);
+            _authorEntry = new StringEntryField("curvefile_author.svg", "Author", null, x => this.ViewModel.Author = x, x => this.ViewModel.Author = x);
+            _brandEntry = new StringEntryField("curvefile_brand.svg", "Brand", null, x => this.ViewModel.Brand = x, x => this.ViewModel.Brand = x);
+            _modelEntry = new StringEntryField("curvefile_model.svg", "Model", null, x => this.ViewModel.Model = x, x => this.ViewModel.Model = x);
+            _engineEntry = new StringEntryField("curvefile_engine.svg", "Engine", null, x => this.ViewModel.Engine = x, x => this.ViewModel.Engine = x);
+            _commentsEntry = new StringEntryField("curvefile_comments.svg", "Comments", null, x => this.ViewModel.Comments = x, x => this.ViewModel.Comments = x);
 
             layout.AddItem(label, false);
             layout.AddItem(_fileNameEntry, false);

@@ -45,9 +45,9 @@ namespace _melnoTia.ViewModels
         
         public void RefreshFiles()
         {
-            // The list is rebuilt on a worker task, so Files is cleared and filled off the calling
-            // thread and may still be empty just after this returns.
-            Task.Run(() =>
+            // The list is rebuilt on the main thread, where the bound list view reads it. The work
+            // is posted there, so Files may still be empty just after this returns.
+            Device.BeginInvokeOnMainThread(() =>
             {
                 Files.Clear();
                 var files = FileService.GetFiles();

@@ -650,12 +650,15 @@ namespace _melnoTia.ViewModels
 			}
 
 			// save setting what is current loaded file
-			if (Tune.Connected && !Tune.IgnitionCurve1.IsDifferent(DisplayCurve))
+			if (Tune.Connected && Tune.IgnitionCurve1 != null && !Tune.IgnitionCurve1.IsDifferent(DisplayCurve))
 			{
 				_tuneSettings.SetLastFile(Tune.SerialNumber, CurveFileViewModel.FileName);
 			}
 
-			NotificationService.ShowToast("Saved curve file: '" + fileVm.FileName + "'");
+			if (doWrite)
+			{
+				NotificationService.ShowToast("Saved curve file: '" + fileVm.FileName + "'");
+			}
 			SaveFileCurveCommand.ChangeCanExecute();
 		}
 		#endregion

@@ -191,10 +191,10 @@ namespace _melnoTia.ViewModels
             Stop();
             AppViewModel.NavigateBack();
 
-            if (!IsEditInformation)
+            if (!IsEditInformation && overWrite)
             {
-                // The toast is shown whenever a save was requested, including when the overwrite
-                // was declined.
+                // The toast is shown only when the file was written, not when the overwrite was
+                // declined.
                 NotificationService.ShowToast("Save curve to " + File.FileName);
             }
 
