@@ -164,6 +164,45 @@ namespace Tests
         }
 
         [Fact]
+        public void APinTheUnitDoesNotTakeIsReportedAndTheOverlayHidden()
+        {
+            TheApp.Connect();
+            TheApp.ShowTab("Settings");
+            // The app writes no PIN below 1000, so each of its four attempts reads back the old one.
+            ChangePin("0123", "0123");
+            TheApp.Dialog("Failure writing PIN").Press("OK");
+            TheApp.Until(() => Phone.Overlay == null, "the overlay hidden");
+            Assert.Equal("1234", TheApp.Unit.PIN);
+        }
+
+        [Fact]
+        public void APinChangeTheRunningEngineCutsShortIsReported()
+        {
+            TheApp.Connect();
+            TheApp.ShowTab("Settings");
+            var seen = TheApp.Lines.Count;
+            try
+            {
+                // The engine starts as Change is pressed: the unit answers neither the write nor
+                // the read that checks it.
+                ChangePin("4321", "4321");
+                TheApp.Unit.SetEngine(2000);
+                TheApp.Until(() => { lock (TheApp.Lines) { return TheApp.Lines.Skip(seen).Any(l => l.StartsWith("[dialog] Failure writing PIN")); } }, "the failure reported", 30000);
+                TheApp.Until(() => Phone.Overlay == null, "the overlay hidden");
+            }
+            finally
+            {
+                TheApp.Unit.SetEngine(0);
+                TheApp.Until(() => TheApp.Tune.State == TunePlusStateEnum.Idle, "the app idle");
+                Phone.Dialogs.FirstOrDefault(d => d.Title == "Failure writing PIN")?.Press("OK");
+                if (TheApp.Unit.PIN != "1234")
+                {
+                    StorePin("1234");
+                }
+            }
+        }
+
+        [Fact]
         public void ImmobilizeAndReleaseReachTheUnitAndTheSwitch()
         {
             TheApp.Connect();

@@ -491,6 +491,7 @@ namespace _melnoTia.ViewModels
 
 			if ( NoChangePINAttempts > 4 )
 			{
+				NotificationService.HideOverlay( true );
 				await AppViewModel.DisplayAlertAsync( "Failure writing PIN", "The PIN could not be written", null );
 			}
 			else
@@ -513,8 +514,8 @@ namespace _melnoTia.ViewModels
 
 		/// <summary>
 		/// Reads the PIN back from the module after a write attempt. If it matches, the pending PIN
-		/// is cleared and success is shown; if it differs, the write is retried. When the read
-		/// itself fails, nothing further happens and the overlay stays up.
+		/// is cleared and success is shown; if it differs, or the read itself fails, the write is
+		/// retried.
 		/// </summary>
 		private async void PINWritten( Exception exception )
 		{
@@ -541,6 +542,10 @@ namespace _melnoTia.ViewModels
 				{
 					WritePIN( Settings.NewPIN );
 				}
+			}
+			else
+			{
+				WritePIN( Settings.NewPIN );
 			}
 		}
 	}
