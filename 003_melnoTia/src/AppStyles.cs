@@ -29,7 +29,7 @@ namespace _melnoTia
     {
       // Changes some general defaults
       SharedStyles.ToolbarColor = Color.FromRgb(33, 33, 33);
-      SharedStyles.ToolbarTextColor = Color.FromRgb(33, 33, 33);
+      SharedStyles.ToolbarTextColor = Color.White;
       SharedStyles.PageBackgroundColor = Color.FromRgb(48, 48, 48);
       DashboardPageBackgroundColor = Color.Black;
       SharedStyles.FrameColor = Color.FromRgb(66, 66, 66);

@@ -54,12 +54,14 @@ namespace _melnoTia
                 {
                     var settingsListView = (ListView)sender;
                     var item = ((BaseEntryViewModel)settingsListView.SelectedItem);
+                    if (item == null)
+                        return;
                     var selectedItems = settings.SingleOrDefault(x => x.Selected == true);
                     if (selectedItems != null)
                         selectedItems.Selected = false;
                     item.Selected = true;
-                    // Clearing the list selection lets the same row be tapped again and raise the
-                    // event once more.
+                    // Clearing the list selection lets the same row be tapped again; it raises the
+                    // event once more with no item, which returns above.
                     settingsListView.SelectedItem = null;                   
                 };
 

@@ -456,6 +456,7 @@ namespace _melnoTia.ViewModels {
 				_readingSettings = false;
 			} catch (Exception ex) {
 				_log.Error ($"CheckReadSettings: exception {ex.Message}", ex);
+				Authorizing = false;
 				_readingSettings = false;
 				NotificationService.ShowToast ($"Error reading settings: {ex.Message}");
 			}
@@ -714,10 +715,10 @@ namespace _melnoTia.ViewModels {
 		public Version Version {
 			get {
 				// Parses the version string from the version service, for example "2.3.1" into a
-				// Version.
+				// Version. One that does not parse, such as "2.3-beta", gives 0.0.
 				if (Version.TryParse (_versionService.Version, out var result))
 					return result;
-				return new Version (string.Empty);
+				return new Version ();
 			}
 		}
 		#endregion

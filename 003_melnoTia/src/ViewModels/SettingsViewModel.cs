@@ -358,6 +358,7 @@ namespace _melnoTia.ViewModels
 			if ( !emailService.CanSendEmail )
 			{
 				AppViewModel.DisplayAlertAsync( "No email configured", "You need to configure an email address in order to be able to send an email.", null );
+				return;
 			}
 
 			var device = CrossDevice.Device;
