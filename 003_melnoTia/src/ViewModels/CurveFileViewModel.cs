@@ -90,9 +90,9 @@ namespace _melnoTia.ViewModels
                 txt += Model;
                 if (!string.IsNullOrEmpty(Engine))
                 {
-                    txt = $"{txt} {Engine}";
+                    txt = $"{txt.TrimEnd()} {Engine}";
                 }
-                return txt;
+                return txt.Trim();
             }
         }
 

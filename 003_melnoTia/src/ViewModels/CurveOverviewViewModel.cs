@@ -470,8 +470,7 @@ namespace _melnoTia.ViewModels
 			RaiseExecuteChanged();
 
 			// The callback runs once the store finishes or fails. The busy flag and command
-			// refresh at the end run on both paths, but the "stored" toast is shown even after an
-			// error alert.
+			// refresh at the end run on both paths; the "stored" toast only after a store.
 			Tune.Service.StoreIgnitionTiming(Tune.IgnitionCurve1, DisplayCurve, async exception =>
 			{
 					NotificationService.HideOverlay(true);
@@ -516,7 +515,10 @@ namespace _melnoTia.ViewModels
 
 					IsReadingWriting = false;
 					RaiseExecuteChanged();
-					NotificationService.ShowToast("Ignition timing stored");
+					if (exception == null)
+					{
+						NotificationService.ShowToast("Ignition timing stored");
+					}
 				});
 		}
 		#endregion

@@ -243,5 +243,14 @@ namespace _melnoTia.Views
 
 
 		public string TimeFormat { get; set; }
+
+		/// <summary>
+		/// Taken off its page the clock stops ticking; put on one, it ticks again from now.
+		/// </summary>
+		protected override void OnParentSet()
+		{
+			base.OnParentSet();
+			_timer.Change(Parent == null ? System.Threading.Timeout.Infinite : 0, 1000);
+		}
 	}
 }
