@@ -470,8 +470,7 @@ namespace _melnoTia.ViewModels
 			RaiseExecuteChanged();
 
 			// The callback runs once the store finishes or fails. The busy flag and command
-			// refresh at the end run on both paths, but the "stored" toast is shown even after an
-			// error alert.
+			// refresh at the end run on both paths; the "stored" toast only after a store.
 			Tune.Service.StoreIgnitionTiming(Tune.IgnitionCurve1, DisplayCurve, async exception =>
 			{
 					NotificationService.HideOverlay(true);
@@ -516,7 +515,10 @@ namespace _melnoTia.ViewModels
 
 					IsReadingWriting = false;
 					RaiseExecuteChanged();
-					NotificationService.ShowToast("Ignition timing stored");
+					if (exception == null)
+					{
+						NotificationService.ShowToast("Ignition timing stored");
+					}
 				});
 		}
 		#endregion
@@ -650,12 +652,15 @@ namespace _melnoTia.ViewModels
 			}
 
 			// save setting what is current loaded file
-			if (Tune.Connected && !Tune.IgnitionCurve1.IsDifferent(DisplayCurve))
+			if (Tune.Connected && Tune.IgnitionCurve1 != null && !Tune.IgnitionCurve1.IsDifferent(DisplayCurve))
 			{
 				_tuneSettings.SetLastFile(Tune.SerialNumber, CurveFileViewModel.FileName);
 			}
 
-			NotificationService.ShowToast("Saved curve file: '" + fileVm.FileName + "'");
+			if (doWrite)
+			{
+				NotificationService.ShowToast("Saved curve file: '" + fileVm.FileName + "'");
+			}
 			SaveFileCurveCommand.ChangeCanExecute();
 		}
 		#endregion
