@@ -151,15 +151,22 @@ namespace Tests
             _zenteRo.Device failed = null;
             Action<_zenteRo.Device> onFailed = d => failed = d;
             connection.DeviceAttemptConnectTimeoutEvent += onFailed;
+            var toasts = TheApp.Toasts.Count;
             Radio.SetBluetooth(true);
             TheApp.Until(() => TheApp.ViewModel.Connection.IsConnecting, "the connect attempt");
             System.Threading.Thread.Sleep(300);
             Radio.Remove(unit);
-            TheApp.Until(() => TheApp.Toasts.Contains("Failed to connect"), "the failed attempt");
-            connection.DeviceAttemptConnectTimeoutEvent -= onFailed;
-            Assert.Equal("00042", failed?.SerialNumber);
-            Assert.Null(TheApp.Tune.Device);
-            Radio.Add(unit);
+            try
+            {
+                TheApp.Until(() => failed != null && TheApp.Toasts.Skip(toasts).Contains("Failed to connect"), "the failed attempt");
+                Assert.Equal("00042", failed?.SerialNumber);
+                Assert.Null(TheApp.Tune.Device);
+            }
+            finally
+            {
+                connection.DeviceAttemptConnectTimeoutEvent -= onFailed;
+                Radio.Add(unit);
+            }
             TheApp.Connect();
         }
 
