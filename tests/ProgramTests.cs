@@ -123,10 +123,15 @@ namespace Tests
             TheApp.Connect();
             TheApp.ShowTab("Dashboard");
             var dashboard = TheApp.ViewModel.DashboardViewModel;
+            var offered = false;
+            EventHandler onChanged = (s, e) => offered = dashboard.SwitchTuningCommand.CanExecute(null);
+            dashboard.SwitchTuningCommand.CanExecuteChanged += onChanged;
             TheApp.Unit.SetEngine(2500);
             try
             {
-                TheApp.Until(() => dashboard.CanExecuteSwitchTuning(), "the engine running");
+                // A button bound to the command is enabled once the engine runs.
+                TheApp.Until(() => offered, "tuning offered");
+                dashboard.SwitchTuningCommand.CanExecuteChanged -= onChanged;
                 TheApp.Touch(() => dashboard.SwitchTuningCommand.Execute(null));
                 TheApp.Until(() => dashboard.IsTuning && TheApp.Unit.IsTuning, "tuning on");
                 var offset = TheApp.Unit.TuningOffset;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using _123FormsControls;
 using _123FormsControls.ViewModels;
@@ -18,7 +19,7 @@ namespace _melnoTia
   {
     private static SystemLog _log = new SystemLog(typeof(EditCurvePage));
 
-    private List<IntegerEntryViewModel> _generalSettingsList;
+    private ObservableCollection<IntegerEntryViewModel> _generalSettingsList;
     private Label _generalTitle;
     private ListView _settingsListView;
     private Label _pointsTitle;
@@ -42,7 +43,7 @@ namespace _melnoTia
       _generalTitle = GetCardTitleLabel("General");
       // This list is bound as ItemsSource once, here. The EditCurveViewModel setter clears and
       // refills this same instance rather than replacing it.
-      _generalSettingsList = new List<IntegerEntryViewModel>();
+      _generalSettingsList = new ObservableCollection<IntegerEntryViewModel>();
       var dataTemplate = new DataTemplate(typeof(IntegerEntryViewCell));
       _settingsListView = new SettingListView
       {

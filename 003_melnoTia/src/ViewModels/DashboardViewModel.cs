@@ -140,6 +140,13 @@ namespace _melnoTia.ViewModels
                         AppViewModel.ToggleSpeedUpdate();
                         break;
                 }
+                // The commands can run only while connected, shallowly authorized and running.
+                if (e.PropertyName == nameof(Tune.Connected) || e.PropertyName == nameof(Tune.ShallowAuthorized) || e.PropertyName == nameof(Tune.State))
+                {
+                    SwitchTuningCommand.ChangeCanExecute();
+                    AdvanceCommand.ChangeCanExecute();
+                    RetardCommand.ChangeCanExecute();
+                }
             });
         }
 
@@ -213,8 +220,8 @@ namespace _melnoTia.ViewModels
 
         Command _switchTuningCommand;
         /// <summary>
-        /// Created once on first access. CanExecute is not raised again here when the tune state
-        /// changes.
+        /// Created once on first access. CanExecute is raised again when the tune's connection,
+        /// authorization or state changes.
         /// </summary>
         public Command SwitchTuningCommand => _switchTuningCommand 
                                                 ?? (_switchTuningCommand = new Command(
