@@ -138,10 +138,10 @@ namespace _melnoTia.Service
             _resultCallback = callback;
             _receivedData = string.Empty;
 
-            // Polls every 100 ms; the read is only considered complete by silence, so there is no
-            // end marker check.
-            _readCurveTimeoutTimer = new Timer(CheckTimeoutReadData, null, 0, 100);
+            // Polls every 100 ms, from now on (its first tick comes at once); the read is only
+            // considered complete by silence, so there is no end marker check.
             _lastTimeDataReceived = DateTime.Now;
+            _readCurveTimeoutTimer = new Timer(CheckTimeoutReadData, null, 0, 100);
 
             _sentCommand = string.Format(_curveReadCommand, nr);
             _deviceConnection.Write(_sentCommand);
@@ -156,10 +156,10 @@ namespace _melnoTia.Service
             _storeCurveCallback = callback;
             _storeCurve = newCurve;
             _originalCurve = originalCurve;
-            _storeCurveTimeoutTimer = new Timer(CheckTimeoutStoreCurve, null, 0, 100);
-            // Reset before the first write so the 200 ms timeout measures from now and not from an
-            // earlier operation.
+            // Reset before the timer's first tick, which comes at once, so the 200 ms timeout
+            // measures from now and not from an earlier operation.
             _lastTimeDataReceived = DateTime.Now;           
+            _storeCurveTimeoutTimer = new Timer(CheckTimeoutStoreCurve, null, 0, 100);
             WriteNextSetting(InjectionCurveSetting.InjectionMode);
         }
         
