@@ -126,7 +126,8 @@ namespace Tests
             try
             {
                 Radio.SetBluetooth(true);
-                TheApp.Until(() => TheApp.Tune.State == TunePlusStateEnum.Running && TheApp.ViewModel.DashboardViewModel.CanExecuteSwitchTuning(), "the unit running, tuning offered");
+                TheApp.Until(() => TheApp.Tune.Connected && TheApp.Tune.State == TunePlusStateEnum.Running, "the unit running");
+                Assert.True(TheApp.ViewModel.DashboardViewModel.CanExecuteSwitchTuning());
             }
             finally
             {
