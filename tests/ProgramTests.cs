@@ -118,24 +118,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AUnitFoundWithItsEngineRunningIsRunningOnTheDashboard()
-        {
-            TheApp.Connect();
-            TheApp.Offline();
-            TheApp.Unit.SetEngine(2000);
-            try
-            {
-                Radio.SetBluetooth(true);
-                TheApp.Until(() => TheApp.Tune.Connected && TheApp.Tune.State == TunePlusStateEnum.Running, "the unit running");
-                Assert.True(TheApp.ViewModel.DashboardViewModel.CanExecuteSwitchTuning());
-            }
-            finally
-            {
-                TheApp.Offline();
-            }
-        }
-
-        [Fact]
         public void TuningIsSwitchedAndAdvancesTheUnit()
         {
             TheApp.Connect();

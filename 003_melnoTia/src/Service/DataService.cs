@@ -356,11 +356,10 @@ namespace _melnoTia.Service
             if (string.IsNullOrEmpty(data))
                 return;
 
-            // A lone carriage return does not count as live data and does not leave Unknown, Idle
-            // or Error. A unit found with its engine running streams from the start, in Unknown.
+            // A lone carriage return does not count as live data and does not leave Idle or Error.
             if (data != "\r")
             {
-                if (_tune.State == TunePlusStateEnum.Unknown || _tune.State == TunePlusStateEnum.Idle || _tune.State == TunePlusStateEnum.Error || _tune.State == TunePlusStateEnum.ServiceCommand)
+                if (_tune.State == TunePlusStateEnum.Idle || _tune.State == TunePlusStateEnum.Error || _tune.State == TunePlusStateEnum.ServiceCommand)
                 {
                     _log.Trace("Going to running state from " + _tune.State + "  data ' " + data + "'");
                     _tune.State = TunePlusStateEnum.Running;
