@@ -8,7 +8,7 @@ using System.Linq;
 /// </summary>
 public class ThreadSafeList<T> : IList<T>
 {
-    protected List<T> _interalList;
+    protected List<T> _internalList;
     /// <summary>
     /// The lock is static, so every instance of every closed type ThreadSafeList&lt;T&gt; shares
     /// it, and two different lists block each other.
@@ -17,12 +17,12 @@ public class ThreadSafeList<T> : IList<T>
 
     public ThreadSafeList()
     {
-        this._interalList = new List<T>();
+        this._internalList = new List<T>();
     }
 
     public ThreadSafeList(int capacity)
     {
-        this._interalList = new List<T>(capacity);
+        this._internalList = new List<T>(capacity);
     }
 
     #region Wrapped ICollection<T> Members
@@ -46,7 +46,7 @@ public class ThreadSafeList<T> : IList<T>
         List<T> newList = new List<T>();
         lock (_lock)
         {
-            foreach (T item in this._interalList)
+            foreach (T item in this._internalList)
             {
                 newList.Add(item);
             }
@@ -59,7 +59,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            this._interalList.Add(item);
+            this._internalList.Add(item);
         }
     }
 
@@ -67,7 +67,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            this._interalList.Clear();
+            this._internalList.Clear();
         }
     }
 
@@ -75,7 +75,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            return this._interalList.Contains(item);
+            return this._internalList.Contains(item);
         }
     }
 
@@ -83,7 +83,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            this._interalList.CopyTo(array, arrayIndex);
+            this._internalList.CopyTo(array, arrayIndex);
         }
     }
 
@@ -91,7 +91,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            return this._interalList.Remove(item);
+            return this._internalList.Remove(item);
         }
     }
 
@@ -101,7 +101,7 @@ public class ThreadSafeList<T> : IList<T>
         {
             lock (_lock)
             {
-                return this._interalList.Count;
+                return this._internalList.Count;
             }
         }
     }
@@ -119,7 +119,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            return this._interalList.IndexOf(item);
+            return this._internalList.IndexOf(item);
         }
     }
 
@@ -127,7 +127,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            this._interalList.Insert(index, item);
+            this._internalList.Insert(index, item);
         }
     }
 
@@ -135,7 +135,7 @@ public class ThreadSafeList<T> : IList<T>
     {
         lock (_lock)
         {
-            this._interalList.RemoveAt(index);
+            this._internalList.RemoveAt(index);
         }
     }
 
@@ -145,14 +145,14 @@ public class ThreadSafeList<T> : IList<T>
         {
             lock (_lock)
             {
-                return this._interalList[index];
+                return this._internalList[index];
             }
         }
         set
         {
             lock (_lock)
             {
-                this._interalList[index] = value;
+                this._internalList[index] = value;
             }
         }
     }

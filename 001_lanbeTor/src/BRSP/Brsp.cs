@@ -47,7 +47,7 @@ namespace BRSP
         public static Guid NotificationDescriptorCharacteristicId = Guid.Parse("00002902-0000-1000-8000-00805f9b34fb");
 
 
-        protected SystemLog h = new SystemLog(typeof(Brsp));
+        protected SystemLog _log = new SystemLog(typeof(Brsp));
 
         /// <summary>
         /// To reduce code duplication and eliminated risk for bugs in future platforms,
@@ -202,7 +202,7 @@ namespace BRSP
                 }
                 catch (Exception e)
                 {
-                    h.Error((queue.Equals(InputBuffer) ? "Input Buffer" : "Output Buffer") +
+                    _log.Error((queue.Equals(InputBuffer) ? "Input Buffer" : "Output Buffer") +
                                  " could not be written. " + e.ToString());
                 }
             }

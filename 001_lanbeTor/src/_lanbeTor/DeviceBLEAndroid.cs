@@ -53,16 +53,16 @@ namespace _lanbeTor
                 // byte comes first.
                 string hex = BitConverter.ToString(new byte[] { serialNumberBytes[0], serialNumberBytes[1] }).Replace("-", "");
 
-                int temp;
+                int number;
                 // Four hex digits hold at most 65535, so this parse cannot overflow. If it fails
                 // anyway, the raw hex string is returned.
-                if (int.TryParse(hex, System.Globalization.NumberStyles.HexNumber, null, out temp))
+                if (int.TryParse(hex, System.Globalization.NumberStyles.HexNumber, null, out number))
                 {
                     // nominal scan packets express an older, two digit SN, and both the mobile
                     // app and our device page expect that format. Converting here instead of
                     // in the scan or upload parsing means checksum computed remains the same as
                     // when the device advertised. Pad so eg "8" appears as "00008"
-                    hex = temp.ToString().PadLeft(5, '0');
+                    hex = number.ToString().PadLeft(5, '0');
                 }
                 return hex;
             }
