@@ -39,7 +39,8 @@ namespace Android.Bluetooth
     // Other statuses arrive as their numbers: 8 link timeout, 19 ended by the peripheral, 133 error.
     public enum GattStatus
     {
-        Success = 0
+        Success = 0,
+        Failure = 257
     }
 
     // The low four bits give the size in bytes; 0x10 unsigned, 0x20 signed.

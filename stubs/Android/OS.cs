@@ -37,6 +37,8 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Lollipop = 21,
+        M = 23,
         N = 24
     }
 

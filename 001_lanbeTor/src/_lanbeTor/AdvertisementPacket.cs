@@ -81,8 +81,7 @@ namespace _lanbeTor
                             result.Name = Encoding.ASCII.GetString(data);
                             break;
                         case (int)AdvertisementType.FLAGS:
-                            AdvertisementFlag flags = (AdvertisementFlag)data[0];
-                            result.Flag = flags;
+                            result.Flag = (AdvertisementFlag)data[0];
                             break;
                         case (int)AdvertisementType.LIST_128_BIT_SERVICE_CLASS_UUID_COMPLETE:
                         case (int)AdvertisementType.LIST_128_BIT_SERVICE_CLASS_UUID_MORE_AVAILABLE:
@@ -91,7 +90,7 @@ namespace _lanbeTor
                             int amount = data.Length / 16;
                             for (int x = 0; x < amount; x++)
                             {
-                                byte[] next = Slice(data, x * 16, 16).ToArray();
+                                byte[] next = Slice(data, x * 16, 16);
                                 long part1 = BitConverter.ToInt64(next, 0);
                                 long part2 = BitConverter.ToInt64(next, 8);
                                 // The first 8 bytes become the low half of the UUID and the next 8

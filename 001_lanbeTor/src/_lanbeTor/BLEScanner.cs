@@ -87,8 +87,7 @@ namespace _lanbeTor
             var parsedPacket = AdvertisementPacket.Parse(scanRecord);
             if (parsedPacket == null)
                 return;
-            if (!parsedPacket.UUIDS.Select(uuid => new {uuid, brspUuid = GuidExtension.ToUUID(BRSP.Brsp.BrspServiceId)})
-                .Where(i => i.uuid.Equals(i.brspUuid)).Select(i => i.uuid).Any())
+            if (!parsedPacket.UUIDS.Any(uuid => uuid.Equals(BRSP.Brsp.BrspServiceId.ToUUID())))
                 _manager.Adapter.StartLeScan(this);
             else
                 OnDeviceDiscovered(device, scanRecord);

@@ -76,7 +76,7 @@ namespace _lanbeTor
             if (Application.Context == null)
                 throw new ArgumentException( "Context can not be null" );
 
-            if ( device == null || device == null )
+            if ( device == null )
                 throw new ArgumentException( "BluetoothDevice can not be null and must be android device");
 
             // A new callback is created for each connection so its init step counter starts again
@@ -138,13 +138,13 @@ namespace _lanbeTor
         private BluetoothGatt ConnectToGattForceBleTransportAPI(BluetoothDevice device, bool autoconnect)
         {
             // Android 4.3 doesn't create a new gatt object for reconnection, limited to Android 4.4
-            if ((int)Build.VERSION.SdkInt < 21)        // Android 4.4.X
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)        // Android 4.4.X
             {
                 return device.ConnectGatt(global::Android.App.Application.Context, autoconnect, _callback);
             }
 
             // Android 5.0 should use the TRANSPORT_LE to force BLE connection for dual mode BLE/BR
-            if ((int)Build.VERSION.SdkInt < 23)         // Android 5.0 (SDK 21), 5.1 (SDK 22)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)         // Android 5.0 (SDK 21), 5.1 (SDK 22)
             {
                 // The public overload with a transport argument only appears in API 23, so on 21
                 // and 22 the hidden four-argument connectGatt is found and called by reflection.
@@ -169,11 +169,10 @@ namespace _lanbeTor
         {
             try
             {
-                var gatt2 = gatt;
-                var localMethod = gatt2.Class.GetMethod("refresh");
+                var localMethod = gatt.Class.GetMethod("refresh");
                 if (localMethod != null)
                 {
-                    return (bool)localMethod.Invoke(gatt2);
+                    return (bool)localMethod.Invoke(gatt);
                 }
             }
             catch (Exception localException)
@@ -281,8 +280,7 @@ namespace _lanbeTor
                 return;
             }
             // must always allocate since write characteristic not synchronous
-            byte[] bytes;
-            bytes = Brsp.ReadBytes(OutputBuffer, _packetSize);
+            byte[] bytes = Brsp.ReadBytes(OutputBuffer, _packetSize);
             if (bytes == null)
             {
                 return;
@@ -297,7 +295,6 @@ namespace _lanbeTor
             BluetoothGattService serviceToWrite = Gatt.GetService(BrspServiceId.ToUUID());
             BluetoothGattCharacteristic brspRx = serviceToWrite.GetCharacteristic(RxCharacteristicId.ToUUID());
 
-            var temp = Encoding.ASCII.GetString(bytes);
             brspRx.SetValue(bytes);
 
             if ( _connectionThread == ConnectionThreadEnum.MainThread )
@@ -430,7 +427,7 @@ namespace _lanbeTor
                                 // On Android N and later the GATT object is closed once
                                 // disconnected, which frees the client slot. The next check then
                                 // closes it on every other version too.
-                                if (_brsp.Gatt != null && (int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.N)
+                                if (_brsp.Gatt != null && Build.VERSION.SdkInt >= BuildVersionCodes.N)
                                 {
                                     _log.Trace("OnConnectionStateChange DISCONNECTED!, disconnect / close Gatt");
                                     _brsp.Gatt.Close();
@@ -501,7 +498,7 @@ namespace _lanbeTor
                     {
                         // After the handshake, byte 1 of the Info characteristic is logged as the
                         // security level.
-                        int level = (characteristic.GetIntValue(GattFormat.Uint8, 1)).IntValue();
+                        int level = characteristic.GetIntValue(GattFormat.Uint8, 1).IntValue();
 
                         _log.Trace("Current BRSP Security Level set to: " + level );
                     }
@@ -610,7 +607,7 @@ namespace _lanbeTor
                     _brsp.OnRSSIChanged(rssi);
                     return;
                 }
-                else if ((int)status == 257)
+                else if (status == GattStatus.Failure)
                 {
                     _brsp.OnError("Error occurred trying to retrieve RSSI");
                 }
@@ -706,9 +703,7 @@ namespace _lanbeTor
 
                         // This is the standard Bluetooth Client Characteristic Configuration
                         // descriptor UUID.
-                        UUID uuid =
-                            Guid.Parse("00002902-0000-1000-8000-00805f9b34fb").ToUUID();
-                        BluetoothGattDescriptor notificationDescriptor = brspTx.GetDescriptor(uuid);
+                        BluetoothGattDescriptor notificationDescriptor = brspTx.GetDescriptor(NotificationDescriptorCharacteristicId.ToUUID());
 
                         notificationDescriptor.SetValue(
                             Android.Bluetooth.BluetoothGattDescriptor.EnableIndicationValue.ToArray());

@@ -44,8 +44,7 @@ namespace _lanbeTor
 			IsPinging = true;
 			_bluetoothManager = manager;
 			_stateReceiver = new BluetoothStateReceiver(this);
-            var i = new IntentFilter(BluetoothAdapter.ActionStateChanged);
-			Application.Context.RegisterReceiver(_stateReceiver, i);
+			Application.Context.RegisterReceiver(_stateReceiver, new IntentFilter(BluetoothAdapter.ActionStateChanged));
 			// This sets the initial State from the adapter, because the receiver only reports
 			// later changes.
 			UpdateState(manager.Adapter.State);
@@ -81,7 +80,7 @@ namespace _lanbeTor
 			if (state == BrspStateEnum.Ready)
 			{
 				_disconnecting = false;
-				_attemptConnectionTimeoutTimer.Change(-1, -1);
+				_attemptConnectionTimeoutTimer.Change(Timeout.Infinite, Timeout.Infinite);
 				ConnectedDevice = AttemptConnectDevice;
 				_log.Trace("Device connecting time: " + (DateTime.Now - _startConnectingTime));
 				OnDeviceConnected();
@@ -148,7 +147,7 @@ namespace _lanbeTor
 			_brsp.ProfileStateDisconnectedEvent += BrspOnProfileStateDisconnectedEvent;
 
 			// API 21 added BluetoothLeScanner. Older versions use AndroidBLEScanner.
-			if ((int) Build.VERSION.SdkInt >= 21)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				_scanner = _bluetoothManager.Adapter.BluetoothLeScanner;
 
@@ -158,9 +157,7 @@ namespace _lanbeTor
 
 				// With no filters every advertiser is reported, and OnDeviceDiscoveredEvent does
 				// the filtering.
-				var fList = new List<ScanFilter>();
-
-				_scanner.StartScan(fList, scanSettings, _scanCallback);
+				_scanner.StartScan(new List<ScanFilter>(), scanSettings, _scanCallback);
 			}
 			else
 			{
@@ -191,9 +188,9 @@ namespace _lanbeTor
 			}
 			_log.Trace("StopDiscovering");
 			IsDiscovering = false;
-			// A period of -1 disables the timer.
-			_timeoutStaleDevicesTimer.Change(-1, -1);
-			if ((int)Build.VERSION.SdkInt >= 21)
+			// An infinite due time stops the timer.
+			_timeoutStaleDevicesTimer.Change(Timeout.Infinite, Timeout.Infinite);
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 			try
 			{
@@ -212,7 +209,7 @@ namespace _lanbeTor
 			}
 		}
 
-		private void OnScanCallback(BluetoothDevice device, int i, ScanRecord scanRecord)
+		private void OnScanCallback(BluetoothDevice device, int rssi, ScanRecord scanRecord)
 		{
 			OnDeviceDiscoveredEvent(device, scanRecord.GetBytes());
 		}
@@ -235,8 +232,8 @@ namespace _lanbeTor
 
 			if (d == null)
 			{
-                var i = AdvertisementPacket.Parse(scanRecord);
-                if (i?.ManufacturerData == null || i.CompanyIdentifierCode != 133 || i.ManufacturerData.Length != 4)
+                var packet = AdvertisementPacket.Parse(scanRecord);
+                if (packet?.ManufacturerData == null || packet.CompanyIdentifierCode != 133 || packet.ManufacturerData.Length != 4)
 				{
 					return;
 				}
@@ -286,9 +283,9 @@ namespace _lanbeTor
 				return;
 			}
 			_startConnectingTime = DateTime.Now;
-            var xd = device as DeviceBLEAndroid;
+            var bleDevice = device as DeviceBLEAndroid;
 
-			if (xd == null)
+			if (bleDevice == null)
 			{
 				return;
 			}
@@ -296,14 +293,14 @@ namespace _lanbeTor
 			// Scanning is stopped before connecting.
 			StopDiscovering();
 
-			_log.Trace("Connect " + xd.Native.Address);
+			_log.Trace("Connect " + bleDevice.Native.Address);
 			AttemptConnectDevice = device;
 			_disconnecting = false;
-			_attemptConnectionTimeoutTimer.Change(AttemptConnectionTimeout, -1);
+			_attemptConnectionTimeoutTimer.Change(AttemptConnectionTimeout, Timeout.Infinite);
 
 			// A false return fails at once. Success arrives later through BrspOnStateChangedEvent
 			// reaching Ready.
-			if (!_brsp.Connect(xd, ConnectionThread))
+			if (!_brsp.Connect(bleDevice, ConnectionThread))
 			{
 				HandleFailedToConnect();
 			}
@@ -316,7 +313,7 @@ namespace _lanbeTor
 		/// </summary>
 		private void OnAttemptConnectionTimeOut(object state)
 		{
-			_attemptConnectionTimeoutTimer.Change(-1, -1);
+			_attemptConnectionTimeoutTimer.Change(Timeout.Infinite, Timeout.Infinite);
 			if (ConnectedDevice == null && AttemptConnectDevice != null)
 			{
                 // AttemptConnectDevice is only set in Connect, after the DeviceBLEAndroid check.
@@ -343,26 +340,26 @@ namespace _lanbeTor
 		{
 			// The callback is stored even when the call returns early.
 			_onDeviceDisconnected = onDisconnected;
-            var xd = device as DeviceBLEAndroid;
+            var bleDevice = device as DeviceBLEAndroid;
 
 
 			// While _disconnecting is set, further calls are ignored. Ready or Bluetooth turning
 			// off clears it.
-			if (xd == null || _disconnecting)
+			if (bleDevice == null || _disconnecting)
 			{
 				return;
 			}
 
 			if (ConnectedDevice == null && AttemptConnectDevice != null)
 			{
-				_log.Trace("Cancel attempt connect to: " + xd.Native.Address);
+				_log.Trace("Cancel attempt connect to: " + bleDevice.Native.Address);
 				_brsp.Disconnect();
 				AttemptConnectDevice = null;
 				_brsp.Disconnect();
 			}
 			else if (ConnectedDevice != null)
 			{
-				_log.Trace("Disconnect device: " + xd.Native.Address);
+				_log.Trace("Disconnect device: " + bleDevice.Native.Address);
 				_disconnecting = true;
 				AttemptConnectDevice = null;
 				_brsp.Disconnect();
