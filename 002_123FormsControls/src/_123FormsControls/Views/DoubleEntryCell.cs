@@ -23,11 +23,11 @@ namespace _123FormsControls.Views
 		{
 			get
 			{
-				return (double)GetValue(MininumProperty);
+				return (double)GetValue(MinimumProperty);
 			}
 			set
 			{
-				SetValue(MininumProperty, value);
+				SetValue(MinimumProperty, value);
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace _123FormsControls.Views
 
 		static SystemLog _log = new SystemLog( typeof( DoubleEntryCell));
 
-		public static readonly BindableProperty MininumProperty = BindableProperty.Create("Minimum", typeof(double), typeof(DoubleEntryCell), 0d, BindingMode.OneWay, null, propertyChanged: OnPropertyChanged);
+		public static readonly BindableProperty MinimumProperty = BindableProperty.Create("Minimum", typeof(double), typeof(DoubleEntryCell), 0d, BindingMode.OneWay, null, propertyChanged: OnPropertyChanged);
 		public static readonly BindableProperty MaximumProperty = BindableProperty.Create("Maximum", typeof(double), typeof(DoubleEntryCell), 0d, BindingMode.OneWay, null, propertyChanged: OnPropertyChanged);
 
 		public static readonly BindableProperty ValueProperty = BindableProperty.Create<DoubleEntryCell, double?> (p => p.Value, null, BindingMode.OneWay, null, propertyChanged: OnValuePropertyChanged);

@@ -30,11 +30,11 @@ namespace _123FormsControls.Views
 		{
 			get
 			{
-				return (int)GetValue (MininumProperty);
+				return (int)GetValue (MinimumProperty);
 			}
 			set
 			{
-				SetValue (MininumProperty, value);
+				SetValue (MinimumProperty, value);
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace _123FormsControls.Views
 			}
 		}
 
-		public static readonly BindableProperty MininumProperty = BindableProperty.Create("Minimum", typeof(int), typeof(IntegerEntryCell), 0, BindingMode.OneWay, null, propertyChanged: OnPropertyChanged);
+		public static readonly BindableProperty MinimumProperty = BindableProperty.Create("Minimum", typeof(int), typeof(IntegerEntryCell), 0, BindingMode.OneWay, null, propertyChanged: OnPropertyChanged);
 		public static readonly BindableProperty MaximumProperty = BindableProperty.Create("Maximum", typeof(int), typeof(IntegerEntryCell), 0, BindingMode.OneWay, null, propertyChanged: OnPropertyChanged);
 
 		public static readonly BindableProperty ValueProperty = BindableProperty.Create<IntegerEntryCell, int?> (p => p.Value, null, BindingMode.OneWay, null, propertyChanged: OnValuePropertyChanged);
