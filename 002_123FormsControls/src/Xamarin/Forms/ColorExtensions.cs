@@ -8,9 +8,9 @@ namespace Xamarin.Forms
 		/// </summary>
 		public static string ToHex(this Color color)
 		{
-			var red = (int)(System.Math.Round(255 * color.R));
-			var green = (int)(System.Math.Round(255 * color.G));
-			var blue = (int)(System.Math.Round(255 * color.B));
+			var red = (int)System.Math.Round(255 * color.R);
+			var green = (int)System.Math.Round(255 * color.G);
+			var blue = (int)System.Math.Round(255 * color.B);
 			return "#" + red.ToString("X2") + green.ToString("X2") + blue.ToString("X2");
 		}
 	}

@@ -69,8 +69,7 @@ namespace _123FormsControls.Views
         {
             get
             {
-                var value = GetValue(IsConnectedProperty);
-                return (bool) value;
+                return (bool) GetValue(IsConnectedProperty);
             }
             set
             {

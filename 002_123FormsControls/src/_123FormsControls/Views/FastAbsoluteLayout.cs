@@ -38,9 +38,7 @@ namespace _123FormsControls.Views
 
 		protected override SizeRequest OnSizeRequest(double widthConstraint, double heightConstraint)
 		{
-			var res = base.OnSizeRequest (widthConstraint, heightConstraint);
-
-			return res;
+			return base.OnSizeRequest (widthConstraint, heightConstraint);
 		}
 
 		SystemLog _log = new SystemLog (typeof(FastAbsoluteLayout));

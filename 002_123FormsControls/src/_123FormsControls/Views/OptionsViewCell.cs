@@ -24,7 +24,7 @@ namespace _123FormsControls.Views
             {
                 foreach (var option in Enum.GetValues(typeof(T)))
                 {
-                    Options.Add(TranslateOption(((T) option)));
+                    Options.Add(TranslateOption((T) option));
                 }
             }
         }
