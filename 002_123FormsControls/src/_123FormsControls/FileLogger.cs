@@ -79,9 +79,9 @@ namespace _123FormsControls
 			}
 
 			// Newest first, so Latest returns the two most recent files.
-			var filer = new DirectoryInfo(_logDir).GetFiles().OrderByDescending(f => f.LastWriteTime).ToArray();
+			var fileInfos = new DirectoryInfo(_logDir).GetFiles().OrderByDescending(f => f.LastWriteTime).ToArray();
 			var files = new List<string>();
-			foreach (var file in filer)
+			foreach (var file in fileInfos)
 			{
 				files.Add(file.FullName);
 			}

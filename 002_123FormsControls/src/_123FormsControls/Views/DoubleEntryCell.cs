@@ -87,7 +87,7 @@ namespace _123FormsControls.Views
 
 			// Commas become dots and parsing uses invariant culture, so "1,5" and "1.5" both give
 			// 1.5. A grouping comma such as "1,000" turns into 1.000.
-			var inputCulture = input.Replace( ',', '.');
+			var inputSanitized = input.Replace( ',', '.');
 
 			double value;
 			// A read-only cell still raises the event, with the old value as both old and new, and
@@ -98,7 +98,7 @@ namespace _123FormsControls.Views
 				return;
 			}
 				
-			var isNumeric = double.TryParse (inputCulture, NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value);
+			var isNumeric = double.TryParse (inputSanitized, NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value);
 
 			if (isNumeric) {
 				// The parsed value is compared after scaling. The stored value is updated even

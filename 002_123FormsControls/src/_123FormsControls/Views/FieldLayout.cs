@@ -31,15 +31,15 @@ namespace _123FormsControls.Views
 		{
 			// Removing an item also removes the separator that follows it; a separator before the
 			// last item stays.
-			var iIndex = Children.IndexOf(item);
-			if (iIndex == -1)
+			var index = Children.IndexOf(item);
+			if (index == -1)
 			{
 				return;
 			}
-			Children.RemoveAt(iIndex);
-			if (Children.Count > iIndex && Children[iIndex] is FieldSeparatorView)
+			Children.RemoveAt(index);
+			if (Children.Count > index && Children[index] is FieldSeparatorView)
 			{
-				Children.RemoveAt(iIndex);
+				Children.RemoveAt(index);
 			}
 		}
 
