@@ -26,7 +26,7 @@ namespace _galsaFen
             player.Prepared += (s, e) => {
                 player.Start();
             };
-            player.Completion += (sim, e) => {
+            player.Completion += (s, e) => {
                 player.Release();
             };
 

@@ -94,8 +94,8 @@ namespace _galsaFen
         public void CancelModalAlert()
         {
             // Nothing is cancelled while the current activity is finishing.
-            var cancelModalAlert = CrossCurrentActivity.Current.Activity.IsFinishing;
-            if (cancelModalAlert)
+            var isFinishing = CrossCurrentActivity.Current.Activity.IsFinishing;
+            if (isFinishing)
                 return;
 
             // Posted to the main thread, so this returns before the dialog is actually dismissed.

@@ -49,8 +49,8 @@ namespace _galsaFen
         {
             // Before the first fix this is DateTime.MinValue, so the first tick after Start
             // reports 0 unless a fix has already come in.
-            var lang =  (DateTime.Now - _lastUpdateLocation);
-            if (lang > TimeSpan.FromMilliseconds(2000))
+            var sinceLastUpdate = DateTime.Now - _lastUpdateLocation;
+            if (sinceLastUpdate > TimeSpan.FromMilliseconds(2000))
             {
                 LocationChanged?.Invoke(this, new LocationChangeEventArgs(0));
             }

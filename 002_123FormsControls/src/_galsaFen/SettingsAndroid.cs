@@ -38,9 +38,9 @@ namespace _galsaFen
 
 		public string GetString(string pKey)
 		{
-            var prefrences = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(mContext);
-            var editor = prefrences.Edit();
-            string item = prefrences.GetString(pKey, string.Empty);
+            var preferences = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(mContext);
+            var editor = preferences.Edit();
+            string item = preferences.GetString(pKey, string.Empty);
 
             // A missing key and an empty value are stored unencrypted and both read back as empty,
             // so decryption is skipped.

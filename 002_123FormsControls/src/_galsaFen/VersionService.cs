@@ -54,12 +54,12 @@ namespace _galsaFen
             DateFormat androidFormat = Android.Text.Format.DateFormat.GetDateFormat(Application.Context);
             // Java.Util.Date takes milliseconds since the epoch, so the helper's value is used
             // that way. A null result gives an empty string.
-            var datetimeTmp = DateTimeHelper.ConvertDateTimeToUnixTime(inputDateTime, true, System.DateTimeKind.Local);
-            if (!datetimeTmp.HasValue)
+            var unixTime = DateTimeHelper.ConvertDateTimeToUnixTime(inputDateTime, true, System.DateTimeKind.Local);
+            if (!unixTime.HasValue)
                 return string.Empty;
 
             // Disposing releases the Java peer object right away.
-            using (var instant = new Java.Util.Date(datetimeTmp.Value))
+            using (var instant = new Java.Util.Date(unixTime.Value))
             {
                 return androidFormat.Format(instant);
             }
@@ -69,11 +69,11 @@ namespace _galsaFen
         {
             // Follows the device's 12/24-hour setting.
             DateFormat androidFormat = Android.Text.Format.DateFormat.GetTimeFormat(Application.Context);
-            var datetimeTmp = DateTimeHelper.ConvertDateTimeToUnixTime(inputDateTime, true, System.DateTimeKind.Local);
-            if (!datetimeTmp.HasValue)
+            var unixTime = DateTimeHelper.ConvertDateTimeToUnixTime(inputDateTime, true, System.DateTimeKind.Local);
+            if (!unixTime.HasValue)
                 return string.Empty;
 
-            using (var instant = new Java.Util.Date(datetimeTmp.Value))
+            using (var instant = new Java.Util.Date(unixTime.Value))
             {
                 return androidFormat.Format(instant);
             }

@@ -30,9 +30,9 @@ namespace _galsaFen.Renderers
             dialog.Arguments = bundle;
             dialog.Options = new List<string>();
 
-            var selectedOption = bundle.GetStringArrayList("Options");
-            if (selectedOption != null)
-                foreach (string option in selectedOption)
+            var options = bundle.GetStringArrayList("Options");
+            if (options != null)
+                foreach (string option in options)
                     dialog.Options.Add(option);
 
             return dialog;

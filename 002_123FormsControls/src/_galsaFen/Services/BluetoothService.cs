@@ -44,8 +44,8 @@ namespace _galsaFen.Services
                 {
                     // After the user agrees, Enable is also called, and its return value becomes
                     // the result.
-                    var lProcessedUsbIn = BluetoothAdapter.DefaultAdapter.Enable();
-                    Complete.TrySetResult(lProcessedUsbIn);
+                    var enabled = BluetoothAdapter.DefaultAdapter.Enable();
+                    Complete.TrySetResult(enabled);
                 }
                 else
                 {
@@ -60,21 +60,21 @@ namespace _galsaFen.Services
         public Task<bool> RequestBluetooth()
         {
             // Without a BaseActivity no request can be made, and true is returned.
-            BaseActivity Activity = CrossCurrentActivity.Current.Activity as BaseActivity;
+            BaseActivity activity = CrossCurrentActivity.Current.Activity as BaseActivity;
 
-            if (Activity == null)
+            if (activity == null)
                 return Task.FromResult(true);
 
             // A null adapter means the device has no Bluetooth.
-            var bluetoothManager = (BluetoothManager)Activity.BaseContext.GetSystemService(Context.BluetoothService);
+            var bluetoothManager = (BluetoothManager)activity.BaseContext.GetSystemService(Context.BluetoothService);
             if (bluetoothManager.Adapter != null)
             {
                 if (bluetoothManager.Adapter.IsEnabled == false)
                 {
-                    var listener = new BluetoothService.ActivityResultListener(Activity);
+                    var listener = new BluetoothService.ActivityResultListener(activity);
                     var enableBTIntent = new Intent(BluetoothAdapter.ActionRequestEnable);
                     // Request code 2 is what the activity receives back with the result.
-                    Activity?.StartActivityForResult(enableBTIntent, 2);
+                    activity?.StartActivityForResult(enableBTIntent, 2);
                     return listener.Task;
                 }
 

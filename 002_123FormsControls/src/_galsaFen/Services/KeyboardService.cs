@@ -23,19 +23,19 @@ namespace _galsaFen.Services
         /// </summary>
         public void HideKeyboard()
         {
-            var Activity = CrossCurrentActivity.Current.Activity;
-            if (Activity == null)
+            var activity = CrossCurrentActivity.Current.Activity;
+            if (activity == null)
                 return;
           
-            var inputMethodManager = Activity.GetSystemService (Context.InputMethodService) as InputMethodManager;
+            var inputMethodManager = activity.GetSystemService (Context.InputMethodService) as InputMethodManager;
 			if (inputMethodManager != null)
 			{
 				// Null when no view has focus.
-				IBinder windowToken = Activity.CurrentFocus?.WindowToken;
+				IBinder windowToken = activity.CurrentFocus?.WindowToken;
                 inputMethodManager.HideSoftInputFromWindow (windowToken, 0);
 
                 // Clearing focus stops the focused entry from bringing the keyboard straight back.
-                Activity.Window.DecorView.ClearFocus();
+                activity.Window.DecorView.ClearFocus();
             }
         }
     }

@@ -66,11 +66,11 @@ namespace _galsaFen.Services
             intent.PutExtra(Intent.ExtraText, body ?? string.Empty);
             intent.PutExtra(Intent.ExtraSubject, title ?? string.Empty);
 
-            var intntChooser = Intent.CreateChooser(intent, title ?? string.Empty);
-            intntChooser.SetFlags(ActivityFlags.ClearTop);
-            intntChooser.SetFlags(ActivityFlags.NewTask);
+            var chooser = Intent.CreateChooser(intent, title ?? string.Empty);
+            chooser.SetFlags(ActivityFlags.ClearTop);
+            chooser.SetFlags(ActivityFlags.NewTask);
 
-            activity.StartActivity(intntChooser);
+            activity.StartActivity(chooser);
 
             // Completes as soon as the chooser is launched; it does not wait for the user's
             // choice.
