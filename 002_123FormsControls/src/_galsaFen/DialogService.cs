@@ -39,7 +39,7 @@ namespace _galsaFen
 
             Device.BeginInvokeOnMainThread(() =>
             {
-                AlertViewHelper.DisplayModalAlertAsync(CrossCurrentActivity.Current.AppContext, title, message, (maxLength),
+                AlertViewHelper.DisplayModalAlertAsync(CrossCurrentActivity.Current.AppContext, title, message, maxLength,
                                                        x =>
                 {
                     result.SetResult(x);

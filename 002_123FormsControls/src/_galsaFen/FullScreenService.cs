@@ -22,7 +22,7 @@ namespace _galsaFen
 
         public void HideNavigation(bool hide)
         {
-            var activity = (Activity)(Forms.Context as FormsAppCompatActivity);
+            var activity = Forms.Context as FormsAppCompatActivity;
             var window = activity.Window;
             var content = activity.FindViewById(FormsAppCompatActivity.TabLayoutResource);
             var visibility = window.DecorView.SystemUiVisibility;

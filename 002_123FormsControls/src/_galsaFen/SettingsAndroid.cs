@@ -39,7 +39,6 @@ namespace _galsaFen
 		public string GetString(string pKey)
 		{
             var preferences = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(mContext);
-            var editor = preferences.Edit();
             string item = preferences.GetString(pKey, string.Empty);
 
             // A missing key and an empty value are stored unencrypted and both read back as empty,

@@ -53,8 +53,6 @@ namespace _galsaFen.Services
                     break;
             }
 
-            var body = message;
-
             var intent = new Intent(Intent.ActionSend);
             intent.SetType(mimeType);
 
@@ -63,7 +61,7 @@ namespace _galsaFen.Services
             Android.Net.Uri fileUri = Android.Support.V4.Content.FileProvider.GetUriForFile(activity, authority, new Java.IO.File(filePath));
             intent.PutExtra(Intent.ExtraStream, fileUri);
             // A null message or title becomes an empty string, so these extras are always set.
-            intent.PutExtra(Intent.ExtraText, body ?? string.Empty);
+            intent.PutExtra(Intent.ExtraText, message ?? string.Empty);
             intent.PutExtra(Intent.ExtraSubject, title ?? string.Empty);
 
             var chooser = Intent.CreateChooser(intent, title ?? string.Empty);
