@@ -53,8 +53,6 @@ namespace _galsaFen.Services
                     break;
             }
 
-            var body = message;
-
             var intent = new Intent(Intent.ActionSend);
             intent.SetType(mimeType);
 
@@ -63,14 +61,14 @@ namespace _galsaFen.Services
             Android.Net.Uri fileUri = Android.Support.V4.Content.FileProvider.GetUriForFile(activity, authority, new Java.IO.File(filePath));
             intent.PutExtra(Intent.ExtraStream, fileUri);
             // A null message or title becomes an empty string, so these extras are always set.
-            intent.PutExtra(Intent.ExtraText, body ?? string.Empty);
+            intent.PutExtra(Intent.ExtraText, message ?? string.Empty);
             intent.PutExtra(Intent.ExtraSubject, title ?? string.Empty);
 
-            var intntChooser = Intent.CreateChooser(intent, title ?? string.Empty);
-            intntChooser.SetFlags(ActivityFlags.ClearTop);
-            intntChooser.SetFlags(ActivityFlags.NewTask);
+            var chooser = Intent.CreateChooser(intent, title ?? string.Empty);
+            chooser.SetFlags(ActivityFlags.ClearTop);
+            chooser.SetFlags(ActivityFlags.NewTask);
 
-            activity.StartActivity(intntChooser);
+            activity.StartActivity(chooser);
 
             // Completes as soon as the chooser is launched; it does not wait for the user's
             // choice.
