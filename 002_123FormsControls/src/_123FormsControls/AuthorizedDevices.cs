@@ -43,7 +43,7 @@ namespace _123FormsControls
 			{
 				Authorizations.Add(serialNumber, pin);
 			}
-			else if (Authorizations.ContainsKey(serialNumber))
+			else
 			{
 				Authorizations[serialNumber] = pin;
 			}
@@ -93,7 +93,7 @@ namespace _123FormsControls
 							{
 								_authorizedDevices.Add(pair[0], pair[1]);
 							}
-							else if (_authorizedDevices.ContainsKey(pair[0]))
+							else
 							{
 								_authorizedDevices[pair[0]] = pair[1];
 							}

@@ -242,14 +242,14 @@ namespace _123FormsControls.Views
 					}
 				}
 				
-				var isCancelVisible = (Connection.ConnectedDevice == null);
+				var isSearchEnabled = Connection.ConnectedDevice == null;
 				
 				_searchDevicesCell.Title = title;
 
 				_searchDevicesCell.IsActive = Connection.IsDiscovering || Connection.IsConnecting;
 
 				// The search cell is tappable only while no device is connected.
-				_searchDevicesCell.IsEnabled = isCancelVisible;								
+				_searchDevicesCell.IsEnabled = isSearchEnabled;								
 			}
 
 			
