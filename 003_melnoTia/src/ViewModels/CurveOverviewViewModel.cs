@@ -30,7 +30,7 @@ namespace _melnoTia.ViewModels
 		private PlotModel _advanceCurvePlot;
 		private PlotModel _vacuumCurvePlot;
 
-		private Command _editAvanceCurve;
+		private Command _editAdvanceCurve;
 		private Command _editVacuumCurve;
 
 		private bool _isReadingWriting;
@@ -323,7 +323,7 @@ namespace _melnoTia.ViewModels
 
 		public Command EditAdvanceCurveCommand
 		{
-			get { return _editAvanceCurve ?? (_editAvanceCurve = new Command(EditAdanceCurve, CanEditAdvanceCurve)); }
+			get { return _editAdvanceCurve ?? (_editAdvanceCurve = new Command(EditAdvanceCurve, CanEditAdvanceCurve)); }
 		}
 
 		public bool CanEditAdvanceCurve()
@@ -331,7 +331,7 @@ namespace _melnoTia.ViewModels
 			return (Tune.Connected || CurveFileViewModel != null) && DisplayCurve != null;
 		}
 
-		void EditAdanceCurve()
+		void EditAdvanceCurve()
 		{
 			if (!CanEditAdvanceCurve()) return;
 
