@@ -227,8 +227,8 @@ namespace _melnoTia.ViewModels
 				var converter = new TunePlusFileImportExport();
 				// A null result means the XML could not be imported. The method then returns false
 				// and does not register the file or change the screen.
-				var f = converter.FromXml(body, 1);
-				if (f != null)
+				var timing = converter.FromXml(body, 1);
+				if (timing != null)
 				{
 					AppViewModel.ShowCurveOverview();
 
@@ -236,7 +236,7 @@ namespace _melnoTia.ViewModels
 					tuneFile.FullPath = file.FullName;
 					tuneFile.FileName = Path.GetFileName(tuneFile.FullPath);
 					tuneFile.LastModified = File.GetLastWriteTime(file.FullName);
-					tuneFile.IgnitionTiming = f;
+					tuneFile.IgnitionTiming = timing;
 
 					// The opened file is registered with the file service so it appears among the
 					// stored curve files.
