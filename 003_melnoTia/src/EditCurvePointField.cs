@@ -63,7 +63,7 @@ namespace _melnoTia
             }
             else if (Device.OS == TargetPlatform.Android)
             {
-                _delete.Text = "\uF107"; // delete
+                _delete.Text = FontIcons.Delete;
                 _delete.FontFamily = BaseApp.IconFont;
             }
             // Deleteable drives both IsEnabled and IsVisible, so a row that cannot be deleted

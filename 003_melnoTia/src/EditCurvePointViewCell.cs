@@ -73,7 +73,7 @@ namespace _melnoTia
             }
             else if (Device.RuntimePlatform == Device.Android)
             {
-                _delete.Text = "\uF107";
+                _delete.Text = FontIcons.Delete;
                 _delete.FontFamily = BaseApp.IconFont;
             }            
             // Both enabled state and visibility follow Deleteable, so a hidden button can never be

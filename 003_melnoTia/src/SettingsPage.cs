@@ -46,7 +46,7 @@ namespace _melnoTia
             if (Device.RuntimePlatform == Device.Android)
             { 
                 deviceSearchButton.FontFamily = BaseApp.IconFont;
-                deviceSearchButton.Text = "\uf10f";
+                deviceSearchButton.Text = FontIcons.Search;
             }
             else
             { 
