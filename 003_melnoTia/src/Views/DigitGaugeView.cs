@@ -31,7 +31,7 @@ namespace _melnoTia.Views
       typeof(DigitGaugeView),
       false,
       defaultBindingMode: BindingMode.TwoWay,
-      propertyChanged: OnEnabledPropertyChanged);
+      propertyChanged: OnIsConnectedPropertyChanged);
 
     private CachedImage _digitBg1 = null;
     private CachedImage _digitBg2 = null;
@@ -54,18 +54,18 @@ namespace _melnoTia.Views
       // The gauge only displays data, so taps fall through to whatever lies beneath it.
       InputTransparent = true;
       BackgroundColor = Color.Transparent;
-      var pFileName = "gps";
+      var prefix = "gps";
 
-      _digits[0] = GetImageSource($"{pFileName}0");
-      _digits[1] = GetImageSource($"{pFileName}1");
-      _digits[2] = GetImageSource($"{pFileName}2");
-      _digits[3] = GetImageSource($"{pFileName}3");
-      _digits[4] = GetImageSource($"{pFileName}4");
-      _digits[5] = GetImageSource($"{pFileName}5");
-      _digits[6] = GetImageSource($"{pFileName}6");
-      _digits[7] = GetImageSource($"{pFileName}7");
-      _digits[8] = GetImageSource($"{pFileName}8");
-      _digits[9] = GetImageSource($"{pFileName}9");
+      _digits[0] = GetImageSource($"{prefix}0");
+      _digits[1] = GetImageSource($"{prefix}1");
+      _digits[2] = GetImageSource($"{prefix}2");
+      _digits[3] = GetImageSource($"{prefix}3");
+      _digits[4] = GetImageSource($"{prefix}4");
+      _digits[5] = GetImageSource($"{prefix}5");
+      _digits[6] = GetImageSource($"{prefix}6");
+      _digits[7] = GetImageSource($"{prefix}7");
+      _digits[8] = GetImageSource($"{prefix}8");
+      _digits[9] = GetImageSource($"{prefix}9");
 
       if (BaseApp.ShowLayout)
       {
@@ -91,9 +91,9 @@ namespace _melnoTia.Views
       };
 
       var opacity = .5;
-      _digitBg1 = GetImage($"{pFileName}Off.png", opacity);
-      _digitBg2 = GetImage($"{pFileName}Off.png", opacity);
-      _digitBg3 = GetImage($"{pFileName}Off.png", opacity);
+      _digitBg1 = GetImage($"{prefix}Off.png", opacity);
+      _digitBg2 = GetImage($"{prefix}Off.png", opacity);
+      _digitBg3 = GetImage($"{prefix}Off.png", opacity);
 
       _digit1 = GetImage(_digits[0]);
       _digit2 = GetImage(_digits[0]);
@@ -145,7 +145,7 @@ namespace _melnoTia.Views
 
     private void UpdateImage(CachedImage image, char text)
     {
-      var pFileName = "gps";
+      var prefix = "gps";
 
       if (text == '-')
       {
@@ -156,7 +156,7 @@ namespace _melnoTia.Views
         image.IsVisible = true;
         // Subtracting '0' turns the digit character into its number, so '7' gives 7 and the source
         // becomes "gps7".
-        image.Source = $"{pFileName}{text - '0'}"; //char diff
+        image.Source = $"{prefix}{text - '0'}"; //char diff
       }
     }
 
@@ -167,7 +167,6 @@ namespace _melnoTia.Views
       // assignment can redraw twice.
       set
       {
-        var oldValue = Value;
         SetValue(ValueProperty, value);
         Update(value);
       }
@@ -193,7 +192,7 @@ namespace _melnoTia.Views
     /// Redraws with the current value so that the digits appear or hide as soon as the connection
     /// state changes.
     /// </summary>
-    static void OnEnabledPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+    static void OnIsConnectedPropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
       var control = bindable as DigitGaugeView;
       if (control == null)
