@@ -52,8 +52,6 @@ namespace _melnoTia.Views
 				this.TimeFormat = "HH:mm";
 				this.VerticalOptions = LayoutOptions.FillAndExpand;
 
-				var imageSource2 = new Image() { Source = "clock_dimm.png" };
-
 
 		        var prefix = "clock";
 

@@ -27,7 +27,7 @@ namespace _melnoTia.Views
 			this.BackgroundColor = Color.Transparent;
 			this.VerticalOptions = LayoutOptions.FillAndExpand;
 
-			var imageSource2 = new Image() { Source = "clock_dimm.png", VerticalOptions = LayoutOptions.CenterAndExpand };
+			var dimImage = new Image() { Source = "clock_dimm.png", VerticalOptions = LayoutOptions.CenterAndExpand };
 
 			if (BaseApp.ShowLayout)
 				BackgroundColor = Color.FromRgba(200, 20, 0, 0.6);
@@ -93,7 +93,7 @@ namespace _melnoTia.Views
 			if (BaseApp.ShowLayout)
 				innerGrid.BackgroundColor = Color.FromRgba(240, 50, 0, 0.6);
 
-			innerGrid.Children.Add(imageSource2, 0, 1, 0, 1);
+			innerGrid.Children.Add(dimImage, 0, 1, 0, 1);
 			// Children added to the same cell stack in order added, so the image sits at the back
 			// and the value label on top.
 			innerGrid.Children.Add(_backgroundLabel, 0, 1, 0, 1);
