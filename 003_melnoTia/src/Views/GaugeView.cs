@@ -386,10 +386,7 @@ namespace _melnoTia.Views
 
 		void RotateNeedle(_123Helpers.Parameter parameter, CachedImage needleView, double fromAngle, double toAngle)
 		{
-			// The delta is computed but not used, and the needle jumps straight to the target
-			// angle.
-			var delta = Math.Abs(fromAngle - toAngle);
-
+			// The needle jumps straight to the target angle.
 			needleView.Rotation  = toAngle;
 		}
 
