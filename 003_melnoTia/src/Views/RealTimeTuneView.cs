@@ -21,7 +21,7 @@ namespace _melnoTia.Views
 	  /// Holds the name of the fade currently running, or "" when none is. It blocks a second fade
 	  /// with the same name from starting while that one is still in progress.
 	  /// </summary>
-	  private string _isAnimating = "";
+	  private string _animatingName = "";
 
     private Image _advance;
     private Image _retard;
@@ -261,21 +261,21 @@ namespace _melnoTia.Views
       try
       {
 	      // Only a fade with the same name is blocked, so different images can fade at once.
-	      // Starting a second name overwrites _isAnimating, which lets the first name start again
+	      // Starting a second name overwrites _animatingName, which lets the first name start again
 	      // before its own fade has finished.
-	      if (!string.IsNullOrEmpty(_isAnimating) && _isAnimating == name)
+	      if (!string.IsNullOrEmpty(_animatingName) && _animatingName == name)
 	      {
 		      return;
 	      }
 				
-				_isAnimating = name;
+				_animatingName = name;
 
 				// A quick dip to 0.1 over 50 ms and back to 1 over 100 ms, for a 150 ms pulse in
 				// total. It ends fully opaque, whatever opacity the IsTuning fade had set.
 				await image.FadeTo(.1, 50);
         await image.FadeTo(1, 100);
 
-				_isAnimating = "";
+				_animatingName = "";
       }
       catch (Exception ex)
       {
