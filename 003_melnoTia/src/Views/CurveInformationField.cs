@@ -52,7 +52,7 @@ namespace _melnoTia.Views
 
       grid.Children.Add(GetChevron("arrow.svg"), 1, 0);
 
-      IsInfoVisible(false, false);
+      SetInfoVisible(false, false);
 
       GestureRecognizers.Add(new TapGestureRecognizer((obj) =>
       {
@@ -67,7 +67,7 @@ namespace _melnoTia.Views
     /// Otherwise, connected chooses between the "no file matched" hint and the "no curve read"
     /// hint.
     /// </summary>
-    private void IsInfoVisible(bool visible, bool connected)
+    private void SetInfoVisible(bool visible, bool connected)
     {
         _noconnectionLabel.IsVisible = !connected && !visible;
         _emptyLabel.IsVisible = connected && !visible;
@@ -75,7 +75,6 @@ namespace _melnoTia.Views
         _fileInfoLabel.IsVisible = visible;
         _brandModelLabel.IsVisible = visible;
         _authorLabel.IsVisible = visible;
-        _brandModelLabel.IsVisible = visible;
     }
 
     public void LoadData(TunePlus tune, TunePlusFile file, TunePlusDescription description)
@@ -89,11 +88,11 @@ namespace _melnoTia.Views
       // text, but they stay hidden.
       if (file == null || description == null)
       {
-        IsInfoVisible(false, visible);
+        SetInfoVisible(false, visible);
         return;
       }
 
-      IsInfoVisible(true, visible);
+      SetInfoVisible(true, visible);
 
       _fileInfoLabel.Text = file.FileName;
       // A part that is null is joined as "", so the spaces remain; for example a null Engine gives
