@@ -73,7 +73,7 @@ namespace _melnoTia
             _delete.SetBinding(Button.CommandProperty, "DeletePointCommand");
             _delete.Effects.Add(Effect.Resolve("123.ButtonIcon"));
 
-            var ll = new Grid()
+            var grid = new Grid()
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -81,7 +81,7 @@ namespace _melnoTia
                 Padding = 5,
                 RowSpacing = Device.OnPlatform(0, 0, 0)
             };
-            ll.RowDefinitions.Add(new RowDefinition
+            grid.RowDefinitions.Add(new RowDefinition
             {
                 Height = new GridLength(1.0, GridUnitType.Auto)
             });
@@ -89,22 +89,22 @@ namespace _melnoTia
             // The column widths are 30 for the number, star for position, 50 for its unit, star
             // for degrees, 25 for its unit and 40 for delete. The two entries share the space that
             // is left equally.
-            ll.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Absolute) });
-            ll.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            ll.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(50, GridUnitType.Absolute) });
-            ll.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            ll.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(25, GridUnitType.Absolute) });
-            ll.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(40, GridUnitType.Absolute) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Absolute) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(50, GridUnitType.Absolute) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(25, GridUnitType.Absolute) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(40, GridUnitType.Absolute) });
 
            
-            ll.Children.Add(_noLabel, 0, 0);
-            ll.Children.Add(_xEntry, 1, 0);
-            ll.Children.Add(_xUnitLabel, 2, 0);
-            ll.Children.Add(_valueEntry, 3, 0);
-            ll.Children.Add(_valueUnitLabel, 4, 0);
-            ll.Children.Add(_delete, 5, 0);
+            grid.Children.Add(_noLabel, 0, 0);
+            grid.Children.Add(_xEntry, 1, 0);
+            grid.Children.Add(_xUnitLabel, 2, 0);
+            grid.Children.Add(_valueEntry, 3, 0);
+            grid.Children.Add(_valueUnitLabel, 4, 0);
+            grid.Children.Add(_delete, 5, 0);
 
-            this.Content = ll;
+            this.Content = grid;
 
             // Each entry gets its own value object as binding context, so bindings inside the
             // entry resolve against XValue or Degrees rather than the row view model. A context of
