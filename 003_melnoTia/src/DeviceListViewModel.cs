@@ -148,11 +148,11 @@ namespace _melnoTia
 		{
 			// Devices are matched by serial number, not by object reference; returns null when
 			// none matches.
-			foreach (var device1 in Devices)
+			foreach (var entry in Devices)
 			{
-				if (device1.Device.SerialNumber == device.SerialNumber)
+				if (entry.Device.SerialNumber == device.SerialNumber)
 				{
-					return device1;
+					return entry;
 				}
 			}
 			return null;
