@@ -381,12 +381,12 @@ namespace _melnoTia.ViewModels
 		{
 			var files = new List<string>();
 
-			var logFile1 = AppViewModel.FileLogger.Latest();
+			var latestLogFiles = AppViewModel.FileLogger.Latest();
 
 			// A null result from Latest gives an empty list rather than null.
-			if ( logFile1 != null )
+			if ( latestLogFiles != null )
 			{
-				foreach ( var logFile in logFile1 )
+				foreach ( var logFile in latestLogFiles )
 				{
 					files.Add( logFile );
 				}
