@@ -520,12 +520,12 @@ namespace _melnoTia.ViewModels
 		/// </summary>
 		private async void PINWritten( Exception exception )
 		{
-			var readTask = await Tune.Service.ReadPIN();
+			var readResult = await Tune.Service.ReadPIN();
 			// The read leaves the state at ServiceCommand; it goes back to Idle, as after the
 			// immobilize write, so the entries are configurable again.
 			Tune.State = TunePlusStateEnum.Idle;
 
-			if ( readTask.Item1 )
+			if ( readResult.Item1 )
 			{
 				if ( Tune.PIN == Settings.NewPIN )
 				{
