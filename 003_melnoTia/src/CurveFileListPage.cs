@@ -63,16 +63,16 @@ namespace _melnoTia
             var fileListFrame = this.GetFrame(layout);
             fileListFrame.VerticalOptions = LayoutOptions.FillAndExpand;
 
-            var cl = new StackLayout { Orientation = StackOrientation.Vertical };
-            cl.Children.Add(actionsFrame);
-            cl.Children.Add(fileListFrame);
+            var mainLayout = new StackLayout { Orientation = StackOrientation.Vertical };
+            mainLayout.Children.Add(actionsFrame);
+            mainLayout.Children.Add(fileListFrame);
 
             // The whole page scrolls, including the list inside it.
-            var sv = new ScrollView
+            var scrollView = new ScrollView
             {
-                Content = cl
+                Content = mainLayout
             };
-            this.Content = sv;
+            this.Content = scrollView;
         }
         /// <summary>
         /// The commands are assigned directly rather than bound, so they only change when the view
