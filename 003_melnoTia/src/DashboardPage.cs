@@ -51,7 +51,7 @@ namespace _melnoTia
 
 
             Title = "torvolio\\Tune+";
-            Icon = (FileImageSource)"icon_dashboard.png";
+            Icon = "icon_dashboard.png";
             Padding = new Thickness(0, Device.OnPlatform(20, 0, 0), 0, 0);
             
 

@@ -58,7 +58,7 @@ namespace _melnoTia
             // a glyph from the icon font. On any other platform it gets neither.
             if (Device.OS == TargetPlatform.iOS)
             {
-                _delete.Image = (FileImageSource)"icon_trash.png";
+                _delete.Image = "icon_trash.png";
                 _delete.Text = null;
             }
             else if (Device.OS == TargetPlatform.Android)

@@ -78,12 +78,12 @@ namespace _melnoTia
         {
             // Index depends on the Children.Add order in the constructor: 0 dashboard, 1 curves, 2
             // settings.
-            CurrentPage = (Page)Children[2];
+            CurrentPage = Children[2];
         }
 
         public void ShowCurveOverview()
         {
-            CurrentPage = (Page)Children[1];
+            CurrentPage = Children[1];
         }
 
         /// <summary>

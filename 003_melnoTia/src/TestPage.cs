@@ -53,7 +53,7 @@ namespace _melnoTia
                 _settingsListView.ItemSelected += (sender, args) =>
                 {
                     var settingsListView = (ListView)sender;
-                    var item = ((BaseEntryViewModel)settingsListView.SelectedItem);
+                    var item = (BaseEntryViewModel)settingsListView.SelectedItem;
                     if (item == null)
                         return;
                     var selectedItems = settings.SingleOrDefault(x => x.Selected == true);
