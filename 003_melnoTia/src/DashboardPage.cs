@@ -136,7 +136,7 @@ namespace _melnoTia
 
             // Each cell gets 1/24 star, so row and column sizes scale with the page and only
             // relative spans matter.
-            for (int Index = 0; Index < _noColRows; Index++)
+            for (int index = 0; index < _noColRows; index++)
             {
                 _layout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1.0 / _noColRows, GridUnitType.Star) });
                 _layout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.0 / _noColRows, GridUnitType.Star) });
