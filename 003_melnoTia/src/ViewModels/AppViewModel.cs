@@ -1,4 +1,4 @@
-#region u
+#region Usings
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
