@@ -13,7 +13,7 @@ namespace _melnoTia.ViewModels
     public class SaveCurveFileViewModel : BaseAppViewModel
     {
         private readonly SystemLog _log = new SystemLog(typeof(EditCurveViewModel));
-        private Action<bool> DoneSaving;
+        private Action<bool> _doneSaving;
 
         private string _fileName;
         private string _author;
@@ -25,9 +25,9 @@ namespace _melnoTia.ViewModels
         private Command _cancelCommand;
         private Command _saveCommand;
 
-        public SaveCurveFileViewModel(AppViewModel app, CurveFileViewModel curveFileViewModel, IgnitionTiming timing, bool isEditInformation, Action<bool> doneEditing = null) : base(app)
+        public SaveCurveFileViewModel(AppViewModel app, CurveFileViewModel curveFileViewModel, IgnitionTiming timing, bool isEditInformation, Action<bool> doneSaving = null) : base(app)
         {
-            DoneSaving = doneEditing;
+            _doneSaving = doneSaving;
             
             IsEditInformation = isEditInformation;
             CurveFileViewModel = curveFileViewModel;
@@ -198,11 +198,11 @@ namespace _melnoTia.ViewModels
                 NotificationService.ShowToast("Save curve to " + File.FileName);
             }
 
-            if (DoneSaving != null)
+            if (_doneSaving != null)
             {
                 // The callback receives whether the file was written. In edit-information mode it
                 // is always true.
-                DoneSaving(overWrite);
+                _doneSaving(overWrite);
             }
         }
 
