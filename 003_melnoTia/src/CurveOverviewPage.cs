@@ -348,8 +348,6 @@ namespace _melnoTia
             // body is also set to transparent for the same reason.
             BackgroundColor = Color.Transparent;
 
-            string htmlSource = _html;
-            
             // The curve is null only when timing is null. advanceOrVacuum set to true picks the
             // speed curve and false picks the MAP curve.
             IgnitionCurve curve = timing != null ? (advanceOrVacuum ? timing.AdvanceCurve : timing.VacuumCurve) : null;
@@ -368,7 +366,7 @@ namespace _melnoTia
             string limitStr = advanceOrVacuum ? "RPM limit" : "Starts @ RPM"; 
             string textHexColor = SharedStyles.TextColor.ToHex();
             string borderColor = SharedStyles.TextColor.ToHex();
-            string newHtml = string.Format (htmlSource,
+            string newHtml = string.Format (_html,
                 standardWidth, xValueStr, "Degrees\ncrankshaft", points, (timing != null ? (advanceOrVacuum ? timing.MaxRPM.ToString() : timing.StartVacuumRPM.ToString()) : "-"), limitStr, textHexColor, borderColor);
 
             var htmlWebViewSource = new HtmlWebViewSource();

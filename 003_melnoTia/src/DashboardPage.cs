@@ -392,8 +392,6 @@ namespace _melnoTia
         /// </summary>
         string GetRPMBackgroundOverlayImage()
         {
-            string rpmBackGround = "";
-
             switch (ViewModel.SpeedScale)
             {          
                 case SpeedScaleEnum.MPH:
@@ -407,7 +405,7 @@ namespace _melnoTia
                 case SpeedScaleEnum.KPH:                   
                 default:
                     _rpmGauge.ExtraView = null;
-                    return rpmBackGround;                    
+                    return "";                    
             }
         }
         
