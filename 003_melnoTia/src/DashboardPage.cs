@@ -51,7 +51,7 @@ namespace _melnoTia
 
 
             Title = "torvolio\\Tune+";
-            Icon = (FileImageSource)"icon_dashboard.png";
+            Icon = "icon_dashboard.png";
             Padding = new Thickness(0, Device.OnPlatform(20, 0, 0), 0, 0);
             
 
@@ -136,7 +136,7 @@ namespace _melnoTia
 
             // Each cell gets 1/24 star, so row and column sizes scale with the page and only
             // relative spans matter.
-            for (int Index = 0; Index < _noColRows; Index++)
+            for (int index = 0; index < _noColRows; index++)
             {
                 _layout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1.0 / _noColRows, GridUnitType.Star) });
                 _layout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.0 / _noColRows, GridUnitType.Star) });
@@ -392,8 +392,6 @@ namespace _melnoTia
         /// </summary>
         string GetRPMBackgroundOverlayImage()
         {
-            string rpmBackGround = "";
-
             switch (ViewModel.SpeedScale)
             {          
                 case SpeedScaleEnum.MPH:
@@ -407,7 +405,7 @@ namespace _melnoTia
                 case SpeedScaleEnum.KPH:                   
                 default:
                     _rpmGauge.ExtraView = null;
-                    return rpmBackGround;                    
+                    return "";                    
             }
         }
         
