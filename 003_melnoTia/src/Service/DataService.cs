@@ -47,7 +47,7 @@ namespace _melnoTia.Service
             _checkNoDataReceivedTimer = new Timer(CheckNoDataReceived);
             // Created stopped; it is armed only once a device connects, so no idle check runs
             // before there is a data timestamp.
-            _checkNoDataReceivedTimer.Change(-1, -1);
+            _checkNoDataReceivedTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         private DeviceConnection _connection;
@@ -131,7 +131,7 @@ namespace _melnoTia.Service
 
         public void OnDeviceDisconnectedEvent(Device device)
         {
-            _checkNoDataReceivedTimer.Change(-1, -1);
+            _checkNoDataReceivedTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         private void CheckTimeOutCommand(object state)
