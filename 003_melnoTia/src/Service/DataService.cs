@@ -159,7 +159,7 @@ namespace _melnoTia.Service
         /// <returns>True if read was successful., False otherwise</returns>
         public Task<Tuple<bool, Exception>> ReadPIN()
         {
-            return RunCommand2(new PINReadServiceCommand(_tune, Connection, 1500));
+            return RunCommand(new PINReadServiceCommand(_tune, Connection, 1500));
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace _melnoTia.Service
         /// </summary>
         public Task<Tuple<bool, Exception>> ReadSettings()
         {
-            return RunCommand2(new SettingsReaderServiceCommand(_tune, Connection, 1500));
+            return RunCommand(new SettingsReaderServiceCommand(_tune, Connection, 1500));
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace _melnoTia.Service
         /// </summary>
         public Task<Tuple<bool, Exception>> ReadIgnitionTiming()
         {
-            return RunCommand2(new IgnitionCurveReaderServiceCommand(_tune, Connection, 6000));
+            return RunCommand(new IgnitionCurveReaderServiceCommand(_tune, Connection, 6000));
         }
 
         /// <summary>
@@ -297,18 +297,18 @@ namespace _melnoTia.Service
         /// </summary>
         public Task<Tuple<bool, Exception>> StoreIgnitionTiming(IgnitionTiming originalTiming, IgnitionTiming newTiming)
         {
-            return RunCommand2(new IgnitionTimingWriterServiceCommand(_tune, Connection, originalTiming, newTiming,  3000));
+            return RunCommand(new IgnitionTimingWriterServiceCommand(_tune, Connection, originalTiming, newTiming,  3000));
         }
 
         public Task<Tuple<bool, Exception>> Immobilize(bool immobilize)
         {
-            return RunCommand2(new ImmobilizeServiceCommand(_tune, Connection, immobilize, 1500));
+            return RunCommand(new ImmobilizeServiceCommand(_tune, Connection, immobilize, 1500));
         }
 
         /// <summary>
         /// Run the command and wait for it to finish
         /// </summary>
-        private Task<Tuple<bool, Exception>> RunCommand2(TuneServiceCommand command)
+        private Task<Tuple<bool, Exception>> RunCommand(TuneServiceCommand command)
         {
             // Each call gets its own completion source, so a command started before the last one
             // ends answers only its own task.
