@@ -46,7 +46,7 @@ namespace _melnoTia.Service
         }
 
         /// <summary>
-        /// Expects at least 11 characters: ignition style at 0-1, cylinders at 2-3, constant at
+        /// Expects at least 11 characters: battery voltage at 0-1, temperature at 2-3, vacuum at
         /// 4-5, cylinder count at 6, curve at 7, version at 9-10; character 8 is unused.
         /// </summary>
         private bool ParseVersion(string data)
@@ -55,31 +55,31 @@ namespace _melnoTia.Service
             {
                 // The prefixed pieces are passed to ProcessData as if they were replies to those
                 // addresses.
-                var ignStyleAddress = "A" + data.Substring(0, 2);
-                var cylinderAddress = "3" + data.Substring(2, 2);
-                var constantAddress = "2" + data.Substring(4, 2);
-                var cylIndex = data.Substring(6, 1);
-                var curveAddress = data.Substring(7, 1);
-                var versionAddress = data.Substring(9, 2);
+                var batteryPacket = "A" + data.Substring(0, 2);
+                var temperaturePacket = "3" + data.Substring(2, 2);
+                var vacuumPacket = "2" + data.Substring(4, 2);
+                var cylindersText = data.Substring(6, 1);
+                var curveText = data.Substring(7, 1);
+                var versionText = data.Substring(9, 2);
 
                 int cylinders;
-                bool ok1 = int.TryParse(cylIndex, out cylinders);
+                bool ok1 = int.TryParse(cylindersText, out cylinders);
 
-                int curveAddr;
-                bool ok2 = int.TryParse(curveAddress, out curveAddr);
+                int activeCurve;
+                bool ok2 = int.TryParse(curveText, out activeCurve);
 
                 double version;
-                bool ok3 = double.TryParse(versionAddress, out version);
+                bool ok3 = double.TryParse(versionText, out version);
 
                 if (ok1 && ok2 && ok3)
                 {
                     Tune.NoCylinders = cylinders;
                     // The version digits are tenths, so "23" becomes "2.3", always with a dot.
                     Tune.Version = string.Format(CultureInfo.InvariantCulture, "{0:F1}", version / 10.0);
-                    Tune.ActiveCurve = curveAddr;
-                    Tune.ProcessData(ignStyleAddress, checkChecksum: false);
-                    Tune.ProcessData(cylinderAddress, checkChecksum: false);
-                    Tune.ProcessData(constantAddress, checkChecksum: false);
+                    Tune.ActiveCurve = activeCurve;
+                    Tune.ProcessData(batteryPacket, checkChecksum: false);
+                    Tune.ProcessData(temperaturePacket, checkChecksum: false);
+                    Tune.ProcessData(vacuumPacket, checkChecksum: false);
                     Tune.FirmwareInfo = "V" + Tune.Version + "-" + cylinders;
                     if (Tune.Device != null)
                     {
