@@ -94,10 +94,7 @@ namespace _melnoTia.Service
             // the command succeeds.
             if (IgnitionTiming.Count == 1)
             {
-                if (IgnitionTiming.Count == 1)
-                {
-                    Tune.IgnitionCurve1 = IgnitionTiming[0];
-                }
+                Tune.IgnitionCurve1 = IgnitionTiming[0];
                 _log.Trace("Finish reading ignition curves");
                 OnSuccess();
             }
