@@ -202,7 +202,7 @@ namespace _melnoTia.Service
                 var advance = int.Parse(split[i + 1], NumberStyles.HexNumber) * (20.0 / 100.0);
                 ignitionTiming.AdvanceCurve.InsertPoint(rpm, advance, false);
                 // 8000 rpm ends the curve, so later pairs are ignored.
-                if (rpm == 8000)
+                if (rpm == IgnitionCurve.MaxRPM)
                     break;
             }
         }
@@ -218,14 +218,14 @@ namespace _melnoTia.Service
             var points = ignitionTiming.AdvanceCurve.Points;
             // Line 2 only continues the advance curve when line 1 did not reach 8000 rpm; up to
             // four more pairs follow.
-            if ((points.Count > 0) && (points[points.Count - 1].XValue != 8000))
+            if ((points.Count > 0) && (points[points.Count - 1].XValue != IgnitionCurve.MaxRPM))
             {
                 for (int i = 0; i < 8; i += 2)
                 {
                     var rpm = int.Parse(split[i], NumberStyles.HexNumber) * 50;
                     var advance = int.Parse(split[i + 1], NumberStyles.HexNumber) * (20.0 / 100.0);
                     ignitionTiming.AdvanceCurve.InsertPoint(rpm, advance, false);
-                    if (rpm == 8000)
+                    if (rpm == IgnitionCurve.MaxRPM)
                         break;
                 }
             }
@@ -278,7 +278,7 @@ namespace _melnoTia.Service
                     advance = advance * -1;
                 ignitionTiming.VacuumCurve.InsertPoint(map, advance, false);
                 // 200 is the last vacuum point.
-                if (map == 200)
+                if (map == IgnitionCurve.MaxVacuum)
                     break;
             }
         }
@@ -293,7 +293,7 @@ namespace _melnoTia.Service
 
             var points = ignitionTiming.VacuumCurve.Points;
             // Line 4 only continues the vacuum curve when line 3 did not end at 200.
-            if ((points.Count > 0) && (points[points.Count - 1].XValue != 200))
+            if ((points.Count > 0) && (points[points.Count - 1].XValue != IgnitionCurve.MaxVacuum))
             {
                 for (int i = 0; i < 8; i += 2)
                 {
@@ -302,7 +302,7 @@ namespace _melnoTia.Service
                     if ((map > 100) && (advance > 0))
                         advance = advance * -1;
                     ignitionTiming.VacuumCurve.InsertPoint(map, advance, false);
-                    if (map == 200)
+                    if (map == IgnitionCurve.MaxVacuum)
                         break;
                 }
             }
