@@ -89,9 +89,9 @@ namespace _melnoTia.Service
                         return GetNextCommand();
                     }
 
-                    var maxRpmAddress = ((_newTiming.No - 1) + _maxRPMAddress);
+                    var maxRpmAddress = (_newTiming.No - 1) + _maxRPMAddress;
                     // RPM is sent in steps of 50 as two hex digits, e.g. 6000 becomes 120, "78".
-                    var maxRPM = (int)(_newTiming.MaxRPM / 50);
+                    var maxRPM = _newTiming.MaxRPM / 50;
                     return BaseServiceCommand.GetCommand(maxRpmAddress, maxRPM.ToString("X2"));
 
                 case 1:
@@ -102,8 +102,8 @@ namespace _melnoTia.Service
                         return GetNextCommand();
                     }
 
-                    var startVacuumAddress = ((_newTiming.No - 1) + _startVacuumAddress);
-                    var vacRPM = (int)(_newTiming.StartVacuumRPM / 50);
+                    var startVacuumAddress = (_newTiming.No - 1) + _startVacuumAddress;
+                    var vacRPM = _newTiming.StartVacuumRPM / 50;
                     return BaseServiceCommand.GetCommand(startVacuumAddress, vacRPM.ToString("X2"));
 
                 case 2: // Advance curve
