@@ -117,8 +117,8 @@ namespace _melnoTia.Service
 		const string _coldEnrichmentPercentage60Address = "{0}FD";
 		
 		/// <summary>
-		/// Line index of the F settings line, and also the row base for matrix addresses: row r is
-		/// addressed as 11 - r, e.g. row 0 gives "B", row 3 gives "8".
+		/// Row base for matrix addresses: row r is addressed as 11 - r, e.g. row 0 gives "B", row 3
+		/// gives "8".
 		/// </summary>
 		const int _curveOffsetMatrix = 11;
 		const string _pointAddress = "{0}";
@@ -594,7 +594,7 @@ namespace _melnoTia.Service
 			
 			ParsePrimeLine(lines[9], curve);
 			ParseELine(lines[10], curve);
-			ParseFLine(lines[_curveOffsetMatrix], curve);
+			ParseFLine(lines[11], curve);
 			ParseAxisPoints(lines, lines[8], curve);
 
 			return curve;
@@ -703,7 +703,7 @@ namespace _melnoTia.Service
 			curve.ColdEnrichmentPercentage20 = int.Parse(items[9], System.Globalization.NumberStyles.HexNumber);
 			
 			curve.ColdEnrichmentTime40 = int.Parse(items[10], System.Globalization.NumberStyles.HexNumber)/10.0;
-			curve.ColdEnrichmentPercentage40 = int.Parse(items[_curveOffsetMatrix], System.Globalization.NumberStyles.HexNumber);
+			curve.ColdEnrichmentPercentage40 = int.Parse(items[11], System.Globalization.NumberStyles.HexNumber);
 			
 			curve.ColdEnrichmentTime60 = int.Parse(items[12], System.Globalization.NumberStyles.HexNumber)/10.0;
 			curve.ColdEnrichmentPercentage60 = int.Parse(items[13], System.Globalization.NumberStyles.HexNumber);			
