@@ -609,38 +609,38 @@ namespace _melnoTia.Service
 		{
 			var items = axisLine.Split(' ');
 
-			var rows = new List<int>();
-			var columns = new List<int>();
+			var rpmAxis = new List<int>();
+			var vacuumAxis = new List<int>();
 
             for (var i = 0; i < 8; i++)
             {
 	            // Integer division: an odd byte like 0x21 also gives 1600.
-	            var column = (int.Parse(items[i], System.Globalization.NumberStyles.HexNumber)/2)*100;
-                rows.Add(column);
-                if (column == 8000)
+	            var rpm = (int.Parse(items[i], System.Globalization.NumberStyles.HexNumber)/2)*100;
+                rpmAxis.Add(rpm);
+                if (rpm == InjectionCurve.MaxRPM)
                     break;
             }
 
 			for (int i = 8; i < 16; i++)
 			{
-				var row = int.Parse(items[i], System.Globalization.NumberStyles.HexNumber);
-				columns.Add(row);
+				var vacuum = int.Parse(items[i], System.Globalization.NumberStyles.HexNumber);
+				vacuumAxis.Add(vacuum);
 			}
 
-			var cnr = 0;
-			foreach (var row in rows)
+			var columnNr = 0;
+			foreach (var rpm in rpmAxis)
 			{
-				var rnr = 0;
-				foreach (var column in columns)
+				var rowNr = 0;
+				foreach (var vacuum in vacuumAxis)
 				{					
-					curve.AddPoint(cnr, rnr, row, column);
-					rnr++;
+					curve.AddPoint(columnNr, rowNr, rpm, vacuum);
+					rowNr++;
 				}
-				cnr++;
+				columnNr++;
 			}
 			
-			curve.NrColumns = rows.Count;
-			curve.NrRows = columns.Count;
+			curve.NrColumns = rpmAxis.Count;
+			curve.NrRows = vacuumAxis.Count;
 
 			var itemLines = new List<string[]>();
 			for (var i = 0; i < 8; i++)
