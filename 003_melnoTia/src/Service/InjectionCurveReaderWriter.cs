@@ -654,12 +654,12 @@ namespace _melnoTia.Service
 				var row = itemLines.Count - 1 - point.Row;
 				
 				var itemLine = itemLines[row];
-				var itemHC = itemLine[column];
-				var itemSC = itemLine[column + 1];
+				var closedLoopItem = itemLine[column];
+				var timeItem = itemLine[column + 1];
 				
-				point.ClosedLoop = itemHC == "01";
+				point.ClosedLoop = closedLoopItem == "01";
 				// Time bytes are tenths: 0x20 gives 3.2.
-				point.Time = int.Parse(itemSC, System.Globalization.NumberStyles.HexNumber)/10.0;
+				point.Time = int.Parse(timeItem, System.Globalization.NumberStyles.HexNumber)/10.0;
 			}
 
 			curve.PrintCurve();
