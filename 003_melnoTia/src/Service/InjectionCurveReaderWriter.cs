@@ -185,7 +185,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.NrCylinders:
                     if (_storeCurve.NrCylinders != _originalCurve.NrCylinders)
                     {
-                        var nrCylindersHex = ((int)_storeCurve.NrCylinders).ToString("X2");
+                        var nrCylindersHex = _storeCurve.NrCylinders.ToString("X2");
                         WriteCommand(_nrCylindersAddress, 1, nrCylindersHex);
                         return;
                     }
@@ -229,7 +229,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.LambdaInterval:
                     if (_storeCurve.LambdaInterval != _originalCurve.LambdaInterval)
                     {
-                        var hex = (_storeCurve.LambdaInterval).ToString("X2");
+                        var hex = _storeCurve.LambdaInterval.ToString("X2");
                         WriteCommand(_lambdaIntervalAddress, _storeCurve.Nr, hex);
                         return;
                     }
@@ -335,7 +335,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentageMin20:
                     if (_storeCurve.ColdEnrichmentPercentageMinus20 != _originalCurve.ColdEnrichmentPercentageMinus20)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentageMinus20).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentageMinus20.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentageMinus20Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -343,7 +343,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage0:
                     if (_storeCurve.ColdEnrichmentPercentage0 != _originalCurve.ColdEnrichmentPercentage0)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage0).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage0.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage0Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -351,7 +351,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage20:
                     if (_storeCurve.ColdEnrichmentPercentage20 != _originalCurve.ColdEnrichmentPercentage20)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage20).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage20.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage20Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -359,7 +359,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage40:
                     if (_storeCurve.ColdEnrichmentPercentage40 != _originalCurve.ColdEnrichmentPercentage40)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage40).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage40.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage40Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -367,7 +367,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage60:
                     if (_storeCurve.ColdEnrichmentPercentage60 != _originalCurve.ColdEnrichmentPercentage60)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage60).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage60.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage60Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -494,7 +494,7 @@ namespace _melnoTia.Service
 		{
 			// Relies on the enum values being consecutive; stepping past Finish yields an unnamed
 			// value that the switch ignores.
-			return (InjectionCurveSetting) (((int) setting) + 1);
+			return (InjectionCurveSetting) ((int) setting + 1);
 		}
 
 		void WriteCommand(string command, int curveNr, string value)
