@@ -77,7 +77,7 @@ namespace _melnoTia.Model
         public const double MaxInjectorDeadTime = 2.55;
 
         public const double MinColdEnrichmentTime = 0;
-        public const double MaxColdEnrichtmentTime = 25.5;
+        public const double MaxColdEnrichmentTime = 25.5;
 
         private double _prime;
         public double Prime
@@ -156,18 +156,18 @@ namespace _melnoTia.Model
             }
         }
 
-        private int _accelerationVacuumChangeTreshold;
-        public int AccelerationVacuumChangeTreshold
+        private int _accelerationVacuumChangeThreshold;
+        public int AccelerationVacuumChangeThreshold
         {
-            get => _accelerationVacuumChangeTreshold;
+            get => _accelerationVacuumChangeThreshold;
             set
             {
-                if (_accelerationVacuumChangeTreshold == value)
+                if (_accelerationVacuumChangeThreshold == value)
                 {
                     return;
                 }
-                _accelerationVacuumChangeTreshold = value;
-                this.RaisePropertyChanged("AccelerationVacuumChangeTreshold");
+                _accelerationVacuumChangeThreshold = value;
+                this.RaisePropertyChanged("AccelerationVacuumChangeThreshold");
             }
         }
 

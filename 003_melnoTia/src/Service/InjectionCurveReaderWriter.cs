@@ -61,7 +61,7 @@ namespace _melnoTia.Service
 			PowerUpRevolutions2,
 			LambdaStepSize,
 			LambdaInterval,
-			AccelerationVacuumChangeTreshold,
+			AccelerationVacuumChangeThreshold,
 			AccelerationVacuumLimit,
 			AccelerationRevolutions,
 			AccelerationRPMLimit,
@@ -92,7 +92,7 @@ namespace _melnoTia.Service
 		const string _lambdaStepSizeAddress = "{0}D5";
 		const string _lambdaIntervalAddress = "{0}D6";
 		
-		const string _accelerationVacuumChangeTresholdAddress = "{0}E4";
+		const string _accelerationVacuumChangeThresholdAddress = "{0}E4";
 		const string _accelerationVacuumLimitAddress = "{0}E5";
 		const string _accelerationRevolutionsAddress = "{0}E6";
 		const string _accelerationRPMLimitAddress = "{0}E7";
@@ -234,11 +234,11 @@ namespace _melnoTia.Service
                         return;
                     }
                     break;  
-                case InjectionCurveSetting.AccelerationVacuumChangeTreshold:
-                    if (_storeCurve.AccelerationVacuumChangeTreshold != _originalCurve.AccelerationVacuumChangeTreshold)
+                case InjectionCurveSetting.AccelerationVacuumChangeThreshold:
+                    if (_storeCurve.AccelerationVacuumChangeThreshold != _originalCurve.AccelerationVacuumChangeThreshold)
                     {
-                        var hex = _storeCurve.AccelerationVacuumChangeTreshold.ToString("X2");
-                        WriteCommand(_accelerationVacuumChangeTresholdAddress, _storeCurve.Nr, hex);
+                        var hex = _storeCurve.AccelerationVacuumChangeThreshold.ToString("X2");
+                        WriteCommand(_accelerationVacuumChangeThresholdAddress, _storeCurve.Nr, hex);
                         return;
                     }
                     break;
@@ -680,7 +680,7 @@ namespace _melnoTia.Service
 			var items = line.Split(' ');
 			curve.NrCylinders = int.Parse(items[2], System.Globalization.NumberStyles.HexNumber);
 			curve.InjectionMode = (EInjectionMode) int.Parse(items[3], System.Globalization.NumberStyles.HexNumber);
-			curve.AccelerationVacuumChangeTreshold = int.Parse(items[4], System.Globalization.NumberStyles.HexNumber);
+			curve.AccelerationVacuumChangeThreshold = int.Parse(items[4], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationVacuumLimit = int.Parse(items[5], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationRevolutions = int.Parse(items[6], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationRPMLimit = int.Parse(items[7], System.Globalization.NumberStyles.HexNumber);
