@@ -492,7 +492,6 @@ namespace _melnoTia.Model
             _log.Debug("IgnitionCurve: " + this.Nr);
             _log.Debug("Points: " + this.Points.Count);
             var allpoints = this.Points.ToList();
-            var maxrow = this.Points.ToList().OrderByDescending(x => x.Row).FirstOrDefault()?.Row;
             // Rows are printed from NrRows - 1 down to 0, so the highest row comes first. Points
             // with Row at or above NrRows are left out of the grid and appear only in the list
             // below.
