@@ -77,9 +77,9 @@ namespace _melnoTia.Service
                 startVacuumRPM = vacuumCurveElement.IntValue("StartMAP");
                 foreach (var element in vacuumCurveElement.Elements(XName.Get("VacuumPoint")))
                 {
-                    var rpm = element.IntValue("kP");
+                    var pressure = element.IntValue("kP");
                     var advance = element.DoubleValue("VacuumDegrees");
-                    vacuumCurve.InsertPoint(rpm, advance, false);
+                    vacuumCurve.InsertPoint(pressure, advance, false);
                 }
 
                 // Both values stay -1 only if not read, so a timing is returned only when both
@@ -112,15 +112,15 @@ namespace _melnoTia.Service
             var description = timing.Description;
             if (description != null)
             {
-                var description2 = new XElement(XName.Get("Description"));
-                description2.AddElement("Author", description.Author);
-                description2.AddElement("Brand", description.Brand);
-                description2.AddElement("Model", description.Model);
-                description2.AddElement("Engine", description.Engine);
-                description2.AddElement("Comments", description.Comments);
+                var descriptionElement = new XElement(XName.Get("Description"));
+                descriptionElement.AddElement("Author", description.Author);
+                descriptionElement.AddElement("Brand", description.Brand);
+                descriptionElement.AddElement("Model", description.Model);
+                descriptionElement.AddElement("Engine", description.Engine);
+                descriptionElement.AddElement("Comments", description.Comments);
                 // Only the date is written, so the time of day is lost on a round trip.
-                description2.AddElement("DateModified", description.DateModified.ToString("yyyy-MM-dd"));
-                tune.Add(description2);
+                descriptionElement.AddElement("DateModified", description.DateModified.ToString("yyyy-MM-dd"));
+                tune.Add(descriptionElement);
             }
 
             var ignitionCurves = new XElement(XName.Get("IgnitionCurves"));
