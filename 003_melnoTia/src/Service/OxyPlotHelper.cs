@@ -70,22 +70,22 @@ namespace _melnoTia.Service
             // Advance curves plot RPM 0 to 8000 against 0 to 50 degrees.
             if (type == IgnitionCurveType.Advance)
             {
-                plotAxisX.Minimum = 0;
-                plotAxisX.Maximum = 8000;
+                plotAxisX.Minimum = IgnitionCurve.MinRPM;
+                plotAxisX.Maximum = IgnitionCurve.MaxRPM;
 
-                plotAxisY.Minimum = 0;
-                plotAxisY.Maximum = 50;
+                plotAxisY.Minimum = IgnitionCurve.MinRPMDegrees;
+                plotAxisY.Maximum = IgnitionCurve.MaxRPMDegrees;
             }
 
             // Vacuum curves plot 0 to 200 on X against -20 to +20 degrees, so retard shows below
             // zero.
             if (type == IgnitionCurveType.Vacuum)
             {
-                plotAxisX.Minimum = 0;
-                plotAxisX.Maximum = 200;
+                plotAxisX.Minimum = IgnitionCurve.MinVacuum;
+                plotAxisX.Maximum = IgnitionCurve.MaxVacuum;
 
-                plotAxisY.Minimum = -20;
-                plotAxisY.Maximum = 20;
+                plotAxisY.Minimum = IgnitionCurve.MinVacuumDegreesAbove100;
+                plotAxisY.Maximum = IgnitionCurve.MaxVacuumDegreesBelow100;
             }
 
             LineSeries ls2 = new LineSeries()
