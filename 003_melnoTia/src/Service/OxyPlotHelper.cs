@@ -88,7 +88,7 @@ namespace _melnoTia.Service
                 plotAxisY.Maximum = IgnitionCurve.MaxVacuumDegreesBelow100;
             }
 
-            LineSeries ls2 = new LineSeries()
+            LineSeries lineSeries = new LineSeries()
             {
                 Color = colorCurveLine,
                 StrokeThickness = 4,
@@ -107,13 +107,13 @@ namespace _melnoTia.Service
                     // Points flagged IsNew are left out of the drawn line.
                     if (!point.IsNew)
                     {
-                        ls2.Points.Add(new DataPoint(point.XValue, point.Degrees));
+                        lineSeries.Points.Add(new DataPoint(point.XValue, point.Degrees));
                     }
                 }
             }
 
             // Add the series to the plot model.
-            model.Series.Add(ls2);
+            model.Series.Add(lineSeries);
 
             return model;
         }
