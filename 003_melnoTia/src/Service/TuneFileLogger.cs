@@ -111,7 +111,7 @@ namespace _melnoTia.Service
             sb.Append(tunePlus.Temperature.CurrentRawValue.ToString("+00.00;-00.00", System.Globalization.CultureInfo.InvariantCulture) + ";");
             // The raw coil current value is multiplied by 6 before logging, so a raw 1.5 is logged
             // as "9.0".
-            sb.Append(((tunePlus.CoilCurrent.CurrentRawValue) * 6).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + ";");
+            sb.Append((tunePlus.CoilCurrent.CurrentRawValue * 6).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + ";");
             // Only the voltage for the configured battery scale is logged, keeping one Voltage
             // column.
             if (tunePlus.BatteryScale == _123Helpers.BatteryScaleEnum.Volt12)
