@@ -14,7 +14,7 @@ namespace _melnoTia.Service
         /// The PIN is written to Tune.PIN; this property is never set.
         /// </summary>
         public string PIN { get; private set; }
-        private readonly SystemLog _log = new SystemLog(typeof(PINServiceCommand));
+        private readonly SystemLog _log = new SystemLog(typeof(PINReadServiceCommand));
 
         public PINReadServiceCommand(TunePlus tune,
             DeviceConnection connection,
