@@ -209,10 +209,10 @@ namespace _melnoTia.Service
                     return ClockScaleEnum.Clock12H;
                 }
 
-                ClockScaleEnum tout = ClockScaleEnum.Clock24H;
+                ClockScaleEnum scale = ClockScaleEnum.Clock24H;
                 // Unknown values fall back to Clock24H without throwing or being rewritten.
-                System.Enum.TryParse(str, out tout);
-                return tout;
+                System.Enum.TryParse(str, out scale);
+                return scale;
             }
             set
             {
@@ -227,16 +227,16 @@ namespace _melnoTia.Service
                 string str = _handler.GetString("BatteryScale");
                 // Defaults to Volt12; an unparseable stored value also yields the default without
                 // being rewritten.
-                BatteryScaleEnum tout = BatteryScaleEnum.Volt12;
+                BatteryScaleEnum scale = BatteryScaleEnum.Volt12;
                 if (string.IsNullOrEmpty(str))
                 {
-                    this.BatteryScale = tout;
+                    this.BatteryScale = scale;
                 }
                 else
                 {
-                    System.Enum.TryParse(str, out tout);
+                    System.Enum.TryParse(str, out scale);
                 }
-                return tout;
+                return scale;
             }
             set
             {
