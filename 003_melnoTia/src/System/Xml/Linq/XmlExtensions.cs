@@ -103,10 +103,10 @@ namespace System.Xml.Linq
         /// </summary>
         public static string GetUtf8(string value)
         {
-            var utf8Decoder = new UTF8Encoding();
+            var utf8Encoding = new UTF8Encoding();
 
-            var unicodeBytes = utf8Decoder.GetBytes(value);
-            return System.Text.Encoding.UTF8.GetString(unicodeBytes, 0, unicodeBytes.Length);
+            var utf8Bytes = utf8Encoding.GetBytes(value);
+            return System.Text.Encoding.UTF8.GetString(utf8Bytes, 0, utf8Bytes.Length);
         }
     }
 }
