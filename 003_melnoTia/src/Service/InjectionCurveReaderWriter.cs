@@ -61,7 +61,7 @@ namespace _melnoTia.Service
 			PowerUpRevolutions2,
 			LambdaStepSize,
 			LambdaInterval,
-			AccelerationVacuumChangeTreshold,
+			AccelerationVacuumChangeThreshold,
 			AccelerationVacuumLimit,
 			AccelerationRevolutions,
 			AccelerationRPMLimit,
@@ -92,7 +92,7 @@ namespace _melnoTia.Service
 		const string _lambdaStepSizeAddress = "{0}D5";
 		const string _lambdaIntervalAddress = "{0}D6";
 		
-		const string _accelerationVacuumChangeTresholdAddress = "{0}E4";
+		const string _accelerationVacuumChangeThresholdAddress = "{0}E4";
 		const string _accelerationVacuumLimitAddress = "{0}E5";
 		const string _accelerationRevolutionsAddress = "{0}E6";
 		const string _accelerationRPMLimitAddress = "{0}E7";
@@ -117,8 +117,8 @@ namespace _melnoTia.Service
 		const string _coldEnrichmentPercentage60Address = "{0}FD";
 		
 		/// <summary>
-		/// Line index of the F settings line, and also the row base for matrix addresses: row r is
-		/// addressed as 11 - r, e.g. row 0 gives "B", row 3 gives "8".
+		/// Row base for matrix addresses: row r is addressed as 11 - r, e.g. row 0 gives "B", row 3
+		/// gives "8".
 		/// </summary>
 		const int _curveOffsetMatrix = 11;
 		const string _pointAddress = "{0}";
@@ -185,7 +185,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.NrCylinders:
                     if (_storeCurve.NrCylinders != _originalCurve.NrCylinders)
                     {
-                        var nrCylindersHex = ((int)_storeCurve.NrCylinders).ToString("X2");
+                        var nrCylindersHex = _storeCurve.NrCylinders.ToString("X2");
                         WriteCommand(_nrCylindersAddress, 1, nrCylindersHex);
                         return;
                     }
@@ -229,16 +229,16 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.LambdaInterval:
                     if (_storeCurve.LambdaInterval != _originalCurve.LambdaInterval)
                     {
-                        var hex = (_storeCurve.LambdaInterval).ToString("X2");
+                        var hex = _storeCurve.LambdaInterval.ToString("X2");
                         WriteCommand(_lambdaIntervalAddress, _storeCurve.Nr, hex);
                         return;
                     }
                     break;  
-                case InjectionCurveSetting.AccelerationVacuumChangeTreshold:
-                    if (_storeCurve.AccelerationVacuumChangeTreshold != _originalCurve.AccelerationVacuumChangeTreshold)
+                case InjectionCurveSetting.AccelerationVacuumChangeThreshold:
+                    if (_storeCurve.AccelerationVacuumChangeThreshold != _originalCurve.AccelerationVacuumChangeThreshold)
                     {
-                        var hex = _storeCurve.AccelerationVacuumChangeTreshold.ToString("X2");
-                        WriteCommand(_accelerationVacuumChangeTresholdAddress, _storeCurve.Nr, hex);
+                        var hex = _storeCurve.AccelerationVacuumChangeThreshold.ToString("X2");
+                        WriteCommand(_accelerationVacuumChangeThresholdAddress, _storeCurve.Nr, hex);
                         return;
                     }
                     break;
@@ -335,7 +335,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentageMin20:
                     if (_storeCurve.ColdEnrichmentPercentageMinus20 != _originalCurve.ColdEnrichmentPercentageMinus20)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentageMinus20).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentageMinus20.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentageMinus20Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -343,7 +343,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage0:
                     if (_storeCurve.ColdEnrichmentPercentage0 != _originalCurve.ColdEnrichmentPercentage0)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage0).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage0.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage0Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -351,7 +351,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage20:
                     if (_storeCurve.ColdEnrichmentPercentage20 != _originalCurve.ColdEnrichmentPercentage20)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage20).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage20.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage20Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -359,7 +359,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage40:
                     if (_storeCurve.ColdEnrichmentPercentage40 != _originalCurve.ColdEnrichmentPercentage40)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage40).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage40.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage40Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -367,7 +367,7 @@ namespace _melnoTia.Service
                 case InjectionCurveSetting.ColdEnrichmentPercentage60:
                     if (_storeCurve.ColdEnrichmentPercentage60 != _originalCurve.ColdEnrichmentPercentage60)
                     {
-                        var hex = (_storeCurve.ColdEnrichmentPercentage60).ToString("X2");
+                        var hex = _storeCurve.ColdEnrichmentPercentage60.ToString("X2");
                         WriteCommand(_coldEnrichmentPercentage60Address, _storeCurve.Nr, hex);
                         return;
                     }
@@ -494,7 +494,7 @@ namespace _melnoTia.Service
 		{
 			// Relies on the enum values being consecutive; stepping past Finish yields an unnamed
 			// value that the switch ignores.
-			return (InjectionCurveSetting) (((int) setting) + 1);
+			return (InjectionCurveSetting) ((int) setting + 1);
 		}
 
 		void WriteCommand(string command, int curveNr, string value)
@@ -594,7 +594,7 @@ namespace _melnoTia.Service
 			
 			ParsePrimeLine(lines[9], curve);
 			ParseELine(lines[10], curve);
-			ParseFLine(lines[_curveOffsetMatrix], curve);
+			ParseFLine(lines[11], curve);
 			ParseAxisPoints(lines, lines[8], curve);
 
 			return curve;
@@ -609,38 +609,38 @@ namespace _melnoTia.Service
 		{
 			var items = axisLine.Split(' ');
 
-			var rows = new List<int>();
-			var columns = new List<int>();
+			var rpmAxis = new List<int>();
+			var vacuumAxis = new List<int>();
 
             for (var i = 0; i < 8; i++)
             {
 	            // Integer division: an odd byte like 0x21 also gives 1600.
-	            var column = (int.Parse(items[i], System.Globalization.NumberStyles.HexNumber)/2)*100;
-                rows.Add(column);
-                if (column == 8000)
+	            var rpm = (int.Parse(items[i], System.Globalization.NumberStyles.HexNumber)/2)*100;
+                rpmAxis.Add(rpm);
+                if (rpm == InjectionCurve.MaxRPM)
                     break;
             }
 
 			for (int i = 8; i < 16; i++)
 			{
-				var row = int.Parse(items[i], System.Globalization.NumberStyles.HexNumber);
-				columns.Add(row);
+				var vacuum = int.Parse(items[i], System.Globalization.NumberStyles.HexNumber);
+				vacuumAxis.Add(vacuum);
 			}
 
-			var cnr = 0;
-			foreach (var row in rows)
+			var columnNr = 0;
+			foreach (var rpm in rpmAxis)
 			{
-				var rnr = 0;
-				foreach (var column in columns)
+				var rowNr = 0;
+				foreach (var vacuum in vacuumAxis)
 				{					
-					curve.AddPoint(cnr, rnr, row, column);
-					rnr++;
+					curve.AddPoint(columnNr, rowNr, rpm, vacuum);
+					rowNr++;
 				}
-				cnr++;
+				columnNr++;
 			}
 			
-			curve.NrColumns = rows.Count;
-			curve.NrRows = columns.Count;
+			curve.NrColumns = rpmAxis.Count;
+			curve.NrRows = vacuumAxis.Count;
 
 			var itemLines = new List<string[]>();
 			for (var i = 0; i < 8; i++)
@@ -654,12 +654,12 @@ namespace _melnoTia.Service
 				var row = itemLines.Count - 1 - point.Row;
 				
 				var itemLine = itemLines[row];
-				var itemHC = itemLine[column];
-				var itemSC = itemLine[column + 1];
+				var closedLoopItem = itemLine[column];
+				var timeItem = itemLine[column + 1];
 				
-				point.ClosedLoop = itemHC == "01";
+				point.ClosedLoop = closedLoopItem == "01";
 				// Time bytes are tenths: 0x20 gives 3.2.
-				point.Time = int.Parse(itemSC, System.Globalization.NumberStyles.HexNumber)/10.0;
+				point.Time = int.Parse(timeItem, System.Globalization.NumberStyles.HexNumber)/10.0;
 			}
 
 			curve.PrintCurve();
@@ -680,7 +680,7 @@ namespace _melnoTia.Service
 			var items = line.Split(' ');
 			curve.NrCylinders = int.Parse(items[2], System.Globalization.NumberStyles.HexNumber);
 			curve.InjectionMode = (EInjectionMode) int.Parse(items[3], System.Globalization.NumberStyles.HexNumber);
-			curve.AccelerationVacuumChangeTreshold = int.Parse(items[4], System.Globalization.NumberStyles.HexNumber);
+			curve.AccelerationVacuumChangeThreshold = int.Parse(items[4], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationVacuumLimit = int.Parse(items[5], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationRevolutions = int.Parse(items[6], System.Globalization.NumberStyles.HexNumber);
 			curve.AccelerationRPMLimit = int.Parse(items[7], System.Globalization.NumberStyles.HexNumber);
@@ -703,7 +703,7 @@ namespace _melnoTia.Service
 			curve.ColdEnrichmentPercentage20 = int.Parse(items[9], System.Globalization.NumberStyles.HexNumber);
 			
 			curve.ColdEnrichmentTime40 = int.Parse(items[10], System.Globalization.NumberStyles.HexNumber)/10.0;
-			curve.ColdEnrichmentPercentage40 = int.Parse(items[_curveOffsetMatrix], System.Globalization.NumberStyles.HexNumber);
+			curve.ColdEnrichmentPercentage40 = int.Parse(items[11], System.Globalization.NumberStyles.HexNumber);
 			
 			curve.ColdEnrichmentTime60 = int.Parse(items[12], System.Globalization.NumberStyles.HexNumber)/10.0;
 			curve.ColdEnrichmentPercentage60 = int.Parse(items[13], System.Globalization.NumberStyles.HexNumber);			
